@@ -1,0 +1,43 @@
+// Stand-in for the Unity engine: UnityEvent and UnityAction.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [NonSerialized] protected readonly List<Delegate> m_Calls = new List<Delegate>();
+        protected void Add(Delegate d) { if (d != null) m_Calls.Add(d); }
+        protected void Remove(Delegate d) { m_Calls.Remove(d); }
+        public void RemoveAllListeners() { m_Calls.Clear(); }
+        protected void InvokeAll(Action<Delegate> call)
+        {
+            foreach (var d in m_Calls.ToArray())
+            {
+                try { call(d); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { Add(call); }
+        public void RemoveListener(UnityAction call) { Remove(call); }
+        public void Invoke() { InvokeAll(d => ((UnityAction)d)()); }
+    }
+
+    [Serializable]
+    public abstract class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
+        public void Invoke(T0 arg0) { InvokeAll(d => ((UnityAction<T0>)d)(arg0)); }
+    }
+}
