@@ -10,6 +10,8 @@ namespace UnityEngine.StandIn
         // Seconds a frame lasts (setting UNITY_FRAME_STEP, default 0.02).
         public static readonly float FrameStep = ParseStep(Environment.GetEnvironmentVariable("UNITY_FRAME_STEP"));
         internal static int CurrentSceneHandle;
+        // The scene loaded last, set by the scene manager and printed by `show`.
+        public static string ActiveSceneName { get; internal set; } = "";
         public static bool QuitRequested { get; internal set; }
 
         // Hooks for the parts of the engine that act at fixed points of a frame.
