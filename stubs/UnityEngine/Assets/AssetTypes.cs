@@ -2,13 +2,13 @@
 // They keep what the code sets and draw or play nothing.
 namespace UnityEngine
 {
-    public class Texture : Object { }
-    public class Texture2D : Texture { }
-    public sealed class Sprite : Object { }
-    public class Shader : Object { }
-    public class Material : Object { }
-    public sealed class Font : Object { }
-    public sealed class Mesh : Object { }
-    public sealed class AudioClip : Object { }
-    public class TextAsset : Object { }
+    public partial class Texture : Object { }
+    public partial class Texture2D : Texture { }
+    public sealed partial class Sprite : Object { }
+    public partial class Shader : Object { }
+    public partial class Material : Object { }
+    public sealed partial class Font : Object { }
+    public sealed partial class Mesh : Object { }
+    public sealed partial class AudioClip : Object { }
+    public partial class TextAsset : Object { }
 }

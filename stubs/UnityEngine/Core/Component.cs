@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class Component : Object
+    public partial class Component : Object
     {
         [NonSerialized] internal GameObject m_GameObject;
 

@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
-    public sealed class GameObject : Object
+    public sealed partial class GameObject : Object
     {
         internal static readonly List<GameObject> s_All = new List<GameObject>();
 
@@ -19,6 +19,16 @@ namespace UnityEngine
         // Placeholder objects stand for missing prefabs: Find on them makes a missing child path.
         [NonSerialized] internal bool m_IsPlaceholder;
         [NonSerialized] internal int m_Scene;
+        // Assets (prefabs) are not in the scene: never active, found or updated.
+        [NonSerialized] internal bool m_IsAsset;
+
+        internal static GameObject NewAsset(string name)
+        {
+            var go = new GameObject(name);
+            s_All.Remove(go);
+            go.m_IsAsset = true;
+            return go;
+        }
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
@@ -45,7 +55,7 @@ namespace UnityEngine
             {
                 if (m_Destroyed) return false;
                 for (var t = m_Transform; t != null; t = t.m_Parent)
-                    if (!t.m_GameObject.m_ActiveSelf) return false;
+                    if (!t.m_GameObject.m_ActiveSelf || t.m_GameObject.m_IsAsset) return false;
                 return true;
             }
         }

@@ -7,7 +7,7 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public class Behaviour : Component
+    public partial class Behaviour : Component
     {
         bool m_Enabled = true;
         public bool enabled
@@ -23,7 +23,7 @@ namespace UnityEngine
         public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; } }
     }
 
-    public class MonoBehaviour : Behaviour
+    public partial class MonoBehaviour : Behaviour
     {
         [NonSerialized] internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
         [NonSerialized] internal readonly List<Invocation> m_Invokes = new List<Invocation>();
