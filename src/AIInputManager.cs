@@ -3,7 +3,7 @@ using UnityEngine;
 using Builder;
 using UnityEngine.Events;
 
-public delegate void DidReceivedInput(InputManager.InputControl inputEvent, Vector2 touchPosition, ITouchInfo info);
+public delegate void DidReceivedInput(InputManager.InputControl inputEvent, Vector2 touchPosition, System.Collections.Generic.Dictionary<string, object> info);
 
 
 /// <summary>

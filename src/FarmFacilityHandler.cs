@@ -426,13 +426,13 @@ public class FarmFacilityHandler : MonoBehaviour
             tid = (parent.farmManager as FarmManager).GetNextAvailableExtensionId();
             hud = HUDController.createHUD(string.Empty
                 , LanguageMgr.getText("common/alert/147")
-                , (tid > 0 ? HUD.HUDType.kTrue_False : HUD.HUDType.kConfirm));
+                , (tid > 0 ? HUD.HUDType.kTrueFalse : HUD.HUDType.kConfirm));
         }
         else
         {
             hud = HUDController.createHUD(string.Empty
                 , string.Format(LanguageMgr.getText("common/alert/106"), LanguageMgr.getText("common/item/" + templateId))
-                , (tid > 0 ? HUD.HUDType.kTrue_False : HUD.HUDType.kConfirm));
+                , (tid > 0 ? HUD.HUDType.kTrueFalse : HUD.HUDType.kConfirm));
         }
 
         // When tid is -1, the popup is confirm-only and has no shop handler. A non-extension

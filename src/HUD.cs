@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using DonkuUIDef;
+using static DonkuUIDef;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -234,7 +234,7 @@ public abstract class HUD : FensalixUIBaseObject
     /// HUD를 표시하는 queue에 넣습니다.
     /// </summary>
     /// <param name="immediate">true인 경우 바로 화면에 표시합니다.</param>
-    public void push(bool immediate)
+    public void push(bool immediate = false)
     {
         HUDController.Instance.pushHUD(this, immediate);
     }

@@ -201,7 +201,7 @@ public class IapHUD : HUD,IGridViewDataSourceDelegate, IGridViewDelegate
 						hud.OnAlertButtonDidClickEvent += delegate (HUD name,int button) {
 								// The purchase starts only on the right-hand (confirm) button. The
 								// closure captures idx, so it buys the pack that was tapped.
-								if (button == (int)HUD.HUDButton.HUDButton_Right) {
+								if (button == (int)HUD.HUDButtonType.kBtnTrue) {
 			 
 										Soomla.Store.IAPMgr.instance().buyItem(iapData[idx]);
 										 

@@ -72,7 +72,7 @@ public class PlayerProfileHUD:HUD
 			    if (checkVaildValue()) {
 			        // The event is invoked directly, so with no subscriber this throws
 			        // NullReferenceException.
-			        OnAlertButtonDidClickEvent(this, (int)HUD.HUDButton.HUDButton_Right);
+			        OnAlertButtonDidClickEvent(this, (int)HUD.HUDButtonType.kBtnTrue);
 					dismiss();
 			    }    
 					
