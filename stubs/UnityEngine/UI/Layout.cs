@@ -1,0 +1,60 @@
+// Stand-in for the Unity engine: ScrollRect (a drag moves its content), CanvasScaler (the canvas's scale
+// factor, real), GraphicRaycaster, and the layout components, which keep their settings and lay out nothing.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+    {
+        public RectTransform content { get; set; }
+        public bool horizontal { get; set; } = true;
+        public bool vertical { get; set; } = true;
+
+        public void OnInitializePotentialDrag(PointerEventData eventData) { }
+        public void OnBeginDrag(PointerEventData eventData) { }
+        public void OnEndDrag(PointerEventData eventData) { }
+        public void OnDrag(PointerEventData eventData)
+        {
+            if (!IsActive() || content == null) return;
+            var canvas = GetComponentInParent<Canvas>();
+            float s = canvas == null ? 1f : canvas.rootCanvas.scaleFactor;
+            var d = eventData.delta / s;
+            content.anchoredPosition += new Vector2(horizontal ? d.x : 0f, vertical ? d.y : 0f);
+        }
+    }
+
+    [RequireComponent(typeof(Canvas))]
+    public class CanvasScaler : UIBehaviour
+    {
+        public enum ScaleMode { ConstantPixelSize = 0, ScaleWithScreenSize = 1, ConstantPhysicalSize = 2 }
+        public ScaleMode uiScaleMode { get; set; }
+        public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
+        public float matchWidthOrHeight { get; set; }
+
+        // Scale with screen size matches the width and height in log space, as the engine does.
+        internal float Factor
+        {
+            get
+            {
+                if (uiScaleMode != ScaleMode.ScaleWithScreenSize) return 1f;
+                float w = Mathf.Log(Screen.width / referenceResolution.x, 2f), h = Mathf.Log(Screen.height / referenceResolution.y, 2f);
+                return Mathf.Pow(2f, Mathf.Lerp(w, h, matchWidthOrHeight));
+            }
+        }
+    }
+
+    [RequireComponent(typeof(Canvas))]
+    public class GraphicRaycaster : BaseRaycaster { }
+
+    public class LayoutElement : UIBehaviour
+    {
+        public float minWidth { get; set; } = -1f;
+    }
+
+    public class GridLayoutGroup : UIBehaviour
+    {
+        public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
+        public int constraintCount { get; set; } = 2;
+    }
+}
