@@ -57,6 +57,7 @@ namespace UnityEngine.EventSystems
         {
             var found = new List<KeyValuePair<RaycastResult, double[]>>();
             var depth = new Dictionary<Canvas, Dictionary<Transform, int>>();
+            Graphic.s_All.RemoveAll(g => g.m_Destroyed);
             foreach (var g in Graphic.s_All.ToArray())
             {
                 if (g.m_Destroyed || g.m_GameObject == null || !g.isActiveAndEnabled || !g.raycastTarget) continue;

@@ -28,9 +28,13 @@ namespace UnityEngine.UI
     public class CanvasScaler : UIBehaviour
     {
         public enum ScaleMode { ConstantPixelSize = 0, ScaleWithScreenSize = 1, ConstantPhysicalSize = 2 }
-        public ScaleMode uiScaleMode { get; set; }
-        public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
-        public float matchWidthOrHeight { get; set; }
+        ScaleMode m_Mode;
+        Vector2 m_Reference = new Vector2(800f, 600f);
+        float m_Match;
+        public ScaleMode uiScaleMode { get { return m_Mode; } set { m_Mode = value; Changed(); } }
+        public Vector2 referenceResolution { get { return m_Reference; } set { m_Reference = value; Changed(); } }
+        public float matchWidthOrHeight { get { return m_Match; } set { m_Match = value; Changed(); } }
+        void Changed() { var c = GetComponent<Canvas>(); if (c != null) c.SyncRoot(); }
 
         // Scale with screen size matches the width and height in log space, as the engine does.
         internal float Factor
