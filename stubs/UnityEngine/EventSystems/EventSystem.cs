@@ -24,11 +24,7 @@ namespace UnityEngine.EventSystems
 
     public abstract class BaseRaycaster : UIBehaviour { }
 
-    public class BaseEventData
-    {
-        public bool used { get; private set; }
-        public void Use() { used = true; }
-    }
+    public class BaseEventData { }
 
     public class PointerEventData : BaseEventData
     {
@@ -51,9 +47,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
-        public BaseRaycaster module { get; set; }
-        public Vector2 screenPosition { get; set; }
-        public bool isValid { get { return gameObject != null; } }
     }
 
     public class EventSystem : UIBehaviour
@@ -66,13 +59,7 @@ namespace UnityEngine.EventSystems
         void OnDisable() { s_Systems.Remove(this); }
 
         // A finger (pointer id) over a UI element; -1 is the mouse, which is the first finger.
-        public bool IsPointerOverGameObject() { return IsPointerOverGameObject(-1); }
         public bool IsPointerOverGameObject(int pointerId) { return PointerInput.IsOverUi(pointerId < 0 ? 0 : pointerId); }
-        public void RaycastAll(PointerEventData eventDataCurrent, List<RaycastResult> raycastResults)
-        {
-            raycastResults.Clear();
-            raycastResults.AddRange(PointerInput.RaycastAll(eventDataCurrent.position));
-        }
     }
 
     public static class ExecuteEvents
@@ -96,7 +83,7 @@ namespace UnityEngine.EventSystems
             return go.GetComponents<T>().Where(h => !(h is Behaviour) || ((Behaviour)(object)h).isActiveAndEnabled).ToList();
         }
 
-        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler { return go != null && Handlers<T>(go).Count > 0; }
+        static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler { return go != null && Handlers<T>(go).Count > 0; }
 
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {

@@ -49,7 +49,7 @@ namespace UnityEngine.EventSystems
             if (!s_Forced.TryGetValue(d.pointerId, out forced) || forced == null) return hits.FirstOrDefault();
             foreach (var h in hits)
                 if (h.gameObject.transform.IsChildOf(forced.transform)) return h;
-            return new RaycastResult { gameObject = forced, screenPosition = d.position };
+            return new RaycastResult { gameObject = forced };
         }
 
         // The UI graphics under a screen point, topmost first.
@@ -64,8 +64,7 @@ namespace UnityEngine.EventSystems
                 var canvas = g.canvas;
                 if (canvas == null) continue;
                 var root = canvas.rootCanvas;
-                var module = root.GetComponent<GraphicRaycaster>();
-                if (root.renderMode == RenderMode.WorldSpace && module == null) continue;
+                if (root.renderMode == RenderMode.WorldSpace && root.GetComponent<GraphicRaycaster>() == null) continue;
                 if (!CanvasGroup.Allows(g.transform, c => c.blocksRaycasts)) continue;
                 if (!RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, screenPoint, root.EventCamera)) continue;
                 Dictionary<Transform, int> order;
@@ -77,7 +76,7 @@ namespace UnityEngine.EventSystems
                 }
                 var sorting = g.GetComponentsInParent<Canvas>().FirstOrDefault(c => c.overrideSorting || c == root) ?? root;
                 var key = new double[] { root.EventCamera == null ? 1 : 0, sorting.sortingLayerName == "Default" ? 0 : 1, sorting.sortingOrder, root.GetInstanceID(), order[g.transform] };
-                found.Add(new KeyValuePair<RaycastResult, double[]>(new RaycastResult { gameObject = g.gameObject, module = module, screenPosition = screenPoint }, key));
+                found.Add(new KeyValuePair<RaycastResult, double[]>(new RaycastResult { gameObject = g.gameObject }, key));
             }
             found.Sort((a, b) =>
             {

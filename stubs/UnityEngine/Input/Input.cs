@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -49,7 +48,7 @@ namespace UnityEngine
             foreach (var f in s_Fingers)
             {
                 var phase = f.began ? TouchPhase.Began : f.up ? TouchPhase.Ended : f.pos != f.reported ? TouchPhase.Moved : TouchPhase.Stationary;
-                list.Add(new Touch { fingerId = f.id, position = f.pos, deltaPosition = f.began ? Vector2.zero : f.pos - f.reported, phase = phase });
+                list.Add(new Touch { fingerId = f.id, position = f.pos, phase = phase });
                 f.reported = f.pos; f.began = false; f.done = phase == TouchPhase.Ended;
             }
             s_Touches = multiTouchEnabled ? list.ToArray() : list.Take(1).ToArray();

@@ -36,7 +36,17 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         PhysicMaterial m_Material;
-        public PhysicMaterial material { get { return m_Material ?? (m_Material = new PhysicMaterial()); } set { m_Material = value; } }
+        [System.NonSerialized] bool m_OwnMaterial;
+        // As in the engine, material is this collider's own copy of the shared one.
+        public PhysicMaterial material
+        {
+            get
+            {
+                if (!m_OwnMaterial) { m_Material = m_Material == null ? new PhysicMaterial() : Instantiate(m_Material); m_OwnMaterial = true; }
+                return m_Material;
+            }
+            set { m_Material = value; m_OwnMaterial = true; }
+        }
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
         // The shape in local space, as a box.
@@ -80,22 +90,10 @@ namespace UnityEngine
         internal override Bounds LocalBox { get { return new Bounds(center, Vector3.one * 2f * radius); } }
     }
 
+    // The engine's default capsule: radius 0.5, height 2, along y.
     public class CapsuleCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        // The axis of the capsule: 0 x, 1 y, 2 z.
-        public int direction { get; set; } = 1;
-        internal override Bounds LocalBox
-        {
-            get
-            {
-                var s = Vector3.one * 2f * radius;
-                s[direction] = Mathf.Max(height, 2f * radius);
-                return new Bounds(center, s);
-            }
-        }
+        internal override Bounds LocalBox { get { return new Bounds(Vector3.zero, new Vector3(1f, 2f, 1f)); } }
     }
 
     public class Collision

@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         internal Collider2D m_Collider;
         public Collider2D collider { get { return m_Collider; } }
-        public Vector2 point { get; set; }
         public float distance { get; set; }
     }
 
@@ -28,7 +27,6 @@ namespace UnityEngine
 
         public bool isTrigger { get; set; }
         public PhysicsMaterial2D sharedMaterial { get; set; }
-        public Vector2 offset { get; set; }
         public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
         internal abstract Vector2 LocalSize { get; }
         // The box in the XY plane, deep in z so that only x and y count.
@@ -36,7 +34,7 @@ namespace UnityEngine
         {
             get
             {
-                var b = Simulation.WorldBox(transform.localToWorldMatrix, new Bounds(offset, LocalSize));
+                var b = Simulation.WorldBox(transform.localToWorldMatrix, new Bounds(Vector3.zero, LocalSize));
                 b.extents = new Vector3(b.extents.x, b.extents.y, 1e6f);
                 return b;
             }
@@ -112,7 +110,7 @@ namespace UnityEngine
                 float t;
                 if (b.Contains(ray.origin)) t = 0f;
                 else if (direction == Vector2.zero || !b.IntersectRay(ray, out t) || t > distance) continue;
-                hits.Add(new RaycastHit2D { m_Collider = c, point = ray.GetPoint(t), distance = t });
+                hits.Add(new RaycastHit2D { m_Collider = c, distance = t });
             }
             return hits.OrderBy(h => h.distance).ToList();
         }

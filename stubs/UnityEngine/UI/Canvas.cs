@@ -24,9 +24,9 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public bool overrideSorting { get; set; }
-        public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
-        public Canvas rootCanvas { get { return GetComponentsInParent<Canvas>(true).LastOrDefault() ?? this; } }
-        public float scaleFactor
+        internal bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
+        internal Canvas rootCanvas { get { return GetComponentsInParent<Canvas>(true).LastOrDefault() ?? this; } }
+        internal float scaleFactor
         {
             get
             {
@@ -81,8 +81,7 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
+        internal bool blocksRaycasts = true, ignoreParentGroups;
 
         // Whether the groups above a transform allow something (raycasts, interaction).
         internal static bool Allows(Transform t, Func<CanvasGroup, bool> test)

@@ -20,7 +20,7 @@ namespace UnityEngine.UI
         public bool raycastTarget { get; set; } = true;
         public virtual Material material { get; set; }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
-        public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
+        internal Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
         public virtual void SetAllDirty() { }
         public virtual void SetVerticesDirty() { }
     }

@@ -5,22 +5,15 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(RectTransform))]
-    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class ScrollRect : UIBehaviour, IDragHandler
     {
         public RectTransform content { get; set; }
-        public bool horizontal { get; set; } = true;
-        public bool vertical { get; set; } = true;
-
-        public void OnInitializePotentialDrag(PointerEventData eventData) { }
-        public void OnBeginDrag(PointerEventData eventData) { }
-        public void OnEndDrag(PointerEventData eventData) { }
         public void OnDrag(PointerEventData eventData)
         {
             if (!IsActive() || content == null) return;
             var canvas = GetComponentInParent<Canvas>();
             float s = canvas == null ? 1f : canvas.rootCanvas.scaleFactor;
-            var d = eventData.delta / s;
-            content.anchoredPosition += new Vector2(horizontal ? d.x : 0f, vertical ? d.y : 0f);
+            content.anchoredPosition += eventData.delta / s;
         }
     }
 

@@ -13,7 +13,7 @@ namespace UnityEngine.UI
     {
         public bool interactable { get; set; } = true;
         public Image image { get; set; }
-        public virtual bool IsInteractable() { return interactable && CanvasGroup.Allows(transform, g => g.interactable); }
+        internal bool IsInteractable() { return interactable && CanvasGroup.Allows(transform, g => g.interactable); }
         public virtual void OnPointerDown(PointerEventData eventData) { }
         public virtual void OnPointerUp(PointerEventData eventData) { }
         public virtual void OnPointerEnter(PointerEventData eventData) { }
@@ -72,7 +72,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler
+    public class Slider : Selectable, IDragHandler
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
@@ -101,7 +101,6 @@ namespace UnityEngine.UI
         }
         public override void OnPointerDown(PointerEventData eventData) { Follow(eventData); }
         public void OnDrag(PointerEventData eventData) { Follow(eventData); }
-        public void OnInitializePotentialDrag(PointerEventData eventData) { }
     }
 
     public class InputField : Selectable
