@@ -96,7 +96,7 @@ public class FensalixBase : FENSALIXBaseObject, IPointerDownHandler, IPointerUpH
     {
         Vector2 local;
         if (dragable && RectTransformUtility.ScreenPointToLocalPointInRectangle(
-                (RectTransform)transform.parent, eventData.position, eventData.pressEventCamera, out local))
+                (RectTransform)transform.parent, eventData.position, GetComponentInParent<Canvas>().worldCamera, out local))
         {
             transform.localPosition = local;
         }
