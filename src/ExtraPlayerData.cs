@@ -73,7 +73,7 @@ public class ExtraPlayerData
 
         root["StepHistory"] = jd2;
 
-        root["TipsList"] = new JsonData(_tipsCheckList);
+        root["TipsList"] = JsonMapper.ToObject(JsonMapper.ToJson(_tipsCheckList));
         root["LastTipsId"] = _lastTipId;
         root["LastTipTime"] = _lastTipTime;
         root["SpentPlinko"] = _spentPlinko;

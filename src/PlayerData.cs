@@ -499,11 +499,11 @@ public class PlayerData {
 
     foreach(KeyValuePair<int, HashSet<string>> fEntry in fragments) {
         // Keys are item ids as strings; parse converts them back with Convert.ToInt32.
-        fset[fEntry.Key.ToString()] = new JsonData(fEntry.Value);
+        fset[fEntry.Key.ToString()] = JsonMapper.ToObject(JsonMapper.ToJson(fEntry.Value.ToArray()));
     }
 
     root["fragments"] = fset;
-    root["InvitedFriend"] = new JsonData(_invitedFriend);
+    root["InvitedFriend"] = JsonMapper.ToObject(JsonMapper.ToJson(_invitedFriend));
     return root;
   }
 

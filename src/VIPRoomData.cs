@@ -212,13 +212,13 @@ public class VIPRoomData : ICollection<KeyValuePair<int, int[]>>, IDictionary<in
 			JsonData node = new JsonData();
 			node.SetJsonType(LitJson.JsonType.Object);
 			node["id"] = kv.Key;
-			 JsonData slot = new JsonData(kv.Value);
+			 JsonData slot = JsonMapper.ToObject(JsonMapper.ToJson(kv.Value));
 			 node["slots"] = slot;
 			nodes.Add(node);
 		}
 		
 		holder["vip_slots"] = nodes;
-		holder["vip_order"] = new LitJson.JsonData(vipRoomOrder);
+		holder["vip_order"] = JsonMapper.ToObject(JsonMapper.ToJson(vipRoomOrder));
 	}
 
     /// <summary>
