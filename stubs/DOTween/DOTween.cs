@@ -133,12 +133,6 @@ namespace DG.Tweening
         internal override void DoKill() { active = false; foreach (var t in items) t.DoKill(); }
     }
 
-    sealed class DelayedCall : Tween
-    {
-        protected override void Startup() { }
-        protected override void Apply(float eased) { }
-    }
-
     sealed class DOTweenComponent : MonoBehaviour
     {
         void Update() { DOTween.Update(Time.deltaTime, Time.unscaledDeltaTime); }
@@ -216,7 +210,7 @@ namespace DG.Tweening
     {
         public static Tween DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true)
         {
-            return DOTween.Register(new DelayedCall { duration = delay, onComplete = callback, ignoreTimeScale = ignoreTimeScale });
+            return DOTween.Register(new Tweener { duration = delay, onComplete = callback, ignoreTimeScale = ignoreTimeScale });
         }
 
         public static Tweener Float(float from, float to, float duration, TweenCallback<float> onVirtualUpdate)
