@@ -1,0 +1,194 @@
+// Stand-in for the Unity engine: the assets of the missing project. Data files come from the repository's
+// Resources folder; everything else is a blank placeholder of the asked type and name.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine.StandIn
+{
+    internal static class Assets
+    {
+        // Prefabs whose component is not named by the path's last segment. A key ending in "/" covers a folder;
+        // bundle assets are keyed "bundle/asset"; trailing digits of a name are dropped when looking up.
+        static readonly Dictionary<string, string> s_Prefabs = new Dictionary<string, string>
+        {
+            { "Prefab/HUD/RenameHUD", "DonkuRenameHUD" },
+            { "Prefab/HUD/PlayProfileHUD", "PlayerProfileHUD" },
+            { "Prefab/HUD/SettingHUD", "DonkuSettingHUD" },
+            { "Prefab/HUD/LoadingHUD", "McLoading" },
+            { "Prefab/Layer/MainGame/MilkLayer", "FeedMilkLayer" },
+            { "Prefab/Layer/MainGame/FishLayer", "FishingLayer" },
+            { "Prefab/Layer/MainGame/GrowFarmLayer", "GrowLayer" },
+            { "Prefab/food", "ItemCollisionHandler, Rigidbody, SpriteRenderer" },
+            { "Prefab/GameIdle/", "RectTransform" },
+            { "tutorial_loading/", "RectTransform" },
+            { "fragments/", "FragmentInstance" },
+        };
+        static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+        static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
+        static string s_Root;
+
+        static Assets() { Cloner.FillPlaceholder = FillObject; }
+
+        // Setting UNITY_RESOURCES_PATH, else the folder "Resources" found walking up from the program's folder.
+        internal static string ResourcesRoot
+        {
+            get
+            {
+                if (s_Root != null) return s_Root;
+                s_Root = Environment.GetEnvironmentVariable("UNITY_RESOURCES_PATH");
+                for (var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); string.IsNullOrEmpty(s_Root) && d != null; d = d.Parent)
+                    if (Directory.Exists(Path.Combine(d.FullName, "Resources"))) s_Root = Path.Combine(d.FullName, "Resources");
+                return s_Root = s_Root ?? "";
+            }
+        }
+
+        // Any extension matches; Unity's text asset extensions come first (db.bytes before its source db.sql).
+        static readonly string[] s_TextExtensions = { ".bytes", ".txt", ".json", ".csv", ".xml", ".html", ".htm", ".yaml", ".fnt" };
+
+        // The files Resources/<path>.<extension>, or the files in the folder Resources/<path>, one per name.
+        internal static string[] Files(string path, bool folder)
+        {
+            if (ResourcesRoot.Length == 0) return new string[0];
+            var full = Path.Combine(ResourcesRoot, path);
+            var dir = folder ? full : Path.GetDirectoryName(full);
+            if (!Directory.Exists(dir)) return new string[0];
+            return Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta") && (folder || Path.GetFileNameWithoutExtension(f) == Path.GetFileName(full)))
+                .GroupBy(f => Path.GetFileNameWithoutExtension(f)).OrderBy(g => g.Key, StringComparer.Ordinal)
+                .Select(g => g.OrderBy(f => s_TextExtensions.Contains(Path.GetExtension(f).ToLowerInvariant()) ? 0 : 1).First()).ToArray();
+        }
+
+        internal static Object FromFile(string file, Type type)
+        {
+            var name = Path.GetFileNameWithoutExtension(file);
+            if (type.IsAssignableFrom(typeof(TextAsset)))
+                return Cached(file, () => new TextAsset { name = name, m_Bytes = File.ReadAllBytes(file) });
+            return Placeholder(Path.GetDirectoryName(file) + "/" + name, type);
+        }
+
+        internal static Object Cached(string key, Func<Object> make)
+        {
+            Object o;
+            if (!s_Cache.TryGetValue(key, out o) || !o) s_Cache[key] = o = make();
+            return o;
+        }
+
+        static string LastSegment(string key) { return key.Substring(key.LastIndexOf('/') + 1); }
+
+        // A blank asset of the asked type, the same object each time it is asked for.
+        internal static Object Placeholder(string key, Type type, string components = null)
+        {
+            if (type == typeof(Object)) type = typeof(GameObject);
+            return Cached(key + "|" + type.FullName + "|" + components, () => (Object)Blank(type, LastSegment(key), null, 0, components ?? PrefabComponents(key)));
+        }
+
+        static string PrefabComponents(string key)
+        {
+            string v;
+            var bare = key.TrimEnd("0123456789".ToCharArray());
+            if (s_Prefabs.TryGetValue(key, out v) || s_Prefabs.TryGetValue(bare, out v)) return v;
+            var folder = s_Prefabs.Keys.Where(k => k.EndsWith("/") && key.StartsWith(k)).OrderByDescending(k => k.Length).FirstOrDefault();
+            if (folder != null) return s_Prefabs[folder];
+            var t = FindType(LastSegment(key)) ?? FindType(LastSegment(bare));
+            return t != null && typeof(Component).IsAssignableFrom(t) ? t.Name : null;
+        }
+
+        // A type by its full or short name, over the loaded assemblies (the game's first).
+        internal static Type FindType(string name)
+        {
+            Type t;
+            if (s_Types.TryGetValue(name, out t)) return t;
+            var all = AppDomain.CurrentDomain.GetAssemblies().OrderBy(a => a.GetName().Name == "Assembly-CSharp" ? 0 : 1)
+                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); } });
+            return s_Types[name] = all.FirstOrDefault(x => x.FullName == name) ?? all.FirstOrDefault(x => x.Name == name && typeof(Object).IsAssignableFrom(x));
+        }
+
+        // Adds the named components ("A, B") to the object.
+        internal static void AddComponents(GameObject go, string components)
+        {
+            foreach (var n in (components ?? "").Split(',').Select(s => s.Trim()).Where(s => s.Length > 0))
+            {
+                var t = FindType(n);
+                if (t == null || !typeof(Component).IsAssignableFrom(t) || t.IsAbstract) Debug.LogWarning("No component type " + n + " for " + go.name);
+                else if (go.GetComponent(t) == null) go.AddComponent(t);
+            }
+        }
+
+        // A blank value of a type, as Unity's loader would give: assets are blank, a prefab is an asset object carrying
+        // its components; under a host object, a GameObject or component is a placeholder child named after the field.
+        static object Blank(Type type, string name, GameObject host, int depth, string components = null)
+        {
+            if (type == typeof(string)) return "";
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                if (type.IsAbstract && components == null || host != null && depth > 3) return null;
+                var go = host == null ? GameObject.NewAsset(name) : new GameObject(name);
+                go.m_IsPlaceholder = true;
+                if (host != null)
+                {
+                    go.m_ActiveSelf = false;
+                    if (host.transform.GetType() != typeof(Transform)) go.AddComponent(host.transform.GetType());
+                    go.transform.SetParentSilently(host.transform);
+                }
+                AddComponents(go, components);
+                Component c = null;
+                if (type != typeof(GameObject)) c = go.GetComponent(type) ?? (type.IsAbstract ? null : go.AddComponent(type));
+                FillObject(go, depth + 1);
+                go.m_ActiveSelf = true;
+                return type == typeof(GameObject) ? (object)go : c;
+            }
+            if (type.IsAbstract || type.IsInterface) return null;
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                var so = (ScriptableObject)Activator.CreateInstance(type, true);
+                so.name = name;
+                FillFields(so, null, depth + 1);
+                Lifecycle.CallOn(so, "Awake");
+                Lifecycle.CallOn(so, "OnEnable");
+                return so;
+            }
+            if (typeof(Object).IsAssignableFrom(type))
+            {
+                Object o;
+                if (type == typeof(Sprite)) o = Sprite.Create((Texture2D)Blank(typeof(Texture2D), name, null, depth), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
+                else if (type == typeof(Texture2D) || type == typeof(Texture)) o = new Texture2D(64, 64);
+                else if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
+                else o = (Object)Activator.CreateInstance(type, true);
+                o.name = name;
+                return o;
+            }
+            if (depth < 6 && type.IsClass && !(type.Namespace ?? "").StartsWith("System") && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null)
+            {
+                var v = Activator.CreateInstance(type);
+                FillFields(v, host, depth + 1);
+                return v;
+            }
+            return null;
+        }
+
+        internal static void FillObject(GameObject go) { FillObject(go, 0); }
+        static void FillObject(GameObject go, int depth)
+        {
+            foreach (var c in go.m_Components.ToArray())
+                if (c.GetType().Assembly != typeof(Object).Assembly) FillFields(c, go, depth);
+        }
+
+        // The fields Unity serializes (public or [SerializeField]) that are still empty get blank values.
+        static void FillFields(object target, GameObject host, int depth)
+        {
+            for (var t = target.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsNotSerialized || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true) || f.GetValue(target) != null) continue;
+                    var v = Blank(f.FieldType, f.Name, host, depth);
+                    if (v != null) f.SetValue(target, v);
+                }
+        }
+    }
+}
