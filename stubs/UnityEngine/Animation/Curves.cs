@@ -14,7 +14,8 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve
     {
-        Keyframe[] m_Keys;
+        Keyframe[] m_Keys = new Keyframe[0];
+        public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { m_Keys = (keys ?? new Keyframe[0]).OrderBy(k => k.time).ToArray(); }
         public Keyframe[] keys { get { return (Keyframe[])m_Keys.Clone(); } }
         public int length { get { return m_Keys.Length; } }

@@ -157,6 +157,7 @@ namespace UnityEngine.StandIn
                 Object o;
                 if (type == typeof(Sprite)) o = Sprite.Create((Texture2D)Blank(typeof(Texture2D), name, null, depth), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
                 else if (type == typeof(Texture2D) || type == typeof(Texture)) o = new Texture2D(64, 64);
+                else if (type == typeof(Material)) o = new Material((Shader)null);
                 else if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
                 else o = (Object)Activator.CreateInstance(type, true);
                 o.name = name;
@@ -175,7 +176,11 @@ namespace UnityEngine.StandIn
         static void FillObject(GameObject go, int depth)
         {
             foreach (var c in go.m_Components.ToArray())
+            {
+                var r = c as Renderer;
+                if (r != null && r.m_Materials.Length == 0) r.m_Materials = new[] { new Material((Shader)null) { name = go.name } };
                 if (c.GetType().Assembly != typeof(Object).Assembly) FillFields(c, go, depth);
+            }
         }
 
         // The fields Unity serializes (public or [SerializeField]) that are still empty get blank values.
