@@ -8,11 +8,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class RuntimeAnimatorController : Object
-    {
-        public AnimationClip[] animationClips { get { return new AnimationClip[0]; } }
-    }
-
     public class AnimationClip : Object
     {
         public float length { get; set; } = 1f;
@@ -32,10 +27,8 @@ namespace UnityEngine
         internal string m_Name;
         internal float m_Start, m_Speed;
         public int shortNameHash { get { return Animator.StringToHash(m_Name ?? ""); } }
-        public int fullPathHash { get { return Animator.StringToHash("Base Layer." + m_Name); } }
         public float length { get { return 1f; } }
         public float normalizedTime { get { return m_Name == null ? 0f : (Time.time - m_Start) * m_Speed / length; } }
-        public bool loop { get { return false; } }
         public bool IsName(string name) { return m_Name != null && (name == m_Name || name == "Base Layer." + m_Name); }
     }
 
@@ -43,10 +36,7 @@ namespace UnityEngine
     {
         internal AnimationClip m_Clip;
         public AnimationClip clip { get { return m_Clip; } }
-        public float weight { get { return m_Clip == null ? 0f : 1f; } }
     }
-
-    public enum AvatarIKGoal { LeftFoot = 0, RightFoot = 1, LeftHand = 2, RightHand = 3 }
 
     public class Animator : Behaviour
     {
@@ -55,8 +45,6 @@ namespace UnityEngine
         readonly Dictionary<string, AnimationClip> m_Clips = new Dictionary<string, AnimationClip>();
 
         public float speed { get; set; } = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public bool applyRootMotion { get; set; }
 
         // Unity hashes names with CRC-32.
         public static int StringToHash(string name)
@@ -72,10 +60,7 @@ namespace UnityEngine
 
         T Get<T>(string n) { object v; return m_Params.TryGetValue(n, out v) ? (T)v : default(T); }
         public void SetBool(string name, bool value) { m_Params[name] = value; }
-        public bool GetBool(string name) { return Get<bool>(name); }
         public void SetInteger(string name, int value) { m_Params[name] = value; }
-        public int GetInteger(string name) { return Get<int>(name); }
-        public void SetFloat(string name, float value) { m_Params[name] = value; }
         public float GetFloat(string name) { return Get<float>(name); }
         public void SetTrigger(string name) { m_Params[name] = true; }
         public void ResetTrigger(string name) { m_Params[name] = false; }
@@ -101,7 +86,6 @@ namespace UnityEngine
 
     public sealed class AnimationState
     {
-        internal float m_Start;
         public string name { get; internal set; }
         public AnimationClip clip { get; internal set; }
         public float length { get { return clip.length; } }
@@ -109,14 +93,10 @@ namespace UnityEngine
         public float time { get; set; }
     }
 
+    // Legacy Animation: a state the code names is a blank clip of that name.
     public sealed class Animation : Behaviour, IEnumerable
     {
         readonly List<AnimationState> m_States = new List<AnimationState>();
-        AnimationState m_Playing;
-        float m_Start;
-        public AnimationClip clip { get; set; }
-
-        // A state the code names is a blank clip of that name.
         public AnimationState this[string name]
         {
             get
@@ -127,22 +107,8 @@ namespace UnityEngine
             }
         }
         public IEnumerator GetEnumerator() { return m_States.ToList().GetEnumerator(); }
-        public bool isPlaying { get { return m_Playing != null && Time.time - m_Start < m_Playing.length / Mathf.Max(Mathf.Abs(m_Playing.speed), 1e-6f); } }
-        public bool IsPlaying(string name) { return isPlaying && m_Playing.name == name; }
-        public bool Play() { return Play(clip != null ? clip.name : m_States.Select(s => s.name).FirstOrDefault()); }
-        public bool Play(string animation)
-        {
-            if (animation == null) return false;
-            m_Playing = this[animation];
-            m_Start = Time.time;
-            return true;
-        }
-        public AnimationState PlayQueued(string animation)
-        {
-            var s = this[animation];
-            if (!isPlaying) Play(animation);
-            return s;
-        }
-        public void Stop() { m_Playing = null; }
+        public bool Play(string animation) { return this[animation] != null; }
+        public AnimationState PlayQueued(string animation) { return this[animation]; }
+        public void Stop() { }
     }
 }

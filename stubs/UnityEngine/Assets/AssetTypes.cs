@@ -9,31 +9,24 @@ using System.Text;
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
     public partial class Texture : Object
     {
         internal int m_Width, m_Height;
-        public virtual int width { get { return m_Width; } set { m_Width = value; } }
-        public virtual int height { get { return m_Height; } set { m_Height = value; } }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
+        public int width { get { return m_Width; } }
+        public int height { get { return m_Height; } }
     }
 
     public partial class Texture2D : Texture
     {
         Color32[] m_Pixels;
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { Resize(width, height); format = textureFormat; }
-        public TextureFormat format { get; private set; }
-        public bool Resize(int w, int h) { m_Width = w; m_Height = h; m_Pixels = new Color32[Math.Max(0, w * h)]; return true; }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { Resize(width, height); }
+        void Resize(int w, int h) { m_Width = w; m_Height = h; m_Pixels = new Color32[Math.Max(0, w * h)]; }
         public Color GetPixel(int x, int y) { return m_Pixels[Mathf.Clamp(y, 0, m_Height - 1) * m_Width + Mathf.Clamp(x, 0, m_Width - 1)]; }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) m_Pixels[y * m_Width + x] = c; }
         public Color[] GetPixels() { return Array.ConvertAll(m_Pixels, p => (Color)p); }
         public void SetPixels(Color[] colors) { m_Pixels = Array.ConvertAll(colors, c => (Color32)c); }
-        public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
-        public void SetPixels32(Color32[] colors) { m_Pixels = (Color32[])colors.Clone(); }
         public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
         // Nothing is drawn, so a read from the screen gives blank (transparent) pixels.
@@ -112,15 +105,12 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
-        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); } }
         public Vector2[] vertices { get { return new Vector2[0]; } }
         public Vector2[] uv { get { return new Vector2[0]; } }
         public ushort[] triangles { get { return new ushort[0]; } }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+            return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
         }
     }
 
@@ -159,7 +149,6 @@ namespace UnityEngine
         public void SetFloat(string n, float v) { m_Props[n] = v; }
         public float GetFloat(string n) { object v; return m_Props.TryGetValue(n, out v) ? Convert.ToSingle(v) : 0f; }
         public void SetInt(string n, int v) { m_Props[n] = (float)v; }
-        public int GetInt(string n) { return (int)GetFloat(n); }
         public void SetTexture(string n, Texture v) { m_Props[n] = v; }
         public Texture GetTexture(string n) { return Get<Texture>(n); }
         public void SetTextureOffset(string n, Vector2 v) { m_Props[n + "_ST.offset"] = v; }

@@ -62,10 +62,9 @@ namespace UnityEngine
     {
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight) { name = deviceName; m_Width = requestedWidth; m_Height = requestedHeight; }
         public static WebCamDevice[] devices { get { return StandIn.Devices.Cameras.ToArray(); } }
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Pause() { isPlaying = false; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Pause() { }
+        public void Stop() { }
     }
 
     public static class Handheld

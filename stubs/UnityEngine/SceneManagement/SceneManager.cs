@@ -13,13 +13,10 @@ namespace UnityEngine.SceneManagement
         internal int m_Handle;
         internal Scene(int handle) { m_Handle = handle; }
         Scenes.Loaded Info { get { Scenes.Loaded l; return Scenes.s_Loaded.TryGetValue(m_Handle, out l) ? l : null; } }
-        public int handle { get { return m_Handle; } }
         public string name { get { return Info != null ? Info.name : null; } }
-        public string path { get { return Info != null ? "Assets/Scenes/" + Info.name + ".unity" : null; } }
         public int buildIndex { get { return Info != null ? Info.buildIndex : -1; } }
         public bool isLoaded { get { return Info != null && Info.loaded; } }
         public bool IsValid() { return Info != null; }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
         public GameObject[] GetRootGameObjects()
         {
             var h = m_Handle;
@@ -38,10 +35,7 @@ namespace UnityEngine.SceneManagement
         internal static void RaiseLoaded(Scene s, LoadSceneMode m) { sceneLoaded?.Invoke(s, m); }
         internal static void RaiseUnloaded(Scene s) { sceneUnloaded?.Invoke(s); }
 
-        public static int sceneCount { get { return Scenes.s_Loaded.Values.Count(l => l.loaded); } }
-        public static int sceneCountInBuildSettings { get { return Scenes.Table.Count; } }
         public static Scene GetActiveScene() { return new Scene(Player.CurrentSceneHandle); }
-        public static Scene GetSceneByName(string name) { return new Scene(Scenes.s_Loaded.Where(p => p.Value.loaded && p.Value.name == name).Select(p => p.Key).FirstOrDefault()); }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Scenes.Queue(sceneName, mode, null); }
