@@ -39,10 +39,11 @@ namespace UnityEngine.StandIn
 {
     public static class AndroidJava
     {
-        // No other app is installed.
+        // No other app is installed; the phone's location providers are on (a fix comes from the `location` command).
         internal static readonly Dictionary<string, object> s_Values = new Dictionary<string, object>
         {
             { "com.unity3d.player.UnityPlayer.getLaunchIntentForPackage", null },
+            { "com.unity3d.player.UnityPlayer.isProviderEnabled", true },
         };
 
         // Sets the answer of a member, e.g. Set("com.valletix.donku.runner.DonkuStepCounterHelper._getStepsJNI", 1200).
