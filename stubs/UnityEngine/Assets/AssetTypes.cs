@@ -158,7 +158,11 @@ namespace UnityEngine
         public bool SetPass(int pass) { return true; }
     }
 
-    public sealed partial class Font : Object { }
+    public sealed partial class Font : Object
+    {
+        // A font asset's family name is its file's name.
+        public string[] fontNames { get { return new[] { name }; } }
+    }
 
     public sealed partial class Mesh : Object
     {
