@@ -136,8 +136,10 @@ namespace UnityEngine.StandIn
                     go.transform.SetParentSilently(host.transform);
                 }
                 AddComponents(go, components);
-                Component c = null;
-                if (type != typeof(GameObject)) c = go.GetComponent(type) ?? (type.IsAbstract ? null : go.AddComponent(type));
+                if (type != typeof(GameObject) && !type.IsAbstract && go.GetComponent(type) == null) go.AddComponent(type);
+                var rect = FindType("UnityEngine.RectTransform");
+                if (host == null && rect != null && IsUi(go)) go.AddComponent(rect);
+                var c = type == typeof(GameObject) ? null : go.GetComponent(type);
                 FillObject(go, depth + 1);
                 go.m_ActiveSelf = true;
                 return type == typeof(GameObject) ? (object)go : c;
@@ -183,17 +185,31 @@ namespace UnityEngine.StandIn
             }
         }
 
-        // The fields Unity serializes (public or [SerializeField]) that are still empty get blank values.
+        // The fields Unity serializes: public or [SerializeField], of the game's (not the engine's) types.
+        static IEnumerable<FieldInfo> Serialized(Type type)
+        {
+            for (var t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsNotSerialized && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+                        yield return f;
+        }
+
+        // A prefab is a UI one (its root a RectTransform) when its components are UI ones or refer to UI parts.
+        static bool IsUi(GameObject go)
+        {
+            Func<Type, bool> ui = t => t.Namespace == "UnityEngine.UI" || t.Name == "RectTransform";
+            return go.m_Components.Any(c => ui(c.GetType()) || Serialized(c.GetType()).Any(f => ui(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType)));
+        }
+
+        // The serialized fields that are still empty get blank values.
         static void FillFields(object target, GameObject host, int depth)
         {
-            for (var t = target.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsNotSerialized || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true) || f.GetValue(target) != null) continue;
-                    var v = Blank(f.FieldType, f.Name, host, depth);
-                    if (v != null) f.SetValue(target, v);
-                }
+            foreach (var f in Serialized(target.GetType()))
+            {
+                if (f.GetValue(target) != null) continue;
+                var v = Blank(f.FieldType, f.Name, host, depth);
+                if (v != null) f.SetValue(target, v);
+            }
         }
     }
 }
