@@ -363,7 +363,7 @@ public class McAppController : AppController
         // never replaced.
         if (FileUtils.Instance.isFileExist(FileUtils.Instance.getInternalPath() + "db.sqlite") == false)
         {
-            TextAsset stateMachineData = Resources.Load("db") as TextAsset;
+            TextAsset stateMachineData = Resources.Load("db/db") as TextAsset;
             string dbPath = FileUtils.Instance.getInternalPath() + "db.sqlite";
             System.IO.File.WriteAllBytes(dbPath, stateMachineData.bytes);
         }

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: the assets of the missing project. Data files come from the repository's
 // Resources folder; everything else is a blank placeholder of the asked type and name.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -101,6 +100,9 @@ namespace UnityEngine.StandIn
         {
             Type t;
             if (s_Types.TryGetValue(name, out t)) return t;
+            if (s_Types.Count == 0)
+                foreach (var a in new[] { "Assembly-CSharp", "Assembly-CSharp-firstpass" })
+                    try { Assembly.Load(a); } catch (Exception) { }
             var all = AppDomain.CurrentDomain.GetAssemblies().OrderBy(a => a.GetName().Name == "Assembly-CSharp" ? 0 : 1)
                 .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); } });
             return s_Types[name] = all.FirstOrDefault(x => x.FullName == name) ?? all.FirstOrDefault(x => x.Name == name && typeof(Object).IsAssignableFrom(x));
