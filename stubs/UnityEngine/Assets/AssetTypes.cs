@@ -162,6 +162,7 @@ namespace UnityEngine
     {
         // A font asset's family name is its file's name.
         public string[] fontNames { get { return new[] { name }; } }
+        public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
     }
 
     public sealed partial class Mesh : Object
