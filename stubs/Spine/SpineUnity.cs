@@ -11,6 +11,7 @@ namespace Spine.Unity
         public SkeletonData GetSkeletonData(bool quiet) { return skeletonData ?? (skeletonData = new SkeletonData()); }
     }
 
+    [RequireComponent(typeof(MeshRenderer), typeof(MeshFilter))]
     public class SkeletonAnimation : MonoBehaviour
     {
         public SkeletonDataAsset skeletonDataAsset;
