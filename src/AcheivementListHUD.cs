@@ -252,7 +252,7 @@ public class AcheivementListHUD : HUD, IGridViewDataSourceDelegate, IGridViewDel
                         // Rechecked in the callback because the entry may have finished while the
                         // ad played. v must be true for any progress.
                         if (!data.IsDone && v) {
-                            data.CheckAchievement((int)AchievementController.AchievementCondition.kAchconditionAD, 0, new object[] { 999, 1 });
+                            data.CheckAchievement((int)AchievementController.AchievementCatagory.kAchCatagoryVIDEO, 0, new object[] { 999, 1 });
                             if (data.IsDone && !data.IsGet) {
                                 PlayerDataManager.Instance.PlayerData.Gems += (int)Mathf.Abs(data.Reward);
                                 AchievementController.Instance.GotReward(data);

@@ -271,7 +271,7 @@ public class DonkuMissionHUD : HUD
 		switch(quest.Catagory)
 		{
         case 12:
-            if (quest.DonkuQuestPool == DonkuQuest.POOL_DAILY)
+            if (quest.DonkuQuestPool == DonkuQuestPool.Donku)
             {
                 if (quest.checkIsDone())
                 {
@@ -329,7 +329,7 @@ public class DonkuMissionHUD : HUD
 	void Update()
 	{
 		if(displayingQuest != null){
-			if(displayingQuest.Catagory == (int)DonkuQuest.EQuestCatagory.CAPTURE_CREATURE)
+			if(displayingQuest.Catagory == (int)DonkuQuestCatagory.FeedFoodByGroup)
 			{
 				dt -= Time.deltaTime;
 				if(dt < 0)

@@ -120,7 +120,7 @@ public class FarmGrowable : MonoBehaviour, IFarmHandler
 		// Only a new planting reports to quests and analytics. Loading a save passes false.
 		if (firstRun) {
 			Donku.Quest.Controller.QuestManager.Instance.checkQuestCondition(
-                (int)Donku.Quest.QuestCondition.ConditionType.FARM_HARVEST,
+                (int)DonkuQuestCatagory.FARM_HARVEST,
 				PlayerDataManager.Instance.PlayerData.CurrentPet.UID,
 				farmData.foodId
 			);
@@ -186,9 +186,9 @@ public class FarmGrowable : MonoBehaviour, IFarmHandler
 
         if ((int)state < (int)FarmGrowableState.Wither)
         {
-            AchievementController.Instance.DoAcheivement((int)AchievementConditionType.GET_FOOD, 0, 
+            AchievementController.Instance.DoAcheivement((int)AchievementController.AchievementCatagory.KAchCatagoryCropFood, 0, 
                 farmData.foodId, 1f);
-            Donku.Quest.Controller.QuestManager.Instance.checkQuestCondition((int)Donku.Quest.QuestCondition.ConditionType.EAT,
+            Donku.Quest.Controller.QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.EAT,
                 PlayerDataManager.Instance.PlayerData.CurrentPet.UID, farmData.foodId);
             PlayerInventory.Instance.AddItem(farmData.foodId, farmData.Amount);
             BuffResult buff = PlayerDataManager.Instance.PlayerData.CurrentPet.CalcAttribute(farmData.BuffAttribute);

@@ -63,7 +63,7 @@ public class FarmShopHUD : HUD, IGridViewDataSourceDelegate, IGridViewDelegate
     {
         // Keeps items that are not a Facility, or are a Facility with IsStatic false, sorted by
         // Order. Only IDs are stored, and the data is looked up again for each cell.
-        datasources.AddRange(StaticDataManager.Instance.GetItemDatas(McDef.ItemType.Facility)
+        datasources.AddRange(StaticDataManager.Instance.GetItemDatas((int)McDef.ItemType.Facility)
                .Where(item => { Facility f = item as Facility; return f == null || f.IsStatic == false; })
                .OrderBy(item => item.Order).Select(item => item.ID));
     }
@@ -91,7 +91,7 @@ public class FarmShopHUD : HUD, IGridViewDataSourceDelegate, IGridViewDelegate
             CropFoodData data = (CropFoodData)StaticDataManager.Instance.GetItemData(datasources[idx]);
             // Gems are shown whenever CostGem is above zero. For example, Cost 100 with CostGem 5
             // shows 5 gems.
-            cell.SetCost((data.CostGem > 0 ? McDef.ItemType.GEM : McDef.ItemType.Money), (data.CostGem > 0 ? data.CostGem : data.Cost));
+            cell.SetCost((data.CostGem > 0 ? McDef.ItemType.kSpecialGems : McDef.ItemType.kSpecialMoney), (data.CostGem > 0 ? data.CostGem : data.Cost));
             cell.SetIcon(McUtils.GetItemSpriteName(datasources[idx]));
             cell.SetName(LanguageMgr.getText("common/item/" + data.ID).ToUpper());
             cell.SetReward(data.BuffAttribute.Money.min);
@@ -118,7 +118,7 @@ public class FarmShopHUD : HUD, IGridViewDataSourceDelegate, IGridViewDelegate
         var data = StaticDataManager.Instance.GetItemData(datasources[idx]);
         // Money is checked when Cost is above zero, gems otherwise. This only checks
         // affordability; nothing is paid here.
-        if (!PlayerDataManager.Instance.PlayerData.CheckPurchaseItem((data.Cost > 0 ? McDef.ItemType.Money : McDef.ItemType.GEM), (data.Cost > 0 ? data.Cost : data.CostGem))) return;
+        if (!PlayerDataManager.Instance.PlayerData.CheckPurchaseItem((data.Cost > 0 ? McDef.ItemType.kSpecialMoney : McDef.ItemType.kSpecialGems), (data.Cost > 0 ? data.Cost : data.CostGem))) return;
         FarmGrowablePlaceholder.selectedGrowableId = datasources[idx];        
         GameWorld.Instance.CurGameMode = GameWorld.GameMode.kGameModeGrowFarm;
 
@@ -169,14 +169,14 @@ public class FarmShopHUD : HUD, IGridViewDataSourceDelegate, IGridViewDelegate
     {
         ItemData data = StaticDataManager.Instance.GetItemData(id);
 
-        if (!PlayerDataManager.Instance.PlayerData.CheckPurchaseItem((data.Cost > 0 ? McDef.ItemType.Money : McDef.ItemType.GEM), (data.Cost > 0 ? data.Cost : data.CostGem)))            
+        if (!PlayerDataManager.Instance.PlayerData.CheckPurchaseItem((data.Cost > 0 ? McDef.ItemType.kSpecialMoney : McDef.ItemType.kSpecialGems), (data.Cost > 0 ? data.Cost : data.CostGem)))            
         {
             return false;
         }
         if (FarmGrowablePlaceholder.Plant(data.ID))
         {
-            PlayerDataManager.Instance.PlayerData.Pay((data.Cost > 0 ? McDef.ItemType.Money : McDef.ItemType.GEM), (data.Cost > 0 ? data.Cost : data.CostGem));
-            AchievementController.Instance.DoAcheivement(AchievementProperty.AchievementProperty_FarmGrowableCreated
+            PlayerDataManager.Instance.PlayerData.Pay((data.Cost > 0 ? McDef.ItemType.kSpecialMoney : McDef.ItemType.kSpecialGems), (data.Cost > 0 ? data.Cost : data.CostGem));
+            AchievementController.Instance.DoAcheivement((int)AchievementController.AchievementCatagory.kAchCatagoryBuyingFacility
                                                        , 0
                                                        , new object[] { data.ID, (float)1 });
 

@@ -51,7 +51,7 @@ class GrowLayer : DonkuSubLayer
 		// A positive gem price wins over the coin price; for example CostGem 5 and Cost 100 shows
 		// 5 gems.
 		imgSeed.setCost(
-			data.CostGem > 0 ? McDef.ItemType.kItemCurrencyGem : McDef.ItemType.kItemCurrencyCoin,
+			data.CostGem > 0 ? McDef.ItemType.kSpecialGems : McDef.ItemType.kSpecialMoney,
 			data.CostGem > 0 ? data.CostGem : data.Cost            	
 		);
 	}

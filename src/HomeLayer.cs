@@ -809,11 +809,11 @@ public class HomeLayer : DonkuSubLayer, IDropItemMgr
             ItemData item = StaticDataManager.Instance.GetItemData(1);
             // Item 1's gold price is charged when positive; otherwise its gem price is charged,
             // e.g. Cost 0 and CostGem 5 takes 5 gems.
-            PlayerDataManager.Instance.PlayerData.Pay(item.Cost > 0 ? McDef.ItemType.ItemTypeGoldCoin : McDef.ItemType.ItemTypeGem, item.Cost > 0 ? item.Cost : (item.CostGem));
+            PlayerDataManager.Instance.PlayerData.Pay(item.Cost > 0 ? McDef.ItemType.kSpecialMoney : McDef.ItemType.kSpecialGems, item.Cost > 0 ? item.Cost : (item.CostGem));
 
-            AchievementController.Instance.DoAcheivement((int)McDef.ItemType.ItemTypeMedicine, 0, 1, 1f);
+            AchievementController.Instance.DoAcheivement((int)AchievementController.AchievementCatagory.kAchCatagorySpecialItem, 0, 1, 1f);
 
-            QuestManager.Instance.checkQuestCondition((int)Donku.Quest.Def.Types.PetConditionType.Medical, pet.UID, 1);
+            QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.Medical, pet.UID, 1);
 
             GameWorld.Instance.UpdateCloseupCameraPosition();
             // Entering vaccine mode blocks the food meal and the shop, and leaves farm mode, which

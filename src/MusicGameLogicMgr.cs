@@ -156,7 +156,7 @@ public class MusicGameLogicMgr
         PlayerDataManager.Instance.PlayerData.AddMusicGameData(MiniGameDataMgr.Instance.SelectedSongIdx+1, this.Score);
         PlayerDataManager.Instance.PlayerData.Money += GetMoney();
         Donku.Quest.Controller.QuestManager.Instance.checkQuestCondition(
-            (int)Donku.Quest.Enums.QuestCondition.PlayMiniGame, 
+            (int)DonkuQuestCatagory.UsingFacility, 
             PlayerDataManager.Instance.PlayerData.CurrentPet.UID, 
             11);
 
@@ -167,7 +167,7 @@ public class MusicGameLogicMgr
         APIManager.getInstance().requestMiniGameUploadScore(1, PlayerDataManager.Instance.PlayerData.GetMusicTotalScore());
 
         int acParam = 0;
-        AchievementController.Instance.DoAcheivement((int)Achievement.Enums.AchievementProgressType.playMiniGame,acParam, 
+        AchievementController.Instance.DoAcheivement((int)AchievementController.AchievementCatagory.kAchCatagoryFacility,acParam, 
            11, 1f);
     }
 

@@ -457,9 +457,9 @@ public class PlayerData {
         qd["code"] = q.Code;
         qd["current"] = q?.Order ?? -1;
         qd["isClaimed"] = q?.IsClaimed ?? false;
-        qd["isDone"] = q?.GetCondition(id: 0).IsDone ?? false;
-        qd["currentDoneTime"] = q?.GetCondition(id: 0).CurDoneTime ?? 0;
-        qd["lastStartTime"] = q?.GetCondition(id: 0).LastStartTime ?? 0;
+        qd["isDone"] = q?.GetCondition(0).IsDone ?? false;
+        qd["currentDoneTime"] = q?.GetCondition(0).CurDoneTime ?? 0;
+        qd["lastStartTime"] = q?.GetCondition(0).LastStartTime ?? 0;
         quests.Add(qd);
     }
     

@@ -55,14 +55,14 @@ public class QualityMgr : MonoBehaviour {
     public void Load()
     {
         // Falls back to QualityNormal when nothing has been saved yet.
-        QualityLv = (McDef.QualityLv)PlayerPrefs.GetInt("QualityLv", (int)McDef.QualityLv.QualityNormal);
+        QualityLv = (McDef.QualityLv)PlayerPrefs.GetInt("QualityLv", (int)McDef.QualityLv.Mid);
     }
 
     private void ChangeQualitySetting()
     {
         // Only Low maps to level 0. Every other value maps to 2, an index into the project's
         // quality list.
-        if(QualityLv == McDef.QualityLv.QualityLow)
+        if(QualityLv == McDef.QualityLv.Low)
         {
             QualitySettings.SetQualityLevel(0);
         }

@@ -88,7 +88,7 @@ public class StaticDataManager
 
     private void InitLvUpRewardData()
     {
-        List<DBAccess.RawEntry> rows = DBAccess.Instance.ExecuteCommandRaw("SELECT * FROM LvupReward");
+        var rows = DBAccess.Instance.ExecuteCommandRaw("SELECT * FROM LvupReward");
         foreach (DBAccess.RawEntry row in rows)
         {
             var lv = row.GetInteger("lv", 0);
@@ -105,7 +105,7 @@ public class StaticDataManager
 
     private void InitPlinkoData()
     {
-        List<DBAccess.RawEntry> rows = DBAccess.Instance.ExecuteCommandRaw("SELECT * FROM PlinkoReward");
+        var rows = DBAccess.Instance.ExecuteCommandRaw("SELECT * FROM PlinkoReward");
         foreach (DBAccess.RawEntry row in rows)
         {
             int id = row.GetInteger("id", 0);
@@ -125,7 +125,7 @@ public class StaticDataManager
 
     private void InitTipsData()
     {
-        List<DBAccess.RawEntry> fullData = DBAccess.Instance.ExecuteCommandRaw("SELECT * FROM Tips");
+        var fullData = DBAccess.Instance.ExecuteCommandRaw("SELECT * FROM Tips");
         foreach (DBAccess.RawEntry row in fullData)
         {
             int id = row.GetInteger("id", 0);
@@ -146,7 +146,7 @@ public class StaticDataManager
 
     private void initCCSprite()
     {
-        List<DBAccess.RawEntry> convos = DBAccess.Instance.ExecuteCommandRaw("SELECT * FROM CCSprite");
+        var convos = DBAccess.Instance.ExecuteCommandRaw("SELECT * FROM CCSprite");
         foreach (DBAccess.RawEntry convo in convos)
         {
             string name = convo.GetString("name", string.Empty);
@@ -161,7 +161,7 @@ public class StaticDataManager
     private void initDonkuQuest()
     {
         var quests = new Dictionary<int, DonkuQuest>();
-        List<DBAccess.RawEntry> rows = DBAccess.Instance.ExecuteCommandRaw("SELECT * FROM Quest");
+        var rows = DBAccess.Instance.ExecuteCommandRaw("SELECT * FROM Quest");
 
         foreach (DBAccess.RawEntry row in rows)
         {
@@ -193,7 +193,7 @@ public class StaticDataManager
     private void initDonku ()
 	{
 		
-		List<DBAccess.RawEntry> rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM Donku");
+		var rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM Donku");
 
 		foreach (DBAccess.RawEntry row in rows) {
 
@@ -222,7 +222,7 @@ public class StaticDataManager
 	private void initFood ()
 	{
 		
-		List<DBAccess.RawEntry> rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT `Item`.*, `eff_attri`, `feed`, `static`, `group` FROM `Item` INNER JOIN `Food` ON `Food`.`id` = `Item`.`refid` WHERE `type` = 1");
+		var rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT `Item`.*, `eff_attri`, `feed`, `static`, `group` FROM `Item` INNER JOIN `Food` ON `Food`.`id` = `Item`.`refid` WHERE `type` = 1");
 
 		foreach (DBAccess.RawEntry row in rows) {
 			
@@ -236,7 +236,7 @@ public class StaticDataManager
 
 	private void initFacility ()
 	{
-		List<DBAccess.RawEntry> rows = DBAccess.Instance.ExecuteCommandRaw (
+		var rows = DBAccess.Instance.ExecuteCommandRaw (
 			"SELECT `Item`.*, `Facility`.`type` AS `facilitytype`, `ref_attri`, `time`, `water`, `max_ppl`,`max_quantity`, `multi_bonus_attri`, `static` FROM `Item` INNER JOIN `Facility` ON `Facility`.`id` = `Item`.`refid` WHERE `Item`.`type` = 3");
 		foreach (DBAccess.RawEntry row in rows) {
 			
@@ -248,7 +248,7 @@ public class StaticDataManager
 
 	private void initFarmData ()
 	{
-		List<DBAccess.RawEntry> rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT `Item`.*, `eff_attri`, `data` FROM `Item` INNER JOIN `Farm` ON `Farm`.`id` = `Item`.`refid` WHERE `type` = 2");
+		var rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT `Item`.*, `eff_attri`, `data` FROM `Item` INNER JOIN `Farm` ON `Farm`.`id` = `Item`.`refid` WHERE `type` = 2");
 		foreach (DBAccess.RawEntry row in rows) {
 			
 			CropFoodData data = new CropFoodData (row);
@@ -260,7 +260,7 @@ public class StaticDataManager
 
 	private void InitEggShopData ()
 	{
-		List<DBAccess.RawEntry> eggShops = DBAccess.Instance.ExecuteCommandRaw (
+		var eggShops = DBAccess.Instance.ExecuteCommandRaw (
 			"SELECT `Item`.*,`EggShop`.donku_id AS eggDonkuId,`Donku`.src AS donkuSrc FROM `Item` INNER JOIN `Donku` ON `Donku`.id = `EggShop`.donku_id INNER JOIN `EggShop` ON `EggShop`.donku_id  = `Item`.refid WHERE type = 6 order by EggShop.id desc");
 		foreach (DBAccess.RawEntry row in eggShops)
 		{
@@ -273,7 +273,7 @@ public class StaticDataManager
 
 	private void initExtraItemData ()
 	{
-		List<DBAccess.RawEntry> rowsType4 =
+		var rowsType4 =
 			DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM `Item` WHERE `type` = 4");
 		foreach (DBAccess.RawEntry row in rowsType4)
 		{
@@ -281,7 +281,7 @@ public class StaticDataManager
 			_allItemDict.GetOrConstruct (4)[data.ID] = data;
 		}
 
-		List<DBAccess.RawEntry> rowsType5 =
+		var rowsType5 =
 			DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM `Item` WHERE `type` = 5");
 		foreach (DBAccess.RawEntry row in rowsType5)
 		{
@@ -317,7 +317,7 @@ public class StaticDataManager
 
 	private void initDGSetting ()
 	{
-		List<DBAccess.RawEntry> rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM `GDSetting`");
+		var rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM `GDSetting`");
 		foreach (DBAccess.RawEntry row in rows) {
 			
 			string name = row.GetString ("name", string.Empty);
@@ -331,7 +331,7 @@ public class StaticDataManager
 
 	private void initAchievement ()
 	{
-		List<DBAccess.RawEntry> rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM `Acheivement`");
+		var rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM `Acheivement`");
 		foreach (DBAccess.RawEntry row in rows) {
 
 			int id = row.GetInteger ("id", 0);
@@ -344,11 +344,11 @@ public class StaticDataManager
 			int order = row.GetInteger ("order", 0);
 
 			BaseAchievement data;
-			if (catagory == (int)eAchievementCategory.Quest) {
+			if (catagory == (int)AchievementController.AchievementCatagory.kAchCatagoryGYM) {
 				data = new DailyAchievement (new AcheivementData (id, name, desc, catagory, type, reward, order, content));
-			} else if (catagory == (int)eAchievementCategory.ScheduleQuest) {
+			} else if (catagory == (int)AchievementController.AchievementCatagory.kAchCatagoryGAME) {
 				data = new ForeverAchievement (new AcheivementData (id, name, desc, catagory, type, reward, order, content));
-			} else if (catagory == (int)eAchievementCategory.SpecialQuest) {
+			} else if (catagory == (int)AchievementController.AchievementCatagory.kAchCatagoryINVITE) {
 				data = new ForeverAchievement (new AcheivementData (id, name, desc, catagory, type, reward, order, content));
 			} else if (catagory == 11) {
 				data = new PeriodAchievement (new AcheivementData (id, name, desc, catagory, type, reward, order, content));
@@ -360,9 +360,9 @@ public class StaticDataManager
 				} else {
 					continue;
 				}
-			} else if (catagory == (int)eAchievementCategory.GrowthAchievement) {
+			} else if (catagory == (int)AchievementController.AchievementCatagory.kAchCatagoryRATE) {
 				data = new OneTimeAcheiement (new AcheivementData (id, name, desc, catagory, type, reward, order, content));
-			} else if (catagory == (int)eAchievementCategory.Video) {
+			} else if (catagory == (int)AchievementController.AchievementCatagory.kAchCatagoryVIDEO) {
 				data = new VideoAchievement(new AcheivementData(id, name, desc, catagory, type, reward, order, content));
 			} else if (type == 0) {
 				data = new DailyAchievement(new AcheivementData(id, name, desc, catagory, type, reward, order, content));
@@ -375,7 +375,7 @@ public class StaticDataManager
 
 	private void initLanguage ()
 	{
-		List<DBAccess.RawEntry> rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM `Language`");
+		var rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM `Language`");
 
 		foreach (DBAccess.RawEntry row in rows) {
 			
@@ -398,7 +398,7 @@ public class StaticDataManager
 
 	private void InitMusicGameData ()
 	{
-		List<DBAccess.RawEntry> rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM `SongTable`");
+		var rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM `SongTable`");
 		foreach (DBAccess.RawEntry row in rows)
 		{
 			int id = row.GetInteger ("id", 0);
@@ -425,7 +425,7 @@ public class StaticDataManager
 
 	private void InitPlayerLevels ()
 	{
-		List<DBAccess.RawEntry> rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM `DonkuLevel`");
+		var rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM `DonkuLevel`");
 		foreach (DBAccess.RawEntry row in rows)
 		{
 			// The list is indexed by level, holding that level's experience value.
@@ -436,7 +436,7 @@ public class StaticDataManager
 
 	private void InitFishData ()
 	{
-		List<DBAccess.RawEntry> rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM `Fishing`");
+		var rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM `Fishing`");
 		foreach (DBAccess.RawEntry row in rows)
 		{
 			_fishData.Add (new FishItemData (row.GetInteger ("item", 0), row.GetInteger ("baby_rate", 0), row.GetInteger ("teen_rate", 0), row.GetInteger ("mature_rate", 0)));
@@ -446,7 +446,7 @@ public class StaticDataManager
 
 	private void InitFragmentConverter ()
 	{
-		List<DBAccess.RawEntry> rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM `FragmentConverter`");
+		var rows = DBAccess.Instance.ExecuteCommandRaw ("SELECT * FROM `FragmentConverter`");
 		foreach (DBAccess.RawEntry row in rows)
 		{
 			var id = row.GetInteger ("itemid", 0);

@@ -44,7 +44,7 @@ namespace Donku.Quest.Model
 						// The JSON growth state is one above the pet's, hence the +1. A pet whose
 						// hunger is exactly 100 is not offered feeding.
 						return PlayerDataManager.Instance.PlayerData.CurrentPet.IsSleeped == isslept
-						&& PlayerDataManager.Instance.PlayerData.CurrentPet.growthState + 1 == growthState
+						&& (int)PlayerDataManager.Instance.PlayerData.CurrentPet.growthState + 1 == growthState
 						&& (PlayerDataManager.Instance.PlayerData.CurrentPet.ExerciseId > 0) == isExer
 							&& PlayerDataManager.Instance.PlayerData.CurrentPet.Hunger != 100f;
 					}
@@ -52,12 +52,12 @@ namespace Donku.Quest.Model
 			case DonkuQuestCatagory.UsingFacility:
 			return PlayerDataManager.Instance.PlayerData.CurrentPet.IsSleeped == isslept
 				&& (PlayerDataManager.Instance.PlayerData.CurrentPet.ExerciseId > 0) == isExer
-					&& PlayerDataManager.Instance.PlayerData.CurrentPet.growthState + 1 == growthState;
+					&& (int)PlayerDataManager.Instance.PlayerData.CurrentPet.growthState + 1 == growthState;
 				case DonkuQuestCatagory.BuyFacility:
 					if(growthState != -1)
 					{
 						return PlayerDataManager.Instance.PlayerData.CurrentPet.IsSleeped == isslept
-						&& PlayerDataManager.Instance.PlayerData.CurrentPet.growthState + 1 == growthState
+						&& (int)PlayerDataManager.Instance.PlayerData.CurrentPet.growthState + 1 == growthState
 						&& (PlayerDataManager.Instance.PlayerData.CurrentPet.ExerciseId > 0) == isExer
 						&& GameWorld.Instance.farm.HasItem(containItemID) == false;
 					}
