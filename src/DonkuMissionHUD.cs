@@ -3,6 +3,7 @@ using Donku.Quest.Controller;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using Core.System;
 using Donku.Quest.Model;
 using DG.Tweening;
 

@@ -1,7 +1,5 @@
-/// <summary>
-/// One catch of the fishing pond: the item and its relative weight for each growth stage (an egg
-/// catches nothing).
-/// </summary>
+// One catch of the fishing pond: the item and its relative weight for each growth stage (an egg
+// catches nothing).
 public class FishItemData
 {
     public readonly int itemId;

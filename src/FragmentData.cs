@@ -1,9 +1,7 @@
 using System;
 
-/// <summary>
-/// A fragment point near the player, as the server reports it: the fragment item at the
-/// coordinate, its id, and an extra item that disappears at the given time.
-/// </summary>
+// A fragment point near the player, as the server reports it: the fragment item at the
+// coordinate, its id, and an extra item that disappears at the given time.
 public struct FragmentPointData
 {
     public GeoPoint coordinate;
@@ -15,9 +13,7 @@ public struct FragmentPointData
     public DateTime extraItemDisappearTime;
 }
 
-/// <summary>
-/// A row of FragmentConverter: collecting item sourceId gives quantity of itemId.
-/// </summary>
+// A row of FragmentConverter: collecting item sourceId gives quantity of itemId.
 public class FragmentItemMappingData
 {
     public int sourceId;

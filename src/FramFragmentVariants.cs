@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// The material of each farm fragment (crystal) item, paired by index in the asset.
-/// </summary>
+// The material of each farm fragment (crystal) item, paired by index in the asset.
 public class FramFragmentVariants : ScriptableObject
 {
     [SerializeField] int[] itemIds = new int[0];

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-/// <summary>
-/// A farm extension: its bounding region and the cells of it that belong to the farm.
-/// </summary>
+// A farm extension: its bounding region and the cells of it that belong to the farm.
 public class IrregularFarmRegion
 {
     public readonly FarmRegion bounds;

@@ -1,10 +1,9 @@
 using LitJson;
 
-/// <summary>
-/// One row of the Item table. Type is the table's type column (see McDef.ItemType), Category the
-/// shop tab the item shows in (0 for none), and ActionJson the optional action column (null when
-/// empty). The subclasses add the columns of the table joined on refid.
-/// </summary>
+// One row of the Item table. Name is a plain name (screens use the language key
+// common/item/<ID>). Type is the table's type column (see McDef.ItemType), Category the
+// shop tab the item shows in (0 for none), and ActionJson the optional action column (null when
+// empty). The subclasses add the columns of the table joined on refid.
 public class ItemData
 {
     public enum ItemType
@@ -15,6 +14,7 @@ public class ItemData
     public int ID { get; }
     public int Type { get; }
     public int ReferenceId { get; }
+    public string Name { get; }
     public int Cost { get; }
     public int CostGem { get; }
     public int Order { get; }
@@ -26,6 +26,7 @@ public class ItemData
         ID = entry.GetInteger("id");
         Type = entry.GetInteger("type");
         ReferenceId = entry.GetInteger("refid");
+        Name = entry.GetString("name");
         Cost = entry.GetInteger("cost");
         CostGem = entry.GetInteger("gem");
         Order = entry.GetInteger("order");
@@ -36,10 +37,8 @@ public class ItemData
     }
 }
 
-/// <summary>
-/// Item joined with Food: Feed is the hunger it restores, Calories (Item.calories, kcal) add
-/// weight, and static foods stay out of the shop.
-/// </summary>
+// Item joined with Food: Feed is the hunger it restores, Calories (Item.calories, kcal) add
+// weight, and static foods stay out of the shop.
 public class Food : ItemData
 {
     public int GroupID { get; }
@@ -59,11 +58,9 @@ public class Food : ItemData
     }
 }
 
-/// <summary>
-/// Item joined with Facility. Time is the exercise length in minutes; an empty buff column gives
-/// a null buff. Water is what the facility adds to the farm's water capacity and MaxQuantity how
-/// many the farm may hold.
-/// </summary>
+// Item joined with Facility. Time is the exercise length in minutes; an empty buff column gives
+// a null buff. Water is what the facility adds to the farm's water capacity and MaxQuantity how
+// many the farm may hold.
 public class Facility : ItemData
 {
     public bool IsStatic { get; }
@@ -88,9 +85,7 @@ public class Facility : ItemData
     }
 }
 
-/// <summary>
-/// Item joined with EggShop and Donku: the egg of pet DonkuId, whose prefab is DonkuSrc.
-/// </summary>
+// Item joined with EggShop and Donku: the egg of pet DonkuId, whose prefab is DonkuSrc.
 public class EggShopData : ItemData
 {
     public int DonkuId { get; }
@@ -104,9 +99,7 @@ public class EggShopData : ItemData
     }
 }
 
-/// <summary>
-/// A stack of one item in the player's inventory.
-/// </summary>
+// A stack of one item in the player's inventory.
 public class ItemInstance
 {
     public int id;

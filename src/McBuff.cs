@@ -3,13 +3,11 @@ using System.Globalization;
 using Core.System;
 using LitJson;
 
-/// <summary>
-/// The ranges a food, crop or facility adds to a pet and the player. The JSON columns hold
-/// "min,max" (or one value) strings under the personality names of StaticDataManager.defaultAttr
-/// (openness = creativity, conscientiousness = leadership, extraversion = sociability,
-/// agreeableness = kindness, neuroticism = endurance) and under stamina, strength, agility, xp,
-/// money and gem. Other keys are pet-status effects this class does not carry.
-/// </summary>
+// The ranges a food, crop or facility adds to a pet and the player. The JSON columns hold
+// "min,max" (or one value) strings under the personality names of StaticDataManager.defaultAttr
+// (openness = creativity, conscientiousness = leadership, extraversion = sociability,
+// agreeableness = kindness, neuroticism = endurance) and under stamina, strength, agility, xp,
+// money and gem. Other keys are pet-status effects this class does not carry.
 public class McBuff
 {
     public Range Creativity { get; set; }
