@@ -232,6 +232,8 @@ INSERT INTO GDSetting VALUES
 ('PLINKO_COST', 100, 100),
 ('TIPS_COOLDOWN_TIME', 300, 1800),
 ('TUTORIAL_END_ID', 10, 10);
+-- The same values as DBAccess.readGameSetting reads them.
+CREATE VIEW game_setting AS SELECT name, release AS value FROM GDSetting;
 
 -- Pet levels: the experience each level starts at.
 CREATE TABLE DonkuLevel (level INTEGER PRIMARY KEY, exp INTEGER);
@@ -329,7 +331,8 @@ INSERT INTO Tips VALUES
 CREATE TABLE CCSprite (name TEXT, relativePath TEXT);
 INSERT INTO CCSprite VALUES ('items', 'images'), ('icons', 'images');
 
--- Texts by key (English; the other languages may be empty).
+-- Texts by key, in English; the other languages repeat the English text (LanguageMgr does not fall
+-- back from an empty text).
 CREATE TABLE Language (id INTEGER PRIMARY KEY, key TEXT, en TEXT, tc TEXT, sc TEXT, jp TEXT);
 INSERT INTO Language (key, en) VALUES
 ('common/alert/yes', 'YES'),
@@ -599,3 +602,4 @@ INSERT INTO Language (key, en) VALUES
 ('tips/11', 'Snow has come: keep your pets warm.'),
 ('tips/12', 'Winter crops grow slowly.'),
 ('tips/19', 'Tap a pet button to switch pets.');
+UPDATE Language SET tc = en, sc = en, jp = en;
