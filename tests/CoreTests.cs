@@ -2,6 +2,9 @@ using System;
 using System.Linq;
 using Xunit;
 
+// The engine stand-in is one world with one clock: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 // The grid and parsing pieces that the farm builder and the music game rest on.
 public class GridTests
 {
