@@ -2,9 +2,6 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// The engine stand-in is one world with static state: test classes that run frames must not run at once.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 // The game's own code that runs on the plug-ins: a DOTween loop and the SimpleJSON readers.
 public class PluginTests
 {
