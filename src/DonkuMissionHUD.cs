@@ -3,6 +3,7 @@ using Donku.Quest.Controller;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using Core.System;
 using Donku.Quest.Model;
 using DG.Tweening;
 
@@ -271,7 +272,7 @@ public class DonkuMissionHUD : HUD
 		switch(quest.Catagory)
 		{
         case 12:
-            if (quest.DonkuQuestPool == DonkuQuest.POOL_DAILY)
+            if (quest.DonkuQuestPool == DonkuQuestPool.Donku)
             {
                 if (quest.checkIsDone())
                 {
@@ -329,7 +330,7 @@ public class DonkuMissionHUD : HUD
 	void Update()
 	{
 		if(displayingQuest != null){
-			if(displayingQuest.Catagory == (int)DonkuQuest.EQuestCatagory.CAPTURE_CREATURE)
+			if(displayingQuest.Catagory == (int)DonkuQuestCatagory.FeedFoodByGroup)
 			{
 				dt -= Time.deltaTime;
 				if(dt < 0)
