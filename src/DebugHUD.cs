@@ -1,4 +1,5 @@
 using UnityEngine;
+using Core.System;
 using UnityEngine.UI;
 using System;
 

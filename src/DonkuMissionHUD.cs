@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Donku.Quest.Controller;
 using UnityEngine;
+using Core.System;
 using UnityEngine.UI;
 using System;
 using Donku.Quest.Model;

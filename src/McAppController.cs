@@ -16,7 +16,7 @@ using UnityEngine;
 
 using UnityEngine.UI;
 using Facebook.Unity;
-using McBackgroundAlarm;
+using static DonkuBackgroundAlarm;
 
 [RequireComponent(typeof(FensalixLibs))]
 public class McAppController : AppController

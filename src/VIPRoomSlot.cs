@@ -46,7 +46,7 @@ public class VIPRoomSlot : MonoBehaviour {
         freeSlots = 0;
         var playerData = PlayerDataManager.Instance.PlayerData;
         var availableSlots = System.Math.Min(scene.slotsPerRoom, slots.Length);
-        petDatas = availableSlots.Rent<McPet>(false);
+        petDatas = ObjectPools.ArrayPool.Rent<McPet>(availableSlots, false);
         var contentArray = contents.ToArray();
 
         for (int i = 0; i < availableSlots; i++)
@@ -79,7 +79,7 @@ public class VIPRoomSlot : MonoBehaviour {
             // The collider is stored at the slot's index so OnHit can map a hit back to the pet at
             // the same index.
             slotColliders[i] = npc.GetComp<Collider>("SelfieCollider");
-            camera.RegisterTarget(slotColliders[i], OnHit);
+            RaycastColliderCamera.RegisterTarget(camera, slotColliders[i], OnHit);
         }
 
         foreach (var renderer in wallRenderers) {
