@@ -6,16 +6,18 @@ using System.Linq;
 using LitJson;
 
 // Reading LitJson trees: a missing child is null, and reading a null child gives the default.
+// Children are JsonData, whose foreach walks an array (on an IJsonWrapper variable foreach takes
+// the dictionary enumerator, which throws for arrays).
 public static class JsonDataExtensions
 {
-    public static IJsonWrapper GetChild(this IJsonWrapper json, string key)
+    public static JsonData GetChild(this IJsonWrapper json, string key)
     {
-        return json != null && json.IsObject ? (IJsonWrapper)((IDictionary)json)[key] : null;
+        return json != null && json.IsObject ? (JsonData)((IDictionary)json)[key] : null;
     }
 
-    public static IJsonWrapper GetChild(this IJsonWrapper json, int index)
+    public static JsonData GetChild(this IJsonWrapper json, int index)
     {
-        return json != null && json.IsArray && index >= 0 && index < ((IList)json).Count ? (IJsonWrapper)((IList)json)[index] : null;
+        return json != null && json.IsArray && index >= 0 && index < ((IList)json).Count ? (JsonData)((IList)json)[index] : null;
     }
 
     public static bool TryGetChild(this IJsonWrapper json, string key, out IJsonWrapper child)
@@ -26,7 +28,7 @@ public static class JsonDataExtensions
 
     public static bool TryGetChild(this IJsonWrapper json, string key, out JsonData child)
     {
-        child = json.GetChild(key) as JsonData;
+        child = json.GetChild(key);
         return child != null;
     }
 
