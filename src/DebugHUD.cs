@@ -2,6 +2,7 @@ using UnityEngine;
 using Core.System;
 using UnityEngine.UI;
 using System;
+using Core.System;
 
 
 class DebugDef

@@ -457,9 +457,9 @@ public class PlayerData {
         qd["code"] = q.Code;
         qd["current"] = q?.Order ?? -1;
         qd["isClaimed"] = q?.IsClaimed ?? false;
-        qd["isDone"] = q?.GetCondition(id: 0).IsDone ?? false;
-        qd["currentDoneTime"] = q?.GetCondition(id: 0).CurDoneTime ?? 0;
-        qd["lastStartTime"] = q?.GetCondition(id: 0).LastStartTime ?? 0;
+        qd["isDone"] = q?.GetCondition(0).IsDone ?? false;
+        qd["currentDoneTime"] = q?.GetCondition(0).CurDoneTime ?? 0;
+        qd["lastStartTime"] = q?.GetCondition(0).LastStartTime ?? 0;
         quests.Add(qd);
     }
     
@@ -499,11 +499,11 @@ public class PlayerData {
 
     foreach(KeyValuePair<int, HashSet<string>> fEntry in fragments) {
         // Keys are item ids as strings; parse converts them back with Convert.ToInt32.
-        fset[fEntry.Key.ToString()] = new JsonData(fEntry.Value);
+        fset[fEntry.Key.ToString()] = JsonMapper.ToObject(JsonMapper.ToJson(fEntry.Value.ToArray()));
     }
 
     root["fragments"] = fset;
-    root["InvitedFriend"] = new JsonData(_invitedFriend);
+    root["InvitedFriend"] = JsonMapper.ToObject(JsonMapper.ToJson(_invitedFriend));
     return root;
   }
 
