@@ -130,7 +130,7 @@ public class ExtraPlayerData
             }
         }
 
-        IJsonWrapper temp = null;
+        JsonData temp = null;
         if (root.TryGetChild("TipsList", out temp))
         {
             foreach (JsonData item in temp)

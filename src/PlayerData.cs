@@ -634,7 +634,7 @@ public class PlayerData {
           _tennisBestScore = tennisBestScore.AsInt32();
       }
       
-      IJsonWrapper musicArray = null;
+      JsonData musicArray = null;
       if(root.TryGetChild("musicminigame", out musicArray))
       {
           
@@ -644,7 +644,7 @@ public class PlayerData {
         }
       }
 
-      IJsonWrapper questData = null;
+      JsonData questData = null;
       if (root.TryGetChild("quest", out questData))
       {
           foreach (IJsonWrapper q in questData)
@@ -706,7 +706,7 @@ public class PlayerData {
         if(inv.GetItemCount(itemId) == 0 && fragments.TryGetValue(itemId, out hashSet) && hashSet.Count > 0)
             inv.AddItem(itemId, hashSet.Count);
     }
-    IJsonWrapper invitedFrden = null;
+    JsonData invitedFrden = null;
     if (root.TryGetChild("InvitedFriend", out invitedFrden))
     {
         Debug.Log("InvitedFriend" + invitedFrden.ToString());
