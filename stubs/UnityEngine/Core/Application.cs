@@ -5,6 +5,7 @@ using System.IO;
 namespace UnityEngine
 {
     public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
     public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
 
     internal static class Settings
@@ -33,6 +34,11 @@ namespace UnityEngine
         public static string bundleIdentifier { get { return Settings.Get("UNITY_BUNDLE_ID", "com.example.game"); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static bool isPlaying { get { return true; } }
+        // Reachable when the hosts the code names are mapped to this machine (UNITY_HOST_MAP).
+        public static NetworkReachability internetReachability
+        {
+            get { return Settings.Get("UNITY_HOST_MAP", "") == "" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
+        }
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
         public static void Quit() { StandIn.Player.Quit(); }
     }
