@@ -39,4 +39,5 @@ namespace UnityEngine.Serialization
     }
 }
 
-namespace UnityEngine.Assertions { }
+// src only imports this namespace; a namespace exists for `using` only with a type in it.
+namespace UnityEngine.Assertions { internal static class Assert { } }
