@@ -18,7 +18,14 @@ namespace UnityEngine
         static bool Live(Component c) { return !c.m_Destroyed; }
 
         public T GetComponent<T>() { var c = GetComponent(typeof(T)); return c == null ? default(T) : (T)(object)c; }
-        public Component GetComponent(Type type) { return m_GameObject.m_Components.FirstOrDefault(c => Live(c) && type.IsInstanceOfType(c)); }
+        public Component GetComponent(Type type) { return m_GameObject.m_Components.FirstOrDefault(c => Live(c) && type.IsInstanceOfType(c)) ?? Placeholder(type); }
+
+        // A placeholder object stands for a missing prefab part: the component it would have had is made on demand.
+        Component Placeholder(Type type)
+        {
+            if (!m_GameObject.m_IsPlaceholder || type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type)) return null;
+            return m_GameObject.AddComponent(type);
+        }
         public Component GetComponent(string type) { return m_GameObject.m_Components.FirstOrDefault(c => Live(c) && c.GetType().Name == type); }
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() { return m_GameObject.m_Components.Where(c => Live(c) && c is T).Cast<T>().ToArray(); }
@@ -31,10 +38,10 @@ namespace UnityEngine
         {
             foreach (var t in transform.SelfAndDescendants(includeInactive))
             {
-                var c = t.GetComponent(type);
+                var c = t.m_GameObject.m_Components.FirstOrDefault(x => Live(x) && type.IsInstanceOfType(x));
                 if (c != null) return c;
             }
-            return null;
+            return Placeholder(type);
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
@@ -49,7 +56,7 @@ namespace UnityEngine
         {
             for (var t = transform; t != null; t = t.m_Parent)
             {
-                var c = t.GetComponent(type);
+                var c = t.m_GameObject.m_Components.FirstOrDefault(x => Live(x) && type.IsInstanceOfType(x));
                 if (c != null) return c;
             }
             return null;
