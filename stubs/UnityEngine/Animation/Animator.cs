@@ -81,7 +81,7 @@ namespace UnityEngine
         public bool IsInTransition(int layerIndex) { return false; }
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour { return new T[0]; }
         public void SetLookAtPosition(Vector3 lookAtPosition) { }
-        public void SetLookAtWeight(float weight) { }
+        public void SetLookAtWeight(float weight, float bodyWeight = 0f) { }
     }
 
     public sealed class AnimationState
