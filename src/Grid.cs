@@ -128,7 +128,7 @@ public class Grid : MonoBehaviour
         }
 
 
-        if (countX <= 0 && countY <= 0 && countZ <= 0)
+        if (this.countX <= 0 && this.countY <= 0 && this.countZ <= 0)
         {
             return;
         }
