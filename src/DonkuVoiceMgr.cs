@@ -51,7 +51,7 @@ public class DonkuVoiceMgr : MonoBehaviour {
 		else if (flag == McPetDef.DonkuEmojiFlag.kEmoji_sad || flag == McPetDef.DonkuEmojiFlag.kEmoji_boring) {
 			voice = McPetDef.DonkuVoice.SAD;
 		}
-		else if (flag == McPetDef.DonkuEmojiFlag.kEmoji_none) {
+		else if (flag == McPetDef.DonkuEmojiFlag.kEmoji_normal) {
 			voice = McPetDef.DonkuVoice.CASUAL;
 		}
 		else {

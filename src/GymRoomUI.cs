@@ -288,7 +288,7 @@ public class GymRoomUI : FENSALIXScene {
     }
 
     public void setGrownthState(int lv, float percentage) {
-        petStatus.setGrownthState(lv, percentage);
+        petStatus.setGrownthState(lv, percentage, DonkuUIDef.UI_MODE.kUnknown);
     }
 
     void onClickReduceTimeItem(int idx) {

@@ -101,7 +101,7 @@ public class LevelUpHUD : HUD
 
 				// This entry must hold key 0 (current level) and key 1 (number of levels gained).
 				// A missing petUID or key throws KeyNotFoundException.
-				Dictionary<int, int> showLvUpPetUIDDict = PlayerDataManager.Instance.PlayerData.showLvUpPetUID [petUID];
+				int[] showLvUpPetUIDDict = PlayerDataManager.Instance.PlayerData.showLvUpPetUID [petUID];
 
 				int petCurrentLv = showLvUpPetUIDDict [0];
 				int levelUpCount = showLvUpPetUIDDict [1];

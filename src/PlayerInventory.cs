@@ -297,7 +297,7 @@ public class PlayerInventory : IEnumerable<KeyValuePair<ItemData, ItemInstance>>
             var itemData = StaticDataManager.Instance.GetItemData(item.Key);
             if (itemData != null)
             {
-                yield return KeyValuePair.Create(itemData, item.Value);
+                yield return new KeyValuePair<ItemData, ItemInstance>(itemData, item.Value);
             }
         }
     }
@@ -313,7 +313,7 @@ public class PlayerInventory : IEnumerable<KeyValuePair<ItemData, ItemInstance>>
             var itemData = StaticDataManager.Instance.GetItemData(item.id);
             if (itemData != null)
             {
-                yield return KeyValuePair.Create(itemData, item);
+                yield return new KeyValuePair<ItemData, ItemInstance>(itemData, item);
             }
         }
     }

@@ -93,7 +93,7 @@ public class RunCounterScene : FENSALIXScene, IPointerDownHandler
     void Start()
     {
         McPet pet = PlayerDataManager.Instance.PlayerData.CurrentPet;
-        curPet = DonkuFactory.createDonku(pet, triggerObject: true);
+        curPet = DonkuFactory.createDonku(pet, requireAi: true);
         curPet.gameObject.transform.SetParent(donkuAllocateTf, false);
         
         // On unsupported devices an alert is shown and the start, result and reset controls are

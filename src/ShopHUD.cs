@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Torbeno.Quest.Controller;
+using Donku.Quest.Controller;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

@@ -110,9 +110,9 @@ public class StepCounterController
     /// </summary>
     public void saveRecord()
     {
-        if(TorbenoRunnerNative.Instance.IsStarted)
+        if(DonkuRunnerNative.Instance.IsStarted)
         { 
-            record(DateTime.Now.ToShortDateString(), TorbenoRunnerNative.Instance.Steps);
+            record(DateTime.Now.ToShortDateString(), DonkuRunnerNative.Instance.Steps);
         }
     }
 }

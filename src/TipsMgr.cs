@@ -1,8 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Torbeno.Quest.Controller;
-using Torbeno.Quest.Model;
+using Donku.Quest.Controller;
+using Donku.Quest.Model;
 
 /// <summary>
 /// Lazily created singleton that keeps a pool of unread tip ids from the static tip groups. The
@@ -218,7 +218,7 @@ public class TipsMgr
     {
         // Tips stay off while the current pet's quest id is below TUTORIAL_END_ID. No current
         // quest counts as past the tutorial.
-        Torbeno.Quest.Model.TorbenoQuest currentQuest = QuestManager.Instance.getCurrentQuest(PlayerDataManager.Instance.PlayerData.CurrentPet.UID);
+        Donku.Quest.Model.DonkuQuest currentQuest = (Donku.Quest.Model.DonkuQuest)QuestManager.Instance.getCurrentQuest(PlayerDataManager.Instance.PlayerData.CurrentPet.UID);
         if (currentQuest != null
             && currentQuest.Id < GDSetting.datas["TUTORIAL_END_ID"])
         {

@@ -1,6 +1,6 @@
 using System;
-using Torbeno.Quest.Controller;
-using Torbeno.Quest.Model;
+using Donku.Quest.Controller;
+using Donku.Quest.Model;
 
 /// <summary>
 /// Lazily created singleton that shows each tutorial overlay once and records it as done in
