@@ -1,7 +1,30 @@
 // Stand-in for Soomla Store (Soomla.Store): the product ids of the asset classes that src reads, each
-// the constant's own name. Purchases go through the game's IAPMgr and answer unpaid here.
+// the constant's own name, and billing, where every purchase answers unpaid (cancelled). Only a
+// caller's own invocation of StoreEvents.OnMarketPurchase reports a paid purchase.
+using System;
+using System.Collections.Generic;
+
 namespace Soomla.Store
 {
+    public class PurchasableVirtualItem
+    {
+        public string ItemId { get; set; }
+    }
+
+    public static class StoreEvents
+    {
+        public static Action<PurchasableVirtualItem, string, Dictionary<string, string>> OnMarketPurchase = delegate { };
+        public static Action<PurchasableVirtualItem> OnMarketPurchaseCancelled = delegate { };
+    }
+
+    public static class StoreInventory
+    {
+        public static void BuyItem(string itemId)
+        {
+            StoreEvents.OnMarketPurchaseCancelled(new PurchasableVirtualItem { ItemId = itemId });
+        }
+    }
+
     public static class AndroidAssets
     {
         public const string MONEY_10K = "MONEY_10K", MONEY_60K = "MONEY_60K", MONEY_120K = "MONEY_120K", MONEY_280K = "MONEY_280K";
