@@ -1,0 +1,32 @@
+using UnityEngine.UI;
+
+// One pack in the shop grid of coin and gem packs: its picture, amount and price.
+public class UIiapItemGrid : GridViewItem
+{
+    Image imgItem;
+    Text txtName;
+    Text txtCost;
+
+    public override void Awake()
+    {
+        imgItem = GetComp<Image>("Icon");
+        txtName = GetComp<Text>("Name");
+        txtCost = GetComp<Text>("Cost");
+        base.Awake();
+    }
+
+    public void setCost(float cost)
+    {
+        txtCost.text = "$" + cost.ToString("0.00");
+    }
+
+    public void setName(string name)
+    {
+        txtName.text = name;
+    }
+
+    public void setSprite(string name)
+    {
+        imgItem.sprite = CCSpriteController.Instance.getSpriteByName(name);
+    }
+}
