@@ -3,8 +3,8 @@ using System.Linq;
 
 namespace Soomla.Store
 {
-    // The coin and gem packs bought through the store's billing. A pack is granted only when billing
-    // reports it paid; a cancelled purchase grants nothing.
+    // The coin and gem packs bought through the store's billing. A pack the player asked for is
+    // granted once, when billing reports it paid; a cancelled purchase grants nothing.
     public class IAPMgr
     {
         static readonly string[] coinPacks =
@@ -14,7 +14,7 @@ namespace Soomla.Store
         };
 
         static IAPMgr mInstance;
-        IapData pending;
+        readonly Dictionary<string, IapData> asked = new Dictionary<string, IapData>();
 
         public static IAPMgr instance()
         {
@@ -26,31 +26,26 @@ namespace Soomla.Store
         public void initialSmoolaIAP()
         {
             StoreEvents.OnMarketPurchase += OnMarketPurchase;
-            StoreEvents.OnMarketPurchaseCancelled += OnMarketPurchaseCancelled;
         }
 
         public void buyItem(IapData data)
         {
-            pending = data;
+            asked[data.iapID] = data;
             StoreInventory.BuyItem(data.iapID);
         }
 
         void OnMarketPurchase(PurchasableVirtualItem item, string payload, Dictionary<string, string> extra)
         {
-            if (pending == null || pending.iapID != item.ItemId)
+            IapData pack;
+            if (!asked.TryGetValue(item.ItemId, out pack))
                 return;
+            asked.Remove(item.ItemId);
             PlayerData player = PlayerDataManager.Instance.PlayerData;
             if (coinPacks.Contains(item.ItemId))
-                player.Money += pending.money;
+                player.Money += pack.money;
             else
-                player.Gems += pending.money;
-            pending = null;
+                player.Gems += pack.money;
             PlayerDataManager.Instance.save();
-        }
-
-        void OnMarketPurchaseCancelled(PurchasableVirtualItem item)
-        {
-            pending = null;
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Soomla Store (Soomla.Store): the product ids of the asset classes that src reads, each
-// the constant's own name, and billing, where every purchase answers unpaid (cancelled). Only a
-// caller's own invocation of StoreEvents.OnMarketPurchase reports a paid purchase.
+// the constant's own name, and billing, where no purchase is ever paid: BuyItem reports nothing. Only
+// a caller's own invocation of StoreEvents.OnMarketPurchase reports a paid purchase.
 using System;
 using System.Collections.Generic;
 
@@ -14,14 +14,12 @@ namespace Soomla.Store
     public static class StoreEvents
     {
         public static Action<PurchasableVirtualItem, string, Dictionary<string, string>> OnMarketPurchase = delegate { };
-        public static Action<PurchasableVirtualItem> OnMarketPurchaseCancelled = delegate { };
     }
 
     public static class StoreInventory
     {
         public static void BuyItem(string itemId)
         {
-            StoreEvents.OnMarketPurchaseCancelled(new PurchasableVirtualItem { ItemId = itemId });
         }
     }
 
