@@ -50,11 +50,11 @@ public class APIManager : MonoBehaviour
             manager.playerUid = SystemInfo.deviceUniqueIdentifier;
         Post("login", new JsonData(), answer =>
         {
-            JsonData data;
-            if (answer != null && answer.TryGetChild("data", out data) && manager.PlayerData != null && !manager.hasProfile)
+            JsonData data, profile;
+            if (answer != null && !manager.hasProfile && answer.TryGetChild("data", out data) && answer.TryGetChild("profile", out profile))
             {
                 manager.loadPlayerData(data);
-                manager.loadPlayerProfile(answer["profile"]);
+                manager.loadPlayerProfile(profile);
                 manager.save();
             }
             done(answer != null);
