@@ -1,19 +1,15 @@
+using UnityEngine;
 using UnityEngine.UI;
 
 // One pack in the shop grid of coin and gem packs: its picture, amount and price.
 public class UIiapItemGrid : GridViewItem
 {
+    [SerializeField]
     Image imgItem;
+    [SerializeField]
     Text txtName;
+    [SerializeField]
     Text txtCost;
-
-    public override void Awake()
-    {
-        imgItem = GetComp<Image>("Icon");
-        txtName = GetComp<Text>("Name");
-        txtCost = GetComp<Text>("Cost");
-        base.Awake();
-    }
 
     public void setCost(float cost)
     {
