@@ -53,6 +53,8 @@ namespace UnityEngine
         {
             if (e.text != null && type.IsAssignableFrom(typeof(TextAsset)))
                 return Assets.Cached(name + "/" + e.name + "=", () => new TextAsset(e.text) { name = Path.GetFileNameWithoutExtension(e.name) });
+            if (e.text != null && typeof(ScriptableObject).IsAssignableFrom(type))
+                return Assets.Cached(name + "/" + e.name + "=" + type.Name, () => AssetData.Load(e.text, Path.GetFileNameWithoutExtension(e.name), type));
             return Assets.Placeholder(name + "/" + Path.GetFileNameWithoutExtension(e.name), type, e.components);
         }
 

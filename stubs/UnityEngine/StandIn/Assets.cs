@@ -65,6 +65,8 @@ namespace UnityEngine.StandIn
             var name = Path.GetFileNameWithoutExtension(file);
             if (type.IsAssignableFrom(typeof(TextAsset)))
                 return Cached(file, () => new TextAsset { name = name, m_Bytes = File.ReadAllBytes(file) });
+            if (typeof(ScriptableObject).IsAssignableFrom(type) && file.EndsWith(".json"))
+                return Cached(file, () => AssetData.Load(File.ReadAllText(file), name, type));
             return Placeholder(Path.GetDirectoryName(file) + "/" + name, type);
         }
 
@@ -204,7 +206,7 @@ namespace UnityEngine.StandIn
         }
 
         // The serialized fields that are still empty get blank values.
-        static void FillFields(object target, GameObject host, int depth)
+        internal static void FillFields(object target, GameObject host, int depth)
         {
             foreach (var f in Serialized(target.GetType()))
             {
