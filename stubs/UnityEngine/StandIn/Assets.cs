@@ -151,6 +151,9 @@ namespace UnityEngine.StandIn
             if (type.IsAbstract || type.IsInterface) return null;
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
+                // A data asset that a prefab refers to reads its data from Resources/<Type>.json where there is one.
+                var data = Files(type.Name, false).FirstOrDefault(f => f.EndsWith(".json"));
+                if (data != null) return FromFile(data, type);
                 var so = (ScriptableObject)Activator.CreateInstance(type, true);
                 so.name = name;
                 FillFields(so, null, depth + 1);

@@ -12,7 +12,13 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
     {
         public bool interactable { get; set; } = true;
-        public Image image { get; set; }
+        Image m_Image;
+        // A placeholder (missing prefab) control draws with the image on its own object, as the prefab's would.
+        public Image image
+        {
+            get { if (m_Image == null && gameObject.m_IsPlaceholder) m_Image = GetComponent<Image>(); return m_Image; }
+            set { m_Image = value; }
+        }
         internal bool IsInteractable() { return interactable && CanvasGroup.Allows(transform, g => g.interactable); }
         public virtual void OnPointerDown(PointerEventData eventData) { }
         public virtual void OnPointerUp(PointerEventData eventData) { }
