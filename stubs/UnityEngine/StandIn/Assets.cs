@@ -65,6 +65,8 @@ namespace UnityEngine.StandIn
             var name = Path.GetFileNameWithoutExtension(file);
             if (type.IsAssignableFrom(typeof(TextAsset)))
                 return Cached(file, () => new TextAsset { name = name, m_Bytes = File.ReadAllBytes(file) });
+            if (typeof(ScriptableObject).IsAssignableFrom(type) && file.EndsWith(".json"))
+                return Cached(file, () => AssetData.Load(File.ReadAllText(file), name, type));
             return Placeholder(Path.GetDirectoryName(file) + "/" + name, type);
         }
 
@@ -149,6 +151,9 @@ namespace UnityEngine.StandIn
             if (type.IsAbstract || type.IsInterface) return null;
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
+                // A data asset that a prefab refers to reads its data from Resources/<Type>.json where there is one.
+                var data = Files(type.Name, false).FirstOrDefault(f => f.EndsWith(".json"));
+                if (data != null) return FromFile(data, type);
                 var so = (ScriptableObject)Activator.CreateInstance(type, true);
                 so.name = name;
                 FillFields(so, null, depth + 1);
@@ -204,7 +209,7 @@ namespace UnityEngine.StandIn
         }
 
         // The serialized fields that are still empty get blank values.
-        static void FillFields(object target, GameObject host, int depth)
+        internal static void FillFields(object target, GameObject host, int depth)
         {
             foreach (var f in Serialized(target.GetType()))
             {
