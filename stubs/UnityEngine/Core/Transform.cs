@@ -169,6 +169,7 @@ namespace UnityEngine
                 {
                     var go = new GameObject(part);
                     go.m_IsPlaceholder = true;
+                    if (t.GetType() != typeof(Transform)) go.AddComponent(t.GetType());
                     next = go.transform;
                     next.SetParent(t, false);
                 }

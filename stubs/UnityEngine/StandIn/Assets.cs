@@ -123,11 +123,20 @@ namespace UnityEngine.StandIn
 
         // A blank value of a type, as Unity's loader would give: assets are blank, a prefab is an asset object carrying
         // its components; under a host object, a GameObject or component is a placeholder child named after the field.
-        static object Blank(Type type, string name, GameObject host, int depth, string components = null)
+        static object Blank(Type type, string name, GameObject host, int depth, string components = null, object self = null)
         {
             if (type == typeof(string)) return "";
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (host != null && typeof(Component).IsAssignableFrom(type) && !typeof(Transform).IsAssignableFrom(type))
+            {
+                // A part that refers to the object it belongs to: the prefab's reference is that component.
+                for (var t = host.transform; t != null; t = t.m_Parent)
+                {
+                    var own = t.m_GameObject.m_Components.FirstOrDefault(c => type.IsInstanceOfType(c) && c != self);
+                    if (own != null) return own;
+                }
+            }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract && components == null || host != null && depth > 3) return null;
@@ -201,11 +210,16 @@ namespace UnityEngine.StandIn
                         yield return f;
         }
 
-        // A prefab is a UI one (its root a RectTransform) when its components are UI ones or refer to UI parts.
+        // A prefab is a UI one (its root a RectTransform) when its components are UI ones or hold UI parts.
         static bool IsUi(GameObject go)
         {
             Func<Type, bool> ui = t => t.Namespace == "UnityEngine.UI" || t.Name == "RectTransform";
-            return go.m_Components.Any(c => ui(c.GetType()) || Serialized(c.GetType()).Any(f => ui(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType)));
+            return go.m_Components.Any(c => ui(c.GetType()) || Fields(c.GetType()).Any(f => ui(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType)));
+        }
+        static IEnumerable<FieldInfo> Fields(Type type)
+        {
+            for (var t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) yield return f;
         }
 
         // The serialized fields that are still empty get blank values.
@@ -214,7 +228,7 @@ namespace UnityEngine.StandIn
             foreach (var f in Serialized(target.GetType()))
             {
                 if (f.GetValue(target) != null) continue;
-                var v = Blank(f.FieldType, f.Name, host, depth);
+                var v = Blank(f.FieldType, f.Name, host, depth, null, target);
                 if (v != null) f.SetValue(target, v);
             }
         }

@@ -7,7 +7,13 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour, IDragHandler
     {
-        public RectTransform content { get; set; }
+        RectTransform m_Content;
+        // A placeholder (missing prefab) scroll view scrolls its child "Content", as the prefab's would.
+        public RectTransform content
+        {
+            get { if (m_Content == null && gameObject.m_IsPlaceholder) m_Content = transform.Find("Content").GetComponent<RectTransform>(); return m_Content; }
+            set { m_Content = value; }
+        }
         public void OnDrag(PointerEventData eventData)
         {
             if (!IsActive() || content == null) return;
