@@ -5,7 +5,8 @@
 //     [Boot]
 //     App: McAppController, FensalixLibs, SEManager, BGMManager
 //     EventSystem: UnityEngine.EventSystems.EventSystem
-// A component is a type's short or full name, found over the loaded assemblies. Root objects are placeholders, as
+//     Main Camera #MainCamera: Camera
+// A name may end with "#Tag", the object's tag. A component is a type's short or full name, found over the loaded assemblies. Root objects are placeholders, as
 // prefabs are: their serialized reference fields get blank placeholders before Awake.
 using System;
 using System.Collections.Generic;
@@ -109,7 +110,9 @@ namespace UnityEngine.StandIn
             foreach (var root in Table.First(e => e.Key == name).Value)
             {
                 int colon = root.IndexOf(':');
-                var go = new GameObject((colon < 0 ? root : root.Substring(0, colon)).Trim());
+                var names = (colon < 0 ? root : root.Substring(0, colon)).Split('#');
+                var go = new GameObject(names[0].Trim());
+                if (names.Length > 1) go.tag = names[1].Trim();
                 go.m_ActiveSelf = false;
                 go.m_IsPlaceholder = true;
                 Assets.AddComponents(go, colon < 0 ? null : root.Substring(colon + 1));
