@@ -1,4 +1,3 @@
-using GameWorld;
 using UnityEngine;
 
 /// <summary>
@@ -28,14 +27,14 @@ public class BathHandler : FarmFacilityHandler, ICameraLerpHandler
         }
     }
 
-    private TorbenoNormalCamera torbenoCamera;
-    private TorbenoNormalCamera TorbenoCamera
+    private DonkuNormalCamera torbenoCamera;
+    private DonkuNormalCamera TorbenoCamera
     {
         get
         {
             if (!torbenoCamera && GameWorld)
             {
-                torbenoCamera = GameWorld.mainCamera.GetComponent<TorbenoNormalCamera>();
+                torbenoCamera = GameWorld.mainCamera.GetComponent<DonkuNormalCamera>();
             }
             return torbenoCamera;
         }

@@ -50,7 +50,7 @@ public class DonkuNormalCamera : MonoBehaviour, ICameraLerpHandler
     private void Awake()
     {
         // Registering in Awake means CameraLerp has this handler before any Start runs.
-        GetComponent<CameraLerp>().RegisterHandler(CameraLerp.ViewState.MainCamera, this);
+        GetComponent<CameraLerp>().RegisterHandler((int)GameWorld.GameMode.kGameModeCloseUp, this);
 
         McAppController controller = McAppController.instance;
         controller.OnVRModeChanged += ToggleGyroscope;

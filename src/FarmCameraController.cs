@@ -126,7 +126,7 @@ public class FarmCameraController : MonoBehaviour, ICameraLerpHandler
         {
             Debug.LogWarning("Raycast Camera Not Found!");
         }
-        GetComponent<CameraLerp>().RegisterHandler((int)CameraLerp.HandlerTypes.Farm, this);
+        GetComponent<CameraLerp>().RegisterHandler((int)GameWorld.GameMode.kGameModeFarm, this);
         // Create-mode drags zoom back out to this starting distance.
         defaultDistance = distance;
     }

@@ -265,7 +265,7 @@ public class MainCameraOrientationHandler : MonoBehaviour
     private bool ChangeRotationByTarget(bool update)
     {
         // no raycast when in field
-        if (mainGameScene.Mode != DonkuUIController.GameMode.MainFarm)
+        if (GameWorld.Instance.CurGameMode != GameWorld.GameMode.kGameModeFarm)
         {
             // Outside MainFarm, every faded collider is queued to be restored to full opacity.
             if (blockingInstances.Count > 0)

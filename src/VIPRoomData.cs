@@ -311,7 +311,7 @@ public class VIPRoomData : ICollection<KeyValuePair<int, int[]>>, IDictionary<in
         }
 
         if (roomIds.HasDuplicatedItems()) {
-            UnityEngine.Debug.LogErrorFormat("Duplicated items found: {0}", string.Join(", ", roomIds.AllDuplicatedItems().Select(Convert.ToString).ToArray()));
+            UnityEngine.Debug.LogErrorFormat("Duplicated items found: {0}", string.Join(", ", roomIds.AllDuplicatedItems().Select(id => Convert.ToString(id)).ToArray()));
             return;
         }
 

@@ -235,7 +235,7 @@ namespace Builder
                 StartDrag(id);
             }
             else
-                createdItems.Add(templateId);
+                createdItems.Add(templateId, 1);
 
             return instance;
         }
@@ -297,7 +297,7 @@ namespace Builder
             {
                 createMode = false;
                 // The template is counted once, when create mode ends here.
-                createdItems.Add(SelectedInstance.Template.Id);
+                createdItems.Add(SelectedInstance.Template.Id, 1);
             }
 
             Save();

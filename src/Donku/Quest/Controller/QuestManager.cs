@@ -442,7 +442,7 @@ namespace Donku.Quest.Controller
 								{
 									hideCallBack();
 									
-									((FarmFacilityHandler)GameWorld.Instance.farm.FindInstance(conn.Itemid).Handler).Interact();	
+									((FarmFacilityHandler)GameWorld.Instance.farm.FindInstance(conn.Itemid).Handler).Interact(0);	
 
 								}
 							}
@@ -582,7 +582,7 @@ namespace Donku.Quest.Controller
 				{
 					hideCallBack();
 					
-					((FarmGrowablePlaceholder)GameWorld.Instance.farm.FindInstance(903).Handler).Interact();	
+					((FarmGrowablePlaceholder)GameWorld.Instance.farm.FindInstance(903).Handler).Interact(0);	
 
 				}
 			}
@@ -710,7 +710,7 @@ namespace Donku.Quest.Controller
 				{
    					hideCallBack();
 					
-					((FarmGrowablePlaceholder)GameWorld.Instance.farm.FindInstance(903).Handler).Interact();	
+					((FarmGrowablePlaceholder)GameWorld.Instance.farm.FindInstance(903).Handler).Interact(0);	
 
 				}
 			}
