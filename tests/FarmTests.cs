@@ -1,0 +1,126 @@
+#if FARM_TESTS // The farm needs McAppController, PlayerData and the drop types to compile; enable once those have landed.
+using System;
+using System.Reflection;
+using Builder;
+using UnityEngine;
+using Xunit;
+
+// The farm as GameWorld drives it: buying and placing items on the grid, its overlap and path
+// rules, the saved layout and the water amount.
+public class FarmTests
+{
+    static readonly Lazy<PlayerData> Player = new Lazy<PlayerData>(() =>
+    {
+        DBAccess.Instance.updateLocalDB();
+        StaticDataManager.Instance.initData();
+        new GameObject("Scheduler").AddComponent<McScheduler>();
+        PlayerDataManager.Instance.createNewData();
+        PlayerDataManager.Instance.PlayerData.createNewPetData(2);
+        return PlayerDataManager.Instance.PlayerData;
+    });
+
+    // The serialized fields the farm's prefab would give; the layout comes from PlayerData.
+    // beforeAwake stands for GameWorld's Awake, which may run first.
+    static FarmManager Farm(Action<FarmManager> beforeAwake = null)
+    {
+        var go = new GameObject("Farm");
+        go.SetActive(false);
+        var farm = go.AddComponent<FarmManager>();
+        Set(farm, "farmItemBasePrefab", Resources.Load<GameObject>("Prefab/FarmItemInstance"));
+        Set(farm, "rayCastCamera", new GameObject("Camera", typeof(Camera)).AddComponent<RaycastColliderCamera>());
+        Set(farm, "gridParent", new GameObject("Grid").transform);
+        Set(farm, "gridPrefab", Resources.Load<GameObject>("Prefab/MeshRenderer"));
+        Set(farm, "width", 6);
+        Set(farm, "height", 6);
+        Set(farm, "templateList", new[] { Template(30, 2, 2), Template(34, 1, 1), Template(50, 1, 1), Template(40, 1, 8) });
+        beforeAwake?.Invoke(farm);
+        go.SetActive(true);
+        return farm;
+    }
+
+    static FarmItemTemplate Template(int id, int width, int depth)
+    {
+        var template = ScriptableObject.CreateInstance<FarmItemTemplate>();
+        Set(template, "id", id);
+        Set(template, "width", width);
+        Set(template, "depth", depth);
+        Set(template, "isMovable", true);
+        Set(template, "buildingPrefab", new GameObject("Content", typeof(BoxCollider)));
+        return template;
+    }
+
+    static void Set(object target, string field, object value)
+    {
+        for (var t = target.GetType(); ; t = t.BaseType)
+        {
+            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            if (f != null) { f.SetValue(target, value); return; }
+        }
+    }
+
+    static FarmManager NewFarm()
+    {
+        Player.Value.FarmData = null;
+        return Farm();
+    }
+
+    [Fact]
+    public void ABoughtFacilityIsPlacedWhereItFitsAndPaidOnConfirm()
+    {
+        var farm = NewFarm();
+        var money = Player.Value.Money;
+        farm.Create(30);
+        Assert.False(farm.CanApply);
+        farm.SelectedInstance.SetPosition(2, 2);
+        Assert.True(farm.CanApply);
+        farm.Apply(true);
+        Assert.Equal(money - 200, Player.Value.Money);
+        Assert.True(farm.hasFacility(30) && farm.SelectItem(-1));
+
+        farm.Create(30);
+        farm.SelectedInstance.SetPosition(3, 3);
+        Assert.False(farm.CanApply);
+        farm.Remove();
+        Assert.Equal(money - 200, Player.Value.Money);
+        Assert.Equal(1, farm.CountItem(30));
+        Assert.False(farm.reachMaxFacility(30));
+    }
+
+    [Fact]
+    public void AnItemAcrossTheFarmCutsThePath()
+    {
+        var farm = NewFarm();
+        var from = new Vector3(0.5f, 0, 0.5f);
+        var to = new Coordinate2D(5, 0);
+        Assert.NotNull(farm.FindPath(from, to, to));
+        farm.Create(40, 3, 3, 0);
+        Assert.Null(farm.FindPath(from, to, to));
+    }
+
+    [Fact]
+    public void TheLayoutAndTheExtensionsAreSavedAndLoaded()
+    {
+        var farm = NewFarm();
+        farm.Create(40, 3, 2, 1);
+        farm.Create(804);
+        Assert.Equal(new Coordinate2D(12, 12), farm.FarmSize);
+
+        var loaded = Farm(f => f.Create(801));
+        var item = loaded.FindInstance(40);
+        Assert.Equal(new[] { 3, 2, 1 }, new[] { item.X, item.Y, item.Quadrant });
+        Assert.True(loaded.HasItem(801) && loaded.HasItem(804) && !loaded.HasOverlapped(new Coordinate2D(9, 9)));
+    }
+
+    [Fact]
+    public void WaterIsTheTowersCapacityLessTheGrowingCrops()
+    {
+        var farm = NewFarm();
+        farm.Create(34, 0, 0, 0);
+        farm.Create(50, 1, 0, 0);
+        farm.Create(50, 2, 0, 0);
+        farm.UpdateWaterAmount();
+        Assert.Equal(5, Player.Value.MaxWater);
+        Assert.Equal(3, Player.Value.Water);
+    }
+}
+#endif
