@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 // The farm as GameWorld drives it: buying and placing items on the grid, its overlap and path
-// rules, the saved layout and the water amount.
+// rules, the saved layout, and planting with the water the towers give.
 public class FarmTests
 {
     static readonly Lazy<PlayerData> Player = new Lazy<PlayerData>(() =>
@@ -32,20 +32,20 @@ public class FarmTests
         Set(farm, "gridPrefab", Resources.Load<GameObject>("Prefab/MeshRenderer"));
         Set(farm, "width", 6);
         Set(farm, "height", 6);
-        Set(farm, "templateList", new[] { Template(30, 2, 2), Template(34, 1, 1), Template(50, 1, 1), Template(40, 1, 8) });
+        Set(farm, "templateList", new[] { Template(30, 2, 2), Template(34, 1, 1), Template(40, 1, 8), Template(903, 1, 1, "FarmGrowablePlaceholder"), Template(50, 1, 1, "FarmGrowable") });
         beforeAwake?.Invoke(farm);
         go.SetActive(true);
         return farm;
     }
 
-    static FarmItemTemplate Template(int id, int width, int depth)
+    static FarmItemTemplate Template(int id, int width, int depth, string handler = null)
     {
         var template = ScriptableObject.CreateInstance<FarmItemTemplate>();
         Set(template, "id", id);
         Set(template, "width", width);
         Set(template, "depth", depth);
         Set(template, "isMovable", true);
-        Set(template, "buildingPrefab", new GameObject("Content", typeof(BoxCollider)));
+        Set(template, "buildingPrefab", handler == null ? new GameObject("Content", typeof(BoxCollider)) : Resources.Load<GameObject>("Prefab/" + handler));
         return template;
     }
 
@@ -77,13 +77,15 @@ public class FarmTests
         Assert.Equal(money - 200, Player.Value.Money);
         Assert.True(farm.hasFacility(30) && farm.SelectItem(-1));
 
+        Assert.False(farm.reachMaxFacility(30));
+
         farm.Create(30);
         farm.SelectedInstance.SetPosition(3, 3);
         Assert.False(farm.CanApply);
-        farm.Remove();
-        Assert.Equal(money - 200, Player.Value.Money);
-        Assert.Equal(1, farm.CountItem(30));
-        Assert.False(farm.reachMaxFacility(30));
+        farm.SelectedInstance.SetPosition(4, 4);
+        farm.Apply(true);
+        Assert.Equal(money - 400, Player.Value.Money);
+        Assert.True(farm.reachMaxFacility(30));
     }
 
     [Fact]
@@ -112,15 +114,16 @@ public class FarmTests
     }
 
     [Fact]
-    public void WaterIsTheTowersCapacityLessTheGrowingCrops()
+    public void PlantingACropOnAPlotTakesWaterThatTheTowersGive()
     {
         var farm = NewFarm();
         farm.Create(34, 0, 0, 0);
-        farm.Create(50, 1, 0, 0);
-        farm.Create(50, 2, 0, 0);
+        farm.Create(903, 2, 2, 0);
         farm.UpdateWaterAmount();
-        Assert.Equal(5, Player.Value.MaxWater);
-        Assert.Equal(3, Player.Value.Water);
+        Assert.Equal(5, Player.Value.Water);
+        Assert.True(((FarmGrowablePlaceholder)farm.FindInstance(903).Handler).SpawnFarm(50));
+        Assert.Equal(4, Player.Value.Water);
+        Assert.True(farm.HasItem(50) && !farm.HasItem(903));
     }
 }
 #endif
