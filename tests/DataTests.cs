@@ -1,4 +1,3 @@
-#if DATA_TESTS // StaticDataManager needs the studio framework to compile; enable once it has landed.
 using System;
 using System.Linq;
 using Donku.Quest.Controller;
@@ -9,8 +8,7 @@ public class DataTests
 {
     static readonly Lazy<StaticDataManager> Data = new Lazy<StaticDataManager>(() =>
     {
-        DBAccess.Instance.updateLocalDB();
-        StaticDataManager.Instance.initData();
+        TestWorld.Boot();
         return StaticDataManager.Instance;
     });
 
@@ -48,4 +46,3 @@ public class DataTests
         Assert.Equal(1, ((Donku.Quest.Model.DonkuQuest)quests.getQuestV2(1)).Id);
     }
 }
-#endif

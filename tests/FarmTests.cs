@@ -1,4 +1,3 @@
-#if FARM_TESTS // The farm needs McAppController, PlayerData and the drop types to compile; enable once those have landed.
 using System;
 using System.Reflection;
 using Builder;
@@ -11,11 +10,9 @@ public class FarmTests
 {
     static readonly Lazy<PlayerData> Player = new Lazy<PlayerData>(() =>
     {
-        DBAccess.Instance.updateLocalDB();
-        StaticDataManager.Instance.initData();
-        new GameObject("Scheduler").AddComponent<McScheduler>();
+        TestWorld.Boot();
         PlayerDataManager.Instance.createNewData();
-        PlayerDataManager.Instance.PlayerData.createNewPetData(2);
+        PlayerDataManager.Instance.PlayerData.createNewPetData(201);
         return PlayerDataManager.Instance.PlayerData;
     });
 
@@ -126,4 +123,3 @@ public class FarmTests
         Assert.True(farm.HasItem(50) && !farm.HasItem(903));
     }
 }
-#endif

@@ -1,4 +1,3 @@
-#if SERVICE_JOB_TESTS // The screens these tests go through need the farm types to compile; enable once they have landed.
 using System;
 using System.Linq;
 using Soomla.Store;
@@ -9,28 +8,6 @@ using Xunit;
 // The game's services as the screens use them: sign-in offline, purchases, the music game.
 public class ServiceJobTests
 {
-    static bool booted;
-
-    static void Boot()
-    {
-        if (booted)
-            return;
-        booted = true;
-        DBAccess.Instance.updateLocalDB();
-        Scenes.Register("MainMenuScene", "Title: MainMenuScene");
-        var app = new GameObject("App");
-        app.SetActive(false);
-        app.AddComponent<FensalixLibs>();
-        app.AddComponent<SEManager>();
-        app.AddComponent<BGMManager>();
-        app.AddComponent<McScheduler>();
-        app.AddComponent<McAppController>().enabled = false;
-        app.SetActive(true);
-        // As when the boot's asset list has loaded: the app's setup, then the title screen.
-        AAssetBundleController.Instance.loadAssetList(string.Empty, string.Empty, true);
-        Player.RunSeconds(2.1f);
-    }
-
     static void RunUntil(Func<bool> done)
     {
         for (int i = 0; i < 500 && !done(); i++)
@@ -43,7 +20,7 @@ public class ServiceJobTests
     [Fact]
     public void TitleStartOfflineForAPlayerWithoutAPetAsksForTheProfile()
     {
-        Boot();
+        TestWorld.Boot();
         PlayerDataManager.Instance.createNewData();
         SceneManager.Instance.replaceScene("MainMenuScene");
         Player.RunSeconds(1f);
@@ -56,7 +33,7 @@ public class ServiceJobTests
     [Fact]
     public void AGemPackIsGrantedOnlyWhenBillingReportsItPaid()
     {
-        Boot();
+        TestWorld.Boot();
         PlayerDataManager.Instance.createNewData();
         var shop = (IapHUD)HUDController.Instance.pushHUD("IapHUD", true);
         shop.SetUiMode(IapHUD.UiMode.Gems);
@@ -74,7 +51,7 @@ public class ServiceJobTests
     [Fact]
     public void AMusicRunScoresThePressedNoteAndRecordsTheBestWhenItEnds()
     {
-        Boot();
+        TestWorld.Boot();
         PlayerDataManager.Instance.createNewData();
         PlayerDataManager.Instance.PlayerData.createNewPetData(201);
         MiniGameDataMgr.Instance.SelectedSongIdx = 0;
@@ -93,4 +70,3 @@ public class ServiceJobTests
         Assert.False(LoginHandler.pauseSync);
     }
 }
-#endif
