@@ -65,4 +65,43 @@ public class FrameworkTests
         Assert.Equal("test/hello", LanguageMgr.getText("test/hello"));
         Assert.Equal(LanguageMgr.LanguageType.LANG_SC, (LanguageMgr.LanguageType)PlayerPrefs.GetInt("language"));
     }
+
+    public class DataScene : FENSALIXScene
+    {
+        public static Dictionary<string, object> last;
+        public override void onSceneLoaded(Dictionary<string, object> data) { last = data; }
+    }
+
+    [Fact]
+    public void BackSceneReopensThePreviousSceneWithItsData()
+    {
+        Scenes.Register("SceneA", "A: FrameworkTests+DataScene");
+        Scenes.Register("SceneB", "B: FrameworkTests+DataScene");
+        var data = new Dictionary<string, object> { { "from", "farm" } };
+        SceneManager.Instance.replaceScene("SceneA", data);
+        Player.RunFrame();
+        SceneManager.Instance.replaceScene("SceneB");
+        Player.RunFrame();
+        Assert.Null(DataScene.last);
+        SceneManager.Instance.backScene();
+        Player.RunFrame();
+        Assert.Equal("SceneA", SceneManager.Instance.getCurrentScene());
+        Assert.Same(data, DataScene.last);
+    }
+
+    [Fact]
+    public void AnAlertOpensAndClosesOnATapOfItsButton()
+    {
+        TestWorld.Boot();
+        int pressed = -1;
+        var hud = HUDController.createHUD("", "Sure?", HUD.HUDType.kTrueFalse);
+        hud.OnAlertButtonDidClickEvent += (h, button) => pressed = button;
+        hud.push(true);
+        Player.RunSeconds(1f);
+        Assert.Same(hud, HUDController.Instance.findHUD<DonkuHUD>());
+        Assert.True(Commands.Execute("tap BtnYes"));
+        Player.RunSeconds(1f);
+        Assert.Equal(1, pressed);
+        Assert.Null(HUDController.Instance.findHUD<DonkuHUD>());
+    }
 }

@@ -1,10 +1,24 @@
+using System;
+using System.IO;
 using UnityEngine;
 using UnityEngine.StandIn;
 
-// The one world the tests share: the boot object as the boot scene holds it, set up once the way the boot
-// does after its asset list has loaded (McAppController's own setup loads the static data, then the title).
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method)] sealed class ModuleInitializerAttribute : Attribute { }
+}
+
+// The one world the tests share, booted once the way the boot scene starts the game: offline, from the
+// database packaged in Resources and the cached asset list, on to the title screen.
 static class TestWorld
 {
+    // Each run starts on a fresh data folder, as a new install does.
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void FreshDataFolder()
+    {
+        Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+    }
+
     static bool booted;
 
     public static void Boot()
@@ -12,17 +26,10 @@ static class TestWorld
         if (booted)
             return;
         booted = true;
-        DBAccess.Instance.updateLocalDB();
+        Scenes.Register("Boot", "App: McAppController, FensalixLibs, SEManager, BGMManager, McScheduler");
         Scenes.Register("MainMenuScene", "Title: MainMenuScene");
-        var app = new GameObject("App");
-        app.SetActive(false);
-        app.AddComponent<FensalixLibs>();
-        app.AddComponent<SEManager>();
-        app.AddComponent<BGMManager>();
-        app.AddComponent<McScheduler>();
-        app.AddComponent<McAppController>().enabled = false;
-        app.SetActive(true);
-        AAssetBundleController.Instance.loadAssetList(string.Empty, string.Empty, true);
-        Player.RunSeconds(2.1f);
+        AAssetBundleController.Instance.CachedSetting.save("CachedBuildList", "font");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
+        Player.RunSeconds(2.5f);
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: AssetBundle. A bundle file is plain text, one asset a line:
 // "name" (a blank asset of the asked type), "name: Comp1, Comp2" (a prefab carrying these components) or
 // "name = text" (a text asset with that text); "#" starts a comment. Any other bytes make a bundle that
-// answers every name with a blank placeholder.
+// answers every name with a blank placeholder (no text asset: data is real or absent).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,7 +62,7 @@ namespace UnityEngine
         public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
         public Object LoadAsset(string name, Type type)
         {
-            if (m_Entries == null) return Assets.Placeholder(this.name + "/" + name, type);
+            if (m_Entries == null) return type == typeof(TextAsset) ? null : Assets.Placeholder(this.name + "/" + name, type);
             var e = m_Entries.FirstOrDefault(x => Matches(x, name));
             return e == null ? null : Asset(e, type);
         }

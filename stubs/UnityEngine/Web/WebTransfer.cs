@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: the transfer under WWW and UnityWebRequest. Real: HTTP through HttpWebRequest
-// on a worker thread and file:// from disk; the end of a transfer is observed at the start of a frame.
+// on a worker thread and file:// from disk. The next frame waits for the end of the transfers under way (up to
+// 10 s of real time), so on the stand-in's clock a transfer lasts one frame.
 // Setting UNITY_HOST_MAP ("host=http://127.0.0.1:8080;other.host=http://127.0.0.1:8081/prefix") points each
 // host the code names at this machine; a host with no entry fails as it would offline (localhost is reachable).
 using System;
@@ -44,6 +45,12 @@ namespace UnityEngine
         static void Poll()
         {
             WebTransfer[] finished;
+            var until = DateTime.UtcNow.AddSeconds(10);
+            while (DateTime.UtcNow < until)
+            {
+                lock (s_Pending) if (s_Pending.All(t => t.m_Finished)) break;
+                Thread.Sleep(1);
+            }
             lock (s_Pending) { finished = s_Pending.Where(t => t.m_Finished).ToArray(); s_Pending.RemoveAll(t => t.m_Finished); }
             foreach (var t in finished)
             {
