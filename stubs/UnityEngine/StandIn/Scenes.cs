@@ -125,11 +125,10 @@ namespace UnityEngine.StandIn
                 Time.LevelLoaded();
             }
             else Player.CurrentSceneHandle = active;
+            // As in Unity, every object of the scene is active before the first Awake runs.
+            foreach (var go in made) go.m_ActiveSelf = true;
             foreach (var go in made)
-            {
-                go.m_ActiveSelf = true;
                 if (!go.m_Destroyed) Lifecycle.Activate(go);
-            }
             SceneManager.RaiseLoaded(new Scene(handle), mode);
         }
     }
