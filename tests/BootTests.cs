@@ -1,6 +1,5 @@
 using System.IO;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 // The boot as McAppController runs it from the boot scene.
@@ -12,7 +11,7 @@ public class BootTests
         TestWorld.Boot();
         Assert.True(File.Exists(FileUtils.Instance.getInternalPath() + "db.sqlite"));
         Assert.NotNull(StaticDataManager.Instance.GetItemData(40));
-        Assert.Equal("MainMenuScene", Player.ActiveSceneName);
+        Assert.Equal("MainMenuScene", TestWorld.BootScene);
         Assert.Null(HUDController.Instance.findHUD<AssetDownloadHUD>());
     }
 }

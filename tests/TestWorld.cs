@@ -20,6 +20,8 @@ static class TestWorld
     }
 
     static bool booted;
+    // The scene the boot ended on (later tests move on to other scenes).
+    public static string BootScene;
 
     public static void Boot()
     {
@@ -31,5 +33,6 @@ static class TestWorld
         AAssetBundleController.Instance.CachedSetting.save("CachedBuildList", "font");
         UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
         Player.RunSeconds(2.5f);
+        BootScene = Player.ActiveSceneName;
     }
 }
