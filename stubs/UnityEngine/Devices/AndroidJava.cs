@@ -46,7 +46,7 @@ namespace UnityEngine.StandIn
             { "com.unity3d.player.UnityPlayer.isProviderEnabled", true },
         };
 
-        // Sets the answer of a member, e.g. Set("com.valletix.donku.runner.DonkuStepCounterHelper._getStepsJNI", 1200).
+        // Sets the answer of a member, e.g. Set("com.example.StepCounter._getStepsJNI", 1200).
         public static void Set(string key, object value) { s_Values[key] = value; }
     }
 }
