@@ -8,15 +8,6 @@ using Xunit;
 // The game's services as the screens use them: sign-in offline, purchases, the music game.
 public class ServiceJobTests
 {
-    static void RunUntil(Func<bool> done)
-    {
-        for (int i = 0; i < 500 && !done(); i++)
-        {
-            Player.RunFrame();
-            System.Threading.Thread.Sleep(1);
-        }
-    }
-
     [Fact]
     public void TitleStartOfflineForAPlayerWithoutAPetAsksForTheProfile()
     {
@@ -25,7 +16,7 @@ public class ServiceJobTests
         SceneManager.Instance.replaceScene("MainMenuScene");
         Player.RunSeconds(1f);
         Assert.True(Commands.Execute("tap BtnStartParent"));
-        RunUntil(() => HUDController.Instance.findHUD<PlayerProfileHUD>() != null);
+        TestWorld.RunUntil(() => HUDController.Instance.findHUD<PlayerProfileHUD>() != null);
         Assert.NotNull(HUDController.Instance.findHUD<PlayerProfileHUD>());
         Assert.False(LoginHandler.onlineMode);
     }
@@ -65,7 +56,7 @@ public class ServiceJobTests
         scene.checkTouching(note.transform.position, 0, TouchState.StartTouch);
         Assert.Equal(1, MusicGameLogicMgr.Instance.Score);
         Assert.True(LoginHandler.pauseSync);
-        RunUntil(() => !MusicGameLogicMgr.Instance.isProcessing());
+        TestWorld.RunUntil(() => !MusicGameLogicMgr.Instance.isProcessing());
         Assert.Equal(1, PlayerDataManager.Instance.PlayerData.GetMusicGameData(1).BestScore);
         Assert.False(LoginHandler.pauseSync);
     }

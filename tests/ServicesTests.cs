@@ -11,15 +11,6 @@ using Xunit;
 // Downloads, files, the asset list and the clock that the boot and the save data rest on.
 public class ServicesTests
 {
-    static void RunUntil(Func<bool> done)
-    {
-        for (int i = 0; i < 1000 && !done(); i++)
-        {
-            Player.RunFrame();
-            System.Threading.Thread.Sleep(1);
-        }
-    }
-
     static string TempDir()
     {
         string dir = Path.Combine(Path.GetTempPath(), "fw2-" + Guid.NewGuid().ToString("N"));
@@ -40,7 +31,7 @@ public class ServicesTests
         DownloadHandler.Instance.addDownloadTask(op("missing.json"));
         DownloadHandler.Instance.Get(new DownloadOperation("http://missing.invalid/version.json",
             t => outcomes.Add("host:ok"), t => outcomes.Add("host:fail"), t => { }));
-        RunUntil(() => outcomes.Count >= 3);
+        TestWorld.RunUntil(() => outcomes.Count >= 3);
         Player.RunSeconds(0.5f);
         Assert.Equal(new[] { "host:fail", "missing.json:fail", "version.json:{\"version\":2}" }, outcomes.OrderBy(o => o).ToArray());
     }
@@ -62,7 +53,7 @@ public class ServicesTests
         manager.OnAssetBundleDownloadFinishedEvent += onFinished;
         var controller = AAssetBundleController.Instance;
         controller.loadAssetList("font\r\nscenes/farm\r\nmissing\r\n", url, true);
-        RunUntil(() => finished != null);
+        TestWorld.RunUntil(() => finished != null);
         manager.OnAssetBundleDownloadProgessEvent -= onProgress;
         manager.OnAssetBundleDownloadFinishedEvent -= onFinished;
 

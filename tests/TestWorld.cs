@@ -35,4 +35,11 @@ static class TestWorld
         Player.RunSeconds(2.5f);
         BootScene = Player.ActiveSceneName;
     }
+
+    // Runs frames until the condition holds (at most 1000).
+    public static void RunUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 1000 && !done(); i++)
+            Player.RunFrame();
+    }
 }
