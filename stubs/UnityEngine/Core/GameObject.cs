@@ -108,6 +108,7 @@ namespace UnityEngine
                     if (req != null && GetComponent(req) == null && !req.IsAbstract) AddComponent(req);
             var c = (Component)Activator.CreateInstance(componentType, true);
             Attach(c);
+            if (m_IsPlaceholder) Cloner.FillComponent?.Invoke(c);
             Lifecycle.Added(c);
             return c;
         }

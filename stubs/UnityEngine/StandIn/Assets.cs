@@ -30,7 +30,11 @@ namespace UnityEngine.StandIn
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
         static string s_Root;
 
-        static Assets() { Cloner.FillPlaceholder = FillObject; }
+        static Assets()
+        {
+            Cloner.FillPlaceholder = FillObject;
+            Cloner.FillComponent = c => { if (c.GetType().Assembly != typeof(Object).Assembly) FillFields(c, c.gameObject, 1); };
+        }
 
         // Setting UNITY_RESOURCES_PATH, else the folder "Resources" found walking up from the program's folder.
         internal static string ResourcesRoot

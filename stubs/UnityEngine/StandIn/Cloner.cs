@@ -12,6 +12,8 @@ namespace UnityEngine.StandIn
     {
         // Set by the asset stand-in: fills the reference fields of a placeholder prefab's copy.
         internal static Action<GameObject> FillPlaceholder;
+        // Set by the asset stand-in: fills a component added to a placeholder object, before its Awake.
+        internal static Action<Component> FillComponent;
 
         internal static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
         {
