@@ -104,4 +104,22 @@ public class FrameworkTests
         Assert.Equal(1, pressed);
         Assert.Null(HUDController.Instance.findHUD<DonkuHUD>());
     }
+
+    [Fact]
+    public void AlertsShowOneAtATimeAndTheNewestQueuedComesNext()
+    {
+        TestWorld.Boot();
+        var first = HUDController.createHUD("", "First", HUD.HUDType.kConfirm);
+        first.push(true);
+        var older = HUDController.createHUD("", "Older", HUD.HUDType.kConfirm);
+        older.push();
+        var newer = HUDController.createHUD("", "Newer", HUD.HUDType.kConfirm);
+        newer.push();
+        Assert.Same(first, HUDController.Instance.findHUD<DonkuHUD>());
+        first.dismiss();
+        Assert.Same(newer, HUDController.Instance.findHUD<DonkuHUD>());
+        newer.dismiss();
+        Assert.Same(older, HUDController.Instance.findHUD<DonkuHUD>());
+        older.dismiss();
+    }
 }
