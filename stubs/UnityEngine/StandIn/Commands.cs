@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the typed commands (a line each) that stand for the player's finger, the
 // device's sensors and the app's life: wait, tap, touch, drag, type, show, pause, resume, quit, location,
-// gyro; other stand-ins add theirs with Register. Output goes to standard output (or Output).
+// gyro, android (KEY VALUE: what an AndroidJava member answers); other stand-ins add theirs with Register. Output goes to standard output (or Output).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -36,6 +36,17 @@ namespace UnityEngine.StandIn
             Register("quit", a => Player.Quit());
             Register("location", a => LocationService.SetFix(F(a, 0), F(a, 1)));
             Register("gyro", a => Input.gyro.attitude = new Quaternion(F(a, 0), F(a, 1), F(a, 2), F(a, 3)));
+            Register("android", a => AndroidJava.Set(a[0], Value(string.Join(" ", a.Skip(1)))));
+        }
+
+        // A device answer as typed: true/false, a whole number, a number, else text.
+        static object Value(string v)
+        {
+            bool b; int i; float f;
+            if (bool.TryParse(v, out b)) return b;
+            if (int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out i)) return i;
+            if (float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) return f;
+            return v;
         }
 
         public static void Register(string name, Action<string[]> run) { s_Commands[name] = run; }
