@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 
 namespace UnityEngine.StandIn
@@ -26,12 +25,11 @@ namespace UnityEngine.StandIn
 
         static void Apply(object target, Dictionary<string, object> data)
         {
-            for (var t = target.GetType(); t != null && t != typeof(object) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    object v;
-                    if (!f.IsNotSerialized && data.TryGetValue(f.Name, out v)) f.SetValue(target, Convert(v, f.FieldType));
-                }
+            foreach (var f in Assets.Fields(target.GetType()))
+            {
+                object v;
+                if (!f.IsNotSerialized && data.TryGetValue(f.Name, out v)) f.SetValue(target, Convert(v, f.FieldType));
+            }
         }
 
         static object Convert(object v, Type type)

@@ -137,7 +137,7 @@ namespace UnityEngine.StandIn
                 // A part that refers to the object it belongs to: the prefab's reference is that component.
                 for (var t = host.transform; t != null; t = t.m_Parent)
                 {
-                    var own = t.m_GameObject.m_Components.FirstOrDefault(c => type.IsInstanceOfType(c) && c != self);
+                    var own = t.m_GameObject.m_Components.FirstOrDefault(c => type.IsInstanceOfType(c) && !ReferenceEquals(c, self));
                     if (own != null) return own;
                 }
             }
@@ -208,10 +208,7 @@ namespace UnityEngine.StandIn
         // The fields Unity serializes: public or [SerializeField], of the game's (not the engine's) types.
         static IEnumerable<FieldInfo> Serialized(Type type)
         {
-            for (var t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsNotSerialized && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
-                        yield return f;
+            return Fields(type).Where(f => !f.IsNotSerialized && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)));
         }
 
         // A prefab is a UI one (its root a RectTransform) when its components are UI ones or hold UI parts.
@@ -220,7 +217,8 @@ namespace UnityEngine.StandIn
             Func<Type, bool> ui = t => t.Namespace == "UnityEngine.UI" || t.Name == "RectTransform";
             return go.m_Components.Any(c => ui(c.GetType()) || Fields(c.GetType()).Any(f => ui(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType)));
         }
-        static IEnumerable<FieldInfo> Fields(Type type)
+        // Every instance field of the game's types in a type's hierarchy.
+        internal static IEnumerable<FieldInfo> Fields(Type type)
         {
             for (var t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) yield return f;
