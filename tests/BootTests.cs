@@ -15,3 +15,23 @@ public class BootTests
         Assert.Null(HUDController.Instance.findHUD<AssetDownloadHUD>());
     }
 }
+
+// Entering the farm as the game does after the hatch: the scene table's MainGameScene with the pet's bundle.
+public class FarmEntryTests
+{
+    [Fact]
+    public void ThePetSpawnsAndTheWorldLeavesCloseUpForTheFarm()
+    {
+        TestWorld.Boot();
+        TestWorld.UseSceneTable();
+        TestWorld.LoadBundles("pet_212");
+        PlayerDataManager.Instance.createNewData();
+        PlayerDataManager.Instance.PlayerData.createNewPetData(212);
+        SceneManager.Instance.replaceScene("MainGameScene");
+        TestWorld.RunUntil(() => GameWorld.Instance != null && GameWorld.Instance.CurGameMode == GameWorld.GameMode.kGameModeFarm);
+        Assert.Equal(GameWorld.GameMode.kGameModeFarm, GameWorld.Instance.CurGameMode);
+        Assert.Same(Camera.main, GameWorld.Instance.mainCamera);
+        Assert.NotNull(GameWorld.Instance.Pet);
+        Assert.True(GameWorld.Instance.Pet.GetComponent<DonkuCommonBehavior>().enabled);
+    }
+}

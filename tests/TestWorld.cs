@@ -36,6 +36,28 @@ static class TestWorld
         BootScene = Player.ActiveSceneName;
     }
 
+    // The repository's folder, found walking up from the tests' folder.
+    public static string Repo(string path)
+    {
+        var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+        while (!File.Exists(Path.Combine(d.FullName, "start/scenes.txt")))
+            d = d.Parent;
+        return Path.Combine(d.FullName, path);
+    }
+
+    // The start's scene table, for tests that open the game's own scenes.
+    public static void UseSceneTable()
+    {
+        Scenes.LoadTable(Repo("start/scenes.txt"));
+    }
+
+    // Fetches bundles from the asset host's files, as the boot does from the host.
+    public static void LoadBundles(params string[] names)
+    {
+        AAssetBundleController.Instance.loadAssetList(string.Join("\n", names), new Uri(Repo("stubs/asset-server/Donku/v1.7/android/")).AbsoluteUri, false);
+        Player.RunSeconds(0.2f);
+    }
+
     // Runs frames until the condition holds (at most 1000).
     public static void RunUntil(Func<bool> done)
     {

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// A button with one click callback; while not enabled, clicks are ignored.
 /// </summary>
-public class UICustomButtonBase : MonoBehaviour, IPointerClickHandler
+public class UICustomButtonBase : MonoBehaviour, IPointerClickHandler, IPointerDownHandler
 {
     public delegate void OnClick();
 
@@ -36,6 +36,11 @@ public class UICustomButtonBase : MonoBehaviour, IPointerClickHandler
     public void SetOnClickCallback(OnClick callback)
     {
         onClick = callback;
+    }
+
+    // The press is the button's, not a parent's that takes presses.
+    public void OnPointerDown(PointerEventData eventData)
+    {
     }
 
     public void OnPointerClick(PointerEventData eventData)

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: AssetBundle. A bundle file is plain text, one asset a line:
-// "name" (a blank asset of the asked type), "name: Comp1, Comp2" (a prefab carrying these components) or
+// "name" (a blank asset of the asked type), "name: Comp1, Comp2" (a prefab carrying these components, its children
+// on the indented lines below, as in the scene table) or
 // "name = text" (a text asset with that text); "#" starts a comment. Any other bytes make a bundle that
 // answers every name with a blank placeholder (no text asset: data is real or absent).
 using System;
@@ -25,6 +26,7 @@ namespace UnityEngine
             {
                 var line = raw.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
+                if (char.IsWhiteSpace(raw[0]) && b.m_Entries.Count > 0) { b.m_Entries[b.m_Entries.Count - 1].components += "\n" + line; continue; }
                 int eq = line.IndexOf('='), colon = line.IndexOf(':');
                 int cut = eq >= 0 && (colon < 0 || eq < colon) ? eq : colon;
                 var e = new Entry { name = (cut < 0 ? line : line.Substring(0, cut)).Trim() };

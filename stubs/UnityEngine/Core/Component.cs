@@ -24,7 +24,9 @@ namespace UnityEngine
         Component Placeholder(Type type)
         {
             if (!m_GameObject.m_IsPlaceholder || type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type)) return null;
-            return m_GameObject.AddComponent(type);
+            var c = m_GameObject.AddComponent(type);
+            StandIn.Assets.MadeOnDemand(c);
+            return c;
         }
         public Component GetComponent(string type) { return m_GameObject.m_Components.FirstOrDefault(c => Live(c) && c.GetType().Name == type); }
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }

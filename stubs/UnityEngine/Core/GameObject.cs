@@ -174,8 +174,8 @@ namespace UnityEngine
             if (activeInHierarchy) Lifecycle.Deactivate(this);
             foreach (var ch in m_Transform.m_Children.ToArray()) ch.m_GameObject.DestroyNow();
             foreach (var c in m_Components.ToArray()) Lifecycle.Destroyed(c);
-            foreach (var c in m_Components) c.m_Destroyed = true;
             if (m_Transform.m_Parent != null) m_Transform.m_Parent.m_Children.Remove(m_Transform);
+            foreach (var c in m_Components) c.m_Destroyed = true;
             m_Transform.m_Parent = null;
             s_All.Remove(this);
             m_Destroyed = true;

@@ -21,9 +21,10 @@ namespace UnityEngine
             return v == null ? default(T) : v is T ? (T)v : (T)Convert.ChangeType(v, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
         }
 
-        public void Call(string methodName, params object[] args) { }
+        // A call with no answer is logged, as the device would be seen doing it.
+        public void Call(string methodName, params object[] args) { Debug.Log("[AndroidJava] " + m_Class + "." + methodName + "(" + string.Join(", ", args) + ")"); }
         public T Call<T>(string methodName, params object[] args) { return Answer<T>(methodName); }
-        public void CallStatic(string methodName, params object[] args) { }
+        public void CallStatic(string methodName, params object[] args) { Call(methodName, args); }
         public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(methodName); }
         public T GetStatic<T>(string fieldName) { return Answer<T>(fieldName); }
         public void Dispose() { }

@@ -93,7 +93,10 @@ namespace UnityEngine
     // The engine's default capsule: radius 0.5, height 2, along y.
     public class CapsuleCollider : Collider
     {
-        internal override Bounds LocalBox { get { return new Bounds(Vector3.zero, new Vector3(1f, 2f, 1f)); } }
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        internal override Bounds LocalBox { get { return new Bounds(center, new Vector3(2f * radius, Mathf.Max(height, 2f * radius), 2f * radius)); } }
     }
 
     public class Collision

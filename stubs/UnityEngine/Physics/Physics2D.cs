@@ -54,6 +54,12 @@ namespace UnityEngine
         internal override Vector2 LocalSize { get { return Vector2.one * 2f * radius; } }
     }
 
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = Vector2.one;
+        internal override Vector2 LocalSize { get { return size; } }
+    }
+
     public class Collision2D
     {
         internal Collision2D(Collider2D other, Vector2 relativeVelocity) { collider = other; this.relativeVelocity = relativeVelocity; }

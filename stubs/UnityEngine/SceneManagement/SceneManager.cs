@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: SceneManager and Scene. Real: scenes come from the scene table
 // (StandIn/Scenes.cs); LoadScene switches at the end of the frame, as in Unity.
+using System;
 using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.StandIn;
@@ -32,7 +33,12 @@ namespace UnityEngine.SceneManagement
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
-        internal static void RaiseLoaded(Scene s, LoadSceneMode m) { sceneLoaded?.Invoke(s, m); }
+        // Each handler runs on its own; what one throws is logged, as the engine does.
+        internal static void RaiseLoaded(Scene s, LoadSceneMode m)
+        {
+            foreach (var h in sceneLoaded?.GetInvocationList() ?? new Delegate[0])
+                try { ((UnityAction<Scene, LoadSceneMode>)h)(s, m); } catch (Exception e) { Debug.LogException(e); }
+        }
         internal static void RaiseUnloaded(Scene s) { sceneUnloaded?.Invoke(s); }
 
         public static Scene GetActiveScene() { return new Scene(Player.CurrentSceneHandle); }

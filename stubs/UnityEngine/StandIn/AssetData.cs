@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 
 namespace UnityEngine.StandIn
@@ -23,41 +24,75 @@ namespace UnityEngine.StandIn
             return so;
         }
 
-        static void Apply(object target, Dictionary<string, object> data)
+        // Sets a component's values from JSON text; find gives a referenced object by its path.
+        internal static void Set(object target, string json, Func<string, GameObject> find)
         {
-            foreach (var f in Assets.Fields(target.GetType()))
+            Apply(target, (Dictionary<string, object>)new Parser(json).Value(), find);
+        }
+
+        // The values go to the fields of that name (the game's types), else to the properties (the engine's).
+        static void Apply(object target, Dictionary<string, object> data, Func<string, GameObject> find = null)
+        {
+            var type = target.GetType();
+            foreach (var pair in data)
             {
-                object v;
-                if (!f.IsNotSerialized && data.TryGetValue(f.Name, out v)) f.SetValue(target, Convert(v, f.FieldType));
+                var f = Assets.Fields(type).FirstOrDefault(x => x.Name == pair.Key && !x.IsNotSerialized);
+                var p = f != null ? null : type.GetProperty(pair.Key, BindingFlags.Instance | BindingFlags.Public);
+                if (f != null) f.SetValue(target, Convert(pair.Value, f.FieldType, find));
+                else if (p != null && p.CanWrite) p.SetValue(target, Convert(pair.Value, p.PropertyType, find), null);
+                else Debug.LogWarning("No field " + pair.Key + " on " + type.Name);
             }
         }
 
-        static object Convert(object v, Type type)
+        static object Convert(object v, Type type, Func<string, GameObject> find = null)
         {
             if (v == null) return null;
             if (type.IsEnum) return v is string ? Enum.Parse(type, (string)v) : Enum.ToObject(type, System.Convert.ToInt64(v, CultureInfo.InvariantCulture));
-            if (typeof(Object).IsAssignableFrom(type)) return Resources.Load((string)v, type);
+            if (typeof(Object).IsAssignableFrom(type))
+            {
+                var go = find == null ? null : find((string)v);
+                if (go == null) return Resources.Load((string)v, type);
+                return type == typeof(GameObject) ? go : (object)go.m_Components.FirstOrDefault(type.IsInstanceOfType);
+            }
+            var list = v as List<object>;
+            if (list != null && type.IsValueType && !type.IsPrimitive)
+                return Activator.CreateInstance(type, list.Select(x => (object)System.Convert.ToSingle(x, CultureInfo.InvariantCulture)).ToArray());
             if (type.IsArray)
             {
-                var list = (List<object>)v;
                 var a = Array.CreateInstance(type.GetElementType(), list.Count);
-                for (int i = 0; i < list.Count; i++) a.SetValue(Convert(list[i], type.GetElementType()), i);
+                for (int i = 0; i < list.Count; i++) a.SetValue(Convert(list[i], type.GetElementType(), find), i);
                 return a;
             }
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var l = (IList)Activator.CreateInstance(type);
-                foreach (var e in (List<object>)v) l.Add(Convert(e, type.GetGenericArguments()[0]));
+                foreach (var e in list) l.Add(Convert(e, type.GetGenericArguments()[0], find));
                 return l;
             }
             var d = v as Dictionary<string, object>;
             if (d != null)
             {
                 object o = Activator.CreateInstance(type, true);
-                Apply(o, d);
+                Apply(o, d, find);
                 return o;
             }
             return System.Convert.ChangeType(v, type, CultureInfo.InvariantCulture);
+        }
+
+        // A list split at its top-level commas (not those inside braces, brackets or quotes).
+        internal static IEnumerable<string> SplitTop(string s)
+        {
+            int depth = 0, start = 0;
+            bool quoted = false;
+            for (int i = 0; i < s.Length; i++)
+            {
+                char c = s[i];
+                if (c == '"' && (i == 0 || s[i - 1] != '\\')) quoted = !quoted;
+                else if (!quoted && (c == '{' || c == '[')) depth++;
+                else if (!quoted && (c == '}' || c == ']')) depth--;
+                else if (!quoted && depth == 0 && c == ',') { yield return s.Substring(start, i - start); start = i + 1; }
+            }
+            yield return s.Substring(start);
         }
 
         sealed class Parser

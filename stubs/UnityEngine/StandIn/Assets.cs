@@ -10,7 +10,7 @@ namespace UnityEngine.StandIn
 {
     internal static class Assets
     {
-        // Prefabs whose component is not named by the path's last segment. A key ending in "/" covers a folder;
+        // Prefabs whose component is not named by the path's last segment, and what a prefab holds (Build). A key ending in "/" covers a folder;
         // bundle assets are keyed "bundle/asset"; trailing digits of a name are dropped when looking up.
         static readonly Dictionary<string, string> s_Prefabs = new Dictionary<string, string>
         {
@@ -22,6 +22,7 @@ namespace UnityEngine.StandIn
             { "Prefab/Layer/MainGame/FishLayer", "FishingLayer" },
             { "Prefab/Layer/MainGame/GrowFarmLayer", "GrowLayer" },
             { "Prefab/food", "ItemCollisionHandler, Rigidbody, SpriteRenderer" },
+            { "Prefab/HUD/DonkuProfileHUDNew", "DonkuProfileHUDNew\nBg/Container/EvolutionInfo/Individuality/imgChart/chart: UnityEngine.UI.Extensions.UIPolygon {\"VerticesDistances\": [0, 0, 0, 0, 0, 0]}" },
             { "Prefab/GameIdle/", "RectTransform" },
             { "tutorial_loading/", "RectTransform" },
             { "fragments/", "FragmentInstance" },
@@ -33,7 +34,33 @@ namespace UnityEngine.StandIn
         static Assets()
         {
             Cloner.FillPlaceholder = FillObject;
-            Cloner.FillComponent = c => { if (c.GetType().Assembly != typeof(Object).Assembly) FillFields(c, c.gameObject, 1); };
+            Cloner.FillComponent = c =>
+            {
+                var r = c as Renderer;
+                if (r != null && r.m_Materials.Length == 0) r.m_Materials = new[] { new Material((Shader)null) { name = c.name } };
+                if (c.GetType().Assembly == typeof(Object).Assembly) return;
+                var before = c.transform.m_Children.ToList();
+                FillFields(c, c.gameObject, 1);
+                // The parts made for its fields wake as any object of the scene does.
+                foreach (var t in c.transform.m_Children.Except(before).ToList())
+                    if (t.gameObject.activeInHierarchy) Lifecycle.Activate(t.gameObject);
+            };
+        }
+
+        // A part that the code asks a placeholder for: a picture takes no touches unless the object is a control; a
+        // second toggle under one parent joins the first in a group where one is on.
+        internal static void MadeOnDemand(Component c)
+        {
+            var g = c as UI.Graphic;
+            if (g != null && !c.gameObject.m_Components.OfType<UI.Selectable>().Any()) g.raycastTarget = false;
+            var toggle = c as UI.Toggle;
+            var parent = c.transform.parent;
+            var first = toggle == null || parent == null ? null : parent.m_Children.Select(t => t.m_GameObject.m_Components.OfType<UI.Toggle>().FirstOrDefault()).FirstOrDefault(t => t != null && t != toggle);
+            if (first == null) return;
+            var group = first.group ?? parent.gameObject.m_Components.OfType<UI.ToggleGroup>().FirstOrDefault() ?? parent.gameObject.AddComponent<UI.ToggleGroup>();
+            toggle.isOn = false;
+            toggle.group = group;
+            if (first.group == null) first.group = group;
         }
 
         // Setting UNITY_RESOURCES_PATH, else the folder "Resources" found walking up from the program's folder.
@@ -114,14 +141,75 @@ namespace UnityEngine.StandIn
             return s_Types[name] = all.FirstOrDefault(x => x.FullName == name) ?? all.FirstOrDefault(x => x.Name == name && typeof(Object).IsAssignableFrom(x));
         }
 
-        // Adds the named components ("A, B") to the object.
-        internal static void AddComponents(GameObject go, string components)
+        // What a scene or a prefab holds, in one syntax (the scene table, the prefab table, asset bundle lines): the object's
+        // components, "Component, !Component, Component {\"field\": value}" ("!" starts it disabled; the JSON sets fields or
+        // properties), then its children, a line each, "Child/Path #Tag @Layer: components". A reference value is a path
+        // (a scene root and below it, or below the prefab), else a Resources path; [x, y, z] makes a vector, rect or colour.
+        // Makes the children and adds the components; the values wait for Finish, when every object of the scene is made.
+        internal static void Build(GameObject go, string spec, List<GameObject> made, List<KeyValuePair<Component, string>> values)
         {
-            foreach (var n in (components ?? "").Split(',').Select(s => s.Trim()).Where(s => s.Length > 0))
+            var lines = (spec ?? "").Split('\n');
+            made.Add(go);
+            AddComponents(go, lines[0], values);
+            foreach (var line in lines.Skip(1).Select(l => l.Trim()).Where(l => l.Length > 0))
             {
+                string components;
+                var child = Header(line, n => Child(go.transform, n, made), out components);
+                AddComponents(child, components, values);
+            }
+        }
+
+        // "Name #Tag @Layer: components": the object that make(Name) gives, with its tag and layer; the components after the colon.
+        internal static GameObject Header(string line, Func<string, GameObject> make, out string components)
+        {
+            int colon = line.IndexOf(':'), cut = line.IndexOfAny(new[] { '#', '@' });
+            var head = colon < 0 ? line : line.Substring(0, colon);
+            components = colon < 0 ? null : line.Substring(colon + 1);
+            if (cut > head.Length) cut = -1;
+            var go = make((cut < 0 ? head : head.Substring(0, cut)).Trim());
+            foreach (var part in (cut < 0 ? "" : head.Substring(cut)).Split(' ').Where(p => p.Length > 1))
+                if (part[0] == '#') go.tag = part.Substring(1); else if (part[0] == '@') go.layer = int.Parse(part.Substring(1));
+            return go;
+        }
+
+        static GameObject Child(Transform t, string path, List<GameObject> made)
+        {
+            foreach (var n in path.Split('/'))
+            {
+                var next = t.m_Children.FirstOrDefault(c => c.name == n);
+                if (next == null)
+                {
+                    var go = new GameObject(n);
+                    if (t.GetType() != typeof(Transform)) go.AddComponent(t.GetType());
+                    go.transform.SetParentSilently(t);
+                    made.Add(go);
+                    next = go.transform;
+                }
+                t = next;
+            }
+            return t.gameObject;
+        }
+
+        // The made objects become placeholders with their values set (find gives an object by path) and blanks in the rest.
+        internal static void Finish(List<GameObject> made, List<KeyValuePair<Component, string>> values, Func<string, GameObject> find, int depth = 0)
+        {
+            foreach (var v in values) AssetData.Set(v.Key, v.Value, find);
+            foreach (var go in made) go.m_IsPlaceholder = true;
+            foreach (var go in made) FillObject(go, depth);
+        }
+
+        // Adds the components named in a list ("A, !B, C {...}") to the object; their JSON values go to values.
+        static void AddComponents(GameObject go, string components, List<KeyValuePair<Component, string>> values)
+        {
+            foreach (var item in AssetData.SplitTop(components ?? "").Select(s => s.Trim()).Where(s => s.Length > 0))
+            {
+                int brace = item.IndexOf('{');
+                var n = (brace < 0 ? item : item.Substring(0, brace)).Trim().TrimStart('!');
                 var t = FindType(n);
-                if (t == null || !typeof(Component).IsAssignableFrom(t) || t.IsAbstract) Debug.LogWarning("No component type " + n + " for " + go.name);
-                else if (go.GetComponent(t) == null) go.AddComponent(t);
+                if (t == null || !typeof(Component).IsAssignableFrom(t) || t.IsAbstract) { Debug.LogWarning("No component type " + n + " for " + go.name); continue; }
+                var c = go.m_Components.FirstOrDefault(x => x.GetType() == t) ?? go.AddComponent(t);
+                if (item.StartsWith("!")) c.GetType().GetProperty("enabled").SetValue(c, false, null);
+                if (brace >= 0) values.Add(new KeyValuePair<Component, string>(c, item.Substring(brace)));
             }
         }
 
@@ -145,19 +233,20 @@ namespace UnityEngine.StandIn
             {
                 if (type.IsAbstract && components == null || host != null && depth > 3) return null;
                 var go = host == null ? GameObject.NewAsset(name) : new GameObject(name);
-                go.m_IsPlaceholder = true;
                 if (host != null)
                 {
                     go.m_ActiveSelf = false;
                     if (host.transform.GetType() != typeof(Transform)) go.AddComponent(host.transform.GetType());
                     go.transform.SetParentSilently(host.transform);
                 }
-                AddComponents(go, components);
-                if (type != typeof(GameObject) && !type.IsAbstract && go.GetComponent(type) == null) go.AddComponent(type);
+                var made = new List<GameObject>();
+                var values = new List<KeyValuePair<Component, string>>();
+                Build(go, components, made, values);
+                if (type != typeof(GameObject) && !type.IsAbstract && go.m_Components.All(x => !type.IsInstanceOfType(x))) go.AddComponent(type);
                 var rect = FindType("UnityEngine.RectTransform");
                 if (host == null && rect != null && IsUi(go)) go.AddComponent(rect);
                 var c = type == typeof(GameObject) ? null : go.GetComponent(type);
-                FillObject(go, depth + 1);
+                Finish(made, values, p => p.Length == 0 ? go : go.transform.FindExisting(p)?.gameObject, depth + 1);
                 go.m_ActiveSelf = true;
                 return type == typeof(GameObject) ? (object)go : c;
             }

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine: the typed commands (a line each) that stand for the player's finger, the
-// device's sensors and the app's life: wait, tap, touch, drag, type, show, pause, resume, quit, location,
-// gyro, android (KEY VALUE: what an AndroidJava member answers); other stand-ins add theirs with Register. Output goes to standard output (or Output).
+// device's sensors and the app's life: wait, tap (NAME, or NAME#N for the Nth of that name), hold NAME SECONDS,
+// touch, drag, type (an input field's text, a dropdown's option, a slider's value), show, pause, resume, quit,
+// location, gyro, android (KEY VALUE: what an AndroidJava member answers), message OBJECT METHOD [ARG] (what the
+// phone's side sends with UnitySendMessage); other stand-ins add theirs with Register. Output goes to standard output (or Output).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -26,7 +28,9 @@ namespace UnityEngine.StandIn
         {
             Input.Ensure();
             Register("wait", a => Player.RunSeconds(F(a, 0)));
-            Register("tap", a => Tap(string.Join(" ", a)));
+            Register("tap", a => Tap(string.Join(" ", a), 0f));
+            Register("hold", a => Tap(string.Join(" ", a.Take(a.Length - 1)), F(a, a.Length - 1)));
+            Register("message", a => Message(a[0], a[1], a.Length > 2 ? string.Join(" ", a.Skip(2)) : null));
             Register("touch", a => Stroke(new Vector2(F(a, 0), F(a, 1)), new Vector2(F(a, 0), F(a, 1)), 0f));
             Register("drag", a => Stroke(new Vector2(F(a, 0), F(a, 1)), new Vector2(F(a, 2), F(a, 3)), F(a, 4)));
             Register("type", a => Type(a[0], string.Join(" ", a.Skip(1))));
@@ -59,8 +63,14 @@ namespace UnityEngine.StandIn
             Action<string[]> run;
             if (!s_Commands.TryGetValue(words[0], out run)) return Error("unknown command " + words[0]);
             try { run(words.Skip(1).ToArray()); return true; }
-            catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException) { return Error("bad arguments: " + line.Trim()); }
-            catch (Exception e) { return Error(words[0] + ": " + e.Message); }
+            catch (Exception e) when ((e is IndexOutOfRangeException || e is FormatException) && Own(e)) { return Error("bad arguments: " + line.Trim()); }
+            catch (Exception e) { Debug.LogException(e); return Error(words[0] + ": " + e.Message); }
+        }
+
+        // Thrown while the command read its words, not by the game.
+        static bool Own(Exception e)
+        {
+            return new System.Diagnostics.StackTrace(e).GetFrames().All(f => f.GetMethod().DeclaringType.FullName.StartsWith("System") || f.GetMethod().DeclaringType.FullName.StartsWith(typeof(Commands).FullName));
         }
 
         static bool Error(string message) { Out.WriteLine("error: " + message); return false; }
@@ -93,13 +103,21 @@ namespace UnityEngine.StandIn
             Player.RunFrame();
         }
 
-        static void Tap(string name)
+        // A press on the object, released after the seconds given.
+        static void Tap(string name, float seconds)
         {
             var go = Find(name);
             if (go == null) { Error("no active object " + name); return; }
             PointerInput.s_Forced[0] = go;
-            try { Stroke(ScreenPoint(go), ScreenPoint(go), 0f); }
+            try { Stroke(ScreenPoint(go), ScreenPoint(go), seconds); }
             finally { PointerInput.s_Forced.Remove(0); }
+        }
+
+        static void Message(string name, string method, string arg)
+        {
+            var go = GameObject.Find(name);
+            if (go == null) { Error("no active object " + name); return; }
+            go.SendMessage(method, arg);
         }
 
         // A UI element's rect centre on screen; else the centre of the object's collider (or its position) seen by the main camera.
@@ -119,9 +137,11 @@ namespace UnityEngine.StandIn
         static void Type(string name, string text)
         {
             var go = Find(name);
-            var field = go == null ? null : go.GetComponentInChildren<InputField>();
-            var drop = go == null ? null : go.GetComponentInChildren<Dropdown>();
-            if (field != null) { field.text = text; field.onEndEdit.Invoke(text); }
+            var drop = go == null ? null : go.GetComponentsInChildren<Dropdown>().FirstOrDefault();
+            var slider = go == null ? null : go.GetComponentsInChildren<Slider>().FirstOrDefault();
+            var field = go == null || drop != null || slider != null ? null : go.GetComponentInChildren<InputField>();
+            if (slider != null) slider.value = float.Parse(text, CultureInfo.InvariantCulture);
+            else if (field != null) { field.text = text; field.onEndEdit.Invoke(text); }
             else if (drop != null)
             {
                 int i = drop.options.FindIndex(o => o.text == text);
@@ -137,12 +157,26 @@ namespace UnityEngine.StandIn
             return string.Join("/", parts);
         }
 
-        // By name or path (a path may start anywhere); interactive objects first, then the newest.
+        // By name or path (a path may start anywhere); interactive objects first, then the newest. NAME#N is the Nth
+        // (from 1) of the objects of that name in the order `show` lists them.
         internal static GameObject Find(string name)
         {
             name = name.TrimStart('/');
-            return GameObject.s_All.Where(g => !g.m_Destroyed && g.activeInHierarchy && (g.name == name || PathOf(g) == name || PathOf(g).EndsWith("/" + name)))
+            int hash = name.LastIndexOf('#'), n;
+            Func<GameObject, bool> match = g => g.name == name || PathOf(g) == name || PathOf(g).EndsWith("/" + name);
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n))
+            {
+                name = name.Substring(0, hash);
+                return OnScreen().Select(t => t.gameObject).Where(match).Skip(n - 1).FirstOrDefault();
+            }
+            return GameObject.s_All.Where(g => !g.m_Destroyed && g.activeInHierarchy && match(g))
                 .Reverse().OrderBy(g => Kind(g) == null ? 1 : 0).FirstOrDefault();
+        }
+
+        static IEnumerable<Transform> OnScreen()
+        {
+            return GameObject.s_All.Where(g => !g.m_Destroyed && g.transform.parent == null && g.activeInHierarchy).ToList()
+                .SelectMany(root => root.transform.SelfAndDescendants(false));
         }
 
         static bool On(Component c) { return !c.m_Destroyed && (!(c is Behaviour) || ((Behaviour)c).enabled); }
@@ -180,13 +214,12 @@ namespace UnityEngine.StandIn
         {
             Out.WriteLine("scene: " + Player.ActiveSceneName);
             if (OpenHuds != null) foreach (var h in OpenHuds()) Out.WriteLine("hud: " + h);
-            foreach (var root in GameObject.s_All.Where(g => !g.m_Destroyed && g.transform.parent == null && g.activeInHierarchy).ToList())
-                foreach (var t in root.transform.SelfAndDescendants(false))
-                {
-                    string kind = Kind(t.gameObject), texts = string.Join(" ", Texts(t.gameObject));
-                    if (kind != null || texts.Length > 0)
-                        Out.WriteLine(PathOf(t.gameObject) + (kind == null ? "" : " [" + kind + "]") + (texts.Length == 0 ? "" : " " + texts));
-                }
+            foreach (var t in OnScreen())
+            {
+                string kind = Kind(t.gameObject), texts = string.Join(" ", Texts(t.gameObject));
+                if (kind != null || texts.Length > 0)
+                    Out.WriteLine(PathOf(t.gameObject) + (kind == null ? "" : " [" + kind + "]") + (texts.Length == 0 ? "" : " " + texts));
+            }
         }
     }
 }

@@ -9,6 +9,10 @@ namespace UnityEngine.StandIn
     {
         // Seconds a frame lasts (setting UNITY_FRAME_STEP, default 0.02).
         public static readonly float FrameStep = ParseStep(Environment.GetEnvironmentVariable("UNITY_FRAME_STEP"));
+        // Setting UNITY_WALL_CLOCK=1: frames run at the wall clock's pace, so that code reading the device's clock
+        // (DateTime.UtcNow) sees as much time pass as the engine's clock.
+        static readonly bool s_WallClock = Environment.GetEnvironmentVariable("UNITY_WALL_CLOCK") == "1";
+        static readonly System.Diagnostics.Stopwatch s_Clock = System.Diagnostics.Stopwatch.StartNew();
         internal static int CurrentSceneHandle;
         // The scene loaded last, set by the scene manager and printed by `show`.
         public static string ActiveSceneName { get; internal set; } = "";
@@ -36,6 +40,8 @@ namespace UnityEngine.StandIn
         public static void RunFrame()
         {
             Time.Advance(FrameStep);
+            double ahead = Time.realtimeSinceStartup - s_Clock.Elapsed.TotalSeconds;
+            if (s_WallClock && ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time)
             {
                 Time.BeginFixed();

@@ -6,8 +6,11 @@
 //     App: McAppController, FensalixLibs, SEManager, BGMManager
 //     EventSystem: UnityEngine.EventSystems.EventSystem
 //     Main Camera #MainCamera: Camera
-// A name may end with "#Tag", the object's tag. A component is a type's short or full name, found over the loaded assemblies. Root objects are placeholders, as
-// prefabs are: their serialized reference fields get blank placeholders before Awake.
+// A name may be followed by "#Tag" and "@Layer". A component is a type's short or full name, found over the loaded
+// assemblies, "!" before it starts it disabled and JSON after it sets its values; indented lines below a root are its
+// children (Assets.Build: the same syntax as the prefab table and bundle lines). A value may name another root of the
+// scene, or a child by path. Root objects are placeholders, as prefabs are: their serialized reference fields that the
+// table leaves empty get blank placeholders before Awake.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,6 +53,7 @@ namespace UnityEngine.StandIn
             {
                 var line = raw.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
+                if (char.IsWhiteSpace(raw[0]) && roots.Count > 0) { roots[roots.Count - 1] += "\n" + line; continue; }
                 if (!line.StartsWith("[")) { roots.Add(line); continue; }
                 if (scene != null) Register(scene, roots.ToArray());
                 scene = line.Trim('[', ']').Trim();
@@ -107,18 +111,22 @@ namespace UnityEngine.StandIn
             s_Loaded[handle] = new Loaded { name = name, buildIndex = Table.FindIndex(e => e.Key == name) };
             Player.CurrentSceneHandle = handle;
             var made = new List<GameObject>();
+            var all = new List<GameObject>();
+            var values = new List<KeyValuePair<Component, string>>();
             foreach (var root in Table.First(e => e.Key == name).Value)
             {
-                int colon = root.IndexOf(':');
-                var names = (colon < 0 ? root : root.Substring(0, colon)).Split('#');
-                var go = new GameObject(names[0].Trim());
-                if (names.Length > 1) go.tag = names[1].Trim();
+                string spec;
+                var go = Assets.Header(root.Split('\n')[0], n => new GameObject(n), out spec);
                 go.m_ActiveSelf = false;
-                go.m_IsPlaceholder = true;
-                Assets.AddComponents(go, colon < 0 ? null : root.Substring(colon + 1));
-                Assets.FillObject(go);
+                Assets.Build(go, spec + root.Substring(root.Split('\n')[0].Length), all, values);
                 made.Add(go);
             }
+            Assets.Finish(all, values, p =>
+            {
+                int slash = p.IndexOf('/');
+                var root = made.FirstOrDefault(g => g.name == (slash < 0 ? p : p.Substring(0, slash)));
+                return root == null || slash < 0 ? root : root.transform.FindExisting(p.Substring(slash + 1))?.gameObject;
+            });
             if (mode == LoadSceneMode.Single)
             {
                 Player.ActiveSceneName = name;

@@ -18,7 +18,10 @@ namespace UnityEngine.UI
 
         public Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
-        public virtual Material material { get; set; }
+        static Material s_DefaultMaterial;
+        Material m_Material;
+        // Unset, the default UI material, as the engine gives.
+        public virtual Material material { get { return m_Material ?? (s_DefaultMaterial = s_DefaultMaterial ?? new Material((Shader)null) { name = "Default UI Material" }); } set { m_Material = value; } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         internal Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
         public virtual void SetAllDirty() { }

@@ -83,12 +83,15 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
         float m_Value;
+        public float minValue { get; set; }
+        public float maxValue { get; set; } = 1f;
+        public bool wholeNumbers { get; set; }
         public float value
         {
             get { return m_Value; }
             set
             {
-                float v = Mathf.Clamp01(value);
+                float v = Mathf.Clamp(wholeNumbers ? Mathf.Round(value) : value, minValue, maxValue);
                 if (v == m_Value) return;
                 m_Value = v;
                 onValueChanged.Invoke(v);
@@ -103,7 +106,7 @@ namespace UnityEngine.UI
             var canvas = GetComponentInParent<Canvas>();
             Vector2 local;
             if (RectTransformUtility.ScreenPointToLocalPointInRectangle(rt, e.position, canvas == null ? null : canvas.rootCanvas.EventCamera, out local))
-                value = (local.x - rt.rect.x) / rt.rect.width;
+                value = minValue + (maxValue - minValue) * (local.x - rt.rect.x) / rt.rect.width;
         }
         public override void OnPointerDown(PointerEventData eventData) { Follow(eventData); }
         public void OnDrag(PointerEventData eventData) { Follow(eventData); }
