@@ -113,9 +113,9 @@ public class HUDController : MonoBehaviour, IHUDEventReceiver
     public HUD pushHUD(HUD v, bool show = false)
     {
         alertQueue.Add(v);
-        // With show false, the pop-up waits until some other pop-up is dismissed, because
-        // onHUDDismiss calls showHUD.
-        if (show)
+        // With show false, the pop-up waits while another is on screen, until that one is
+        // dismissed, because onHUDDismiss calls showHUD.
+        if (show || alerts.Count == 0)
         {
             showHUD();
         }

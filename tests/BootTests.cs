@@ -1,5 +1,6 @@
 using System.IO;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 // The boot as McAppController runs it from the boot scene.
@@ -16,15 +17,15 @@ public class BootTests
     }
 }
 
-// Entering the farm as the game does after the hatch: the scene table's MainGameScene with the pet's bundle.
+// Entering the farm as the game does after the hatch: the scene table's MainGameScene with the farm's and the pet's bundles.
 public class FarmEntryTests
 {
     [Fact]
-    public void ThePetSpawnsAndTheWorldLeavesCloseUpForTheFarm()
+    public void ThePetSpawnsOnTheFloorOfAFarmWithItsFacilitiesAndTheWorldLeavesCloseUpForTheFarm()
     {
         TestWorld.Boot();
         TestWorld.UseSceneTable();
-        TestWorld.LoadBundles("pet_212");
+        TestWorld.LoadBundles("farm", "pet_212");
         PlayerDataManager.Instance.createNewData();
         PlayerDataManager.Instance.PlayerData.createNewPetData(212);
         SceneManager.Instance.replaceScene("MainGameScene");
@@ -33,5 +34,8 @@ public class FarmEntryTests
         Assert.Same(Camera.main, GameWorld.Instance.mainCamera);
         Assert.NotNull(GameWorld.Instance.Pet);
         Assert.True(GameWorld.Instance.Pet.GetComponent<DonkuCommonBehavior>().enabled);
+        Assert.True(GameWorld.Instance.farm.HasItem(902) && GameWorld.Instance.farm.FindInstance(67).Handler is BathHandler);
+        Player.RunSeconds(2f);
+        Assert.InRange(GameWorld.Instance.Pet.transform.position.y, -0.1f, 0.1f);
     }
 }

@@ -4,8 +4,9 @@ using Builder;
 using UnityEngine;
 using Xunit;
 
-// The farm as GameWorld drives it: buying and placing items on the grid, its overlap and path
-// rules, the saved layout, and planting with the water the towers give.
+// The farm as GameWorld drives it, on the templates of the asset host's farm bundle: buying and
+// placing items on the grid, its overlap and path rules, the saved layout, and planting with the
+// water the towers give.
 public class FarmTests
 {
     static readonly Lazy<PlayerData> Player = new Lazy<PlayerData>(() =>
@@ -16,10 +17,11 @@ public class FarmTests
         return PlayerDataManager.Instance.PlayerData;
     });
 
-    // The serialized fields the farm's prefab would give; the layout comes from PlayerData.
-    // beforeAwake stands for GameWorld's Awake, which may run first.
+    // The serialized fields the farm's scene gives; the templates come from the asset host's farm
+    // bundle and the layout from PlayerData. beforeAwake stands for GameWorld's Awake, which may run first.
     static FarmManager Farm(Action<FarmManager> beforeAwake = null)
     {
+        TestWorld.LoadBundles("farm");
         var go = new GameObject("Farm");
         go.SetActive(false);
         var farm = go.AddComponent<FarmManager>();
@@ -29,21 +31,9 @@ public class FarmTests
         Set(farm, "gridPrefab", Resources.Load<GameObject>("Prefab/MeshRenderer"));
         Set(farm, "width", 6);
         Set(farm, "height", 6);
-        Set(farm, "templateList", new[] { Template(30, 2, 2), Template(34, 1, 1), Template(40, 1, 8), Template(903, 1, 1, "FarmGrowablePlaceholder"), Template(50, 1, 1, "FarmGrowable") });
         beforeAwake?.Invoke(farm);
         go.SetActive(true);
         return farm;
-    }
-
-    static FarmItemTemplate Template(int id, int width, int depth, string handler = null)
-    {
-        var template = ScriptableObject.CreateInstance<FarmItemTemplate>();
-        Set(template, "id", id);
-        Set(template, "width", width);
-        Set(template, "depth", depth);
-        Set(template, "isMovable", true);
-        Set(template, "buildingPrefab", handler == null ? new GameObject("Content", typeof(BoxCollider)) : Resources.Load<GameObject>("Prefab/" + handler));
-        return template;
     }
 
     static void Set(object target, string field, object value)
@@ -92,7 +82,8 @@ public class FarmTests
         var from = new Vector3(0.5f, 0, 0.5f);
         var to = new Coordinate2D(5, 0);
         Assert.NotNull(farm.FindPath(from, to, to));
-        farm.Create(40, 3, 3, 0);
+        for (int y = -1; y < 8; y += 2)
+            farm.Create(30, 3, y, 0);
         Assert.Null(farm.FindPath(from, to, to));
     }
 
@@ -100,12 +91,12 @@ public class FarmTests
     public void TheLayoutAndTheExtensionsAreSavedAndLoaded()
     {
         var farm = NewFarm();
-        farm.Create(40, 3, 2, 1);
+        farm.Create(33, 3, 2, 1);
         farm.Create(804);
         Assert.Equal(new Coordinate2D(12, 12), farm.FarmSize);
 
         var loaded = Farm(f => f.Create(801));
-        var item = loaded.FindInstance(40);
+        var item = loaded.FindInstance(33);
         Assert.Equal(new[] { 3, 2, 1 }, new[] { item.X, item.Y, item.Quadrant });
         Assert.True(loaded.HasItem(801) && loaded.HasItem(804) && !loaded.HasOverlapped(new Coordinate2D(9, 9)));
     }

@@ -4,7 +4,8 @@ using UnityEngine;
 
 // Downloads a set of asset bundles one after another through the DownloadHandler queue,
 // reporting progress ("done/total" and 0..1) after each and the finish (with the bundle URL)
-// once every one has ended, also when there are none. A bundle that fails is left out.
+// once every one has ended, also when there are none. A downloaded bundle is kept under bundles/,
+// and a bundle that fails is taken from there; one that was never kept is left out.
 public class AAssetBundleDownloadManager
 {
     static AAssetBundleDownloadManager instance;
@@ -33,12 +34,14 @@ public class AAssetBundleDownloadManager
         };
         if (names.Count == 0)
             next();
+        var files = FileUtils.Instance;
+        files.createDirectory("bundles");
         foreach (string name in names)
         {
-            string bundle = name;
+            string bundle = name, kept = files.getInternalPath() + "bundles/" + name;
             DownloadHandler.Instance.addDownloadTask(new DownloadOperation(bundleUrl + bundle,
-                task => { loaded(bundle, task.Response.Data); next(); },
-                task => next(),
+                task => { files.writeBytes(task.Response.Data, "bundles/" + bundle, string.Empty); loaded(bundle, task.Response.Data); next(); },
+                task => { if (files.isFileExist(kept)) loaded(bundle, files.getFileData(kept)); next(); },
                 task => { }));
         }
     }

@@ -56,7 +56,10 @@ namespace UnityEngine
             if (e.text != null && type.IsAssignableFrom(typeof(TextAsset)))
                 return Assets.Cached(name + "/" + e.name + "=", () => new TextAsset(e.text) { name = Path.GetFileNameWithoutExtension(e.name) });
             if (e.text != null && typeof(ScriptableObject).IsAssignableFrom(type))
-                return Assets.Cached(name + "/" + e.name + "=" + type.Name, () => AssetData.Load(e.text, Path.GetFileNameWithoutExtension(e.name), type));
+            {
+                var data = Assets.Cached(name + "/" + e.name + "=data", () => AssetData.Load(e.text, Path.GetFileNameWithoutExtension(e.name), type, n => LoadAsset(n, typeof(GameObject)) as GameObject));
+                return type.IsInstanceOfType(data) ? data : null;
+            }
             return Assets.Placeholder(name + "/" + Path.GetFileNameWithoutExtension(e.name), type, e.components);
         }
 

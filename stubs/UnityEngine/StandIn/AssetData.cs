@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: the serialized data of a data asset (a ScriptableObject) given as JSON text,
 // field name to value, as a real data file under Resources/ or as an asset bundle entry's text. A reference to
-// another asset is its Resources path; fields the text leaves out get blank values.
+// another asset is its Resources path (or, in a bundle, another asset of the bundle); "$type" names a subclass to make;
+// fields the text leaves out get blank values.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,11 +14,17 @@ namespace UnityEngine.StandIn
 {
     internal static class AssetData
     {
-        internal static Object Load(string text, string name, Type type)
+        // "$type" names the data asset's class where it is a subclass of the asked type; find gives a referenced
+        // object (an asset of the same bundle) by name.
+        internal static Object Load(string text, string name, Type type, Func<string, GameObject> find = null)
         {
+            var data = (Dictionary<string, object>)new Parser(text).Value();
+            object sub;
+            if (data.TryGetValue("$type", out sub) && data.Remove("$type") && type.IsAssignableFrom(Assets.FindType((string)sub) ?? typeof(object)))
+                type = Assets.FindType((string)sub);
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.name = name;
-            Apply(so, (Dictionary<string, object>)new Parser(text).Value());
+            Apply(so, data, find);
             Assets.FillFields(so, null, 1);
             Lifecycle.CallOn(so, "Awake");
             Lifecycle.CallOn(so, "OnEnable");

@@ -21,6 +21,7 @@ namespace UnityEngine.StandIn
             { "Prefab/Layer/MainGame/MilkLayer", "FeedMilkLayer" },
             { "Prefab/Layer/MainGame/FishLayer", "FishingLayer" },
             { "Prefab/Layer/MainGame/GrowFarmLayer", "GrowLayer" },
+            { "Prefab/Layer/MainGame/FarmLayer", "FarmUIManager" },
             { "Prefab/food", "ItemCollisionHandler, Rigidbody, SpriteRenderer" },
             { "Prefab/HUD/DonkuProfileHUDNew", "DonkuProfileHUDNew\nBg/Container/EvolutionInfo/Individuality/imgChart/chart: UnityEngine.UI.Extensions.UIPolygon {\"VerticesDistances\": [0, 0, 0, 0, 0, 0]}" },
             { "Prefab/GameIdle/", "RectTransform" },
@@ -47,12 +48,19 @@ namespace UnityEngine.StandIn
             };
         }
 
-        // A part that the code asks a placeholder for: a picture takes no touches unless the object is a control; a
-        // second toggle under one parent joins the first in a group where one is on.
-        internal static void MadeOnDemand(Component c)
+        // A picture that a placeholder gives takes no touches unless its object is a control: placeholders have no
+        // layout, and would cover what lies under the middle of the screen.
+        static void Untouchable(Component c)
         {
             var g = c as UI.Graphic;
-            if (g != null && !c.gameObject.m_Components.OfType<UI.Selectable>().Any()) g.raycastTarget = false;
+            if (g != null && !c.gameObject.m_Components.Any(x => x is UI.Selectable || x is EventSystems.IEventSystemHandler)) g.raycastTarget = false;
+        }
+
+        // A part that the code asks a placeholder for: a picture as above; a second toggle under one parent joins the
+        // first in a group where one is on.
+        internal static void MadeOnDemand(Component c)
+        {
+            if (!(c is EventSystems.IEventSystemHandler)) Untouchable(c);
             var toggle = c as UI.Toggle;
             var parent = c.transform.parent;
             var first = toggle == null || parent == null ? null : parent.m_Children.Select(t => t.m_GameObject.m_Components.OfType<UI.Toggle>().FirstOrDefault()).FirstOrDefault(t => t != null && t != toggle);
@@ -246,6 +254,7 @@ namespace UnityEngine.StandIn
                 var rect = FindType("UnityEngine.RectTransform");
                 if (host == null && rect != null && IsUi(go)) go.AddComponent(rect);
                 var c = type == typeof(GameObject) ? null : go.GetComponent(type);
+                if (host != null) foreach (var g in go.m_Components.ToArray()) Untouchable(g);
                 Finish(made, values, p => p.Length == 0 ? go : go.transform.FindExisting(p)?.gameObject, depth + 1);
                 go.m_ActiveSelf = true;
                 return type == typeof(GameObject) ? (object)go : c;

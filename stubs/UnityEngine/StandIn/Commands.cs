@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the typed commands (a line each) that stand for the player's finger, the
 // device's sensors and the app's life: wait, tap (NAME, or NAME#N for the Nth of that name), hold NAME SECONDS,
-// touch, drag, type (an input field's text, a dropdown's option, a slider's value), show, pause, resume, quit,
+// touch, drag (from a point or from an object NAME), type (an input field's text, a dropdown's option, a slider's value), show, pause, resume, quit,
 // location, gyro, android (KEY VALUE: what an AndroidJava member answers), message OBJECT METHOD [ARG] (what the
 // phone's side sends with UnitySendMessage); other stand-ins add theirs with Register. Output goes to standard output (or Output).
 using System;
@@ -32,7 +32,7 @@ namespace UnityEngine.StandIn
             Register("hold", a => Tap(string.Join(" ", a.Take(a.Length - 1)), F(a, a.Length - 1)));
             Register("message", a => Message(a[0], a[1], a.Length > 2 ? string.Join(" ", a.Skip(2)) : null));
             Register("touch", a => Stroke(new Vector2(F(a, 0), F(a, 1)), new Vector2(F(a, 0), F(a, 1)), 0f));
-            Register("drag", a => Stroke(new Vector2(F(a, 0), F(a, 1)), new Vector2(F(a, 2), F(a, 3)), F(a, 4)));
+            Register("drag", a => Drag(a));
             Register("type", a => Type(a[0], string.Join(" ", a.Skip(1))));
             Register("show", a => Show());
             Register("pause", a => Player.Pause(true));
@@ -111,6 +111,16 @@ namespace UnityEngine.StandIn
             PointerInput.s_Forced[0] = go;
             try { Stroke(ScreenPoint(go), ScreenPoint(go), seconds); }
             finally { PointerInput.s_Forced.Remove(0); }
+        }
+
+        // drag X1 Y1 X2 Y2 SECONDS, or drag NAME X2 Y2 SECONDS from the point where the object is seen.
+        static void Drag(string[] a)
+        {
+            float x;
+            if (float.TryParse(a[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)) { Stroke(new Vector2(x, F(a, 1)), new Vector2(F(a, 2), F(a, 3)), F(a, 4)); return; }
+            var go = Find(string.Join(" ", a.Take(a.Length - 3)));
+            if (go == null) { Error("no active object " + string.Join(" ", a.Take(a.Length - 3))); return; }
+            Stroke(ScreenPoint(go), new Vector2(F(a, a.Length - 3), F(a, a.Length - 2)), F(a, a.Length - 1));
         }
 
         static void Message(string name, string method, string arg)
