@@ -22,6 +22,7 @@ namespace UnityEngine.StandIn
             { "Prefab/Layer/MainGame/FishLayer", "FishingLayer" },
             { "Prefab/Layer/MainGame/GrowFarmLayer", "GrowLayer" },
             { "Prefab/Layer/MainGame/FarmLayer", "FarmUIManager" },
+            { "Prefab/Layer/MainGame/HomeLayer", "HomeLayer\nMenu: DonkuMenu" },
             { "Prefab/food", "ItemCollisionHandler, Rigidbody, SpriteRenderer" },
             { "Prefab/HUD/DonkuProfileHUDNew", "DonkuProfileHUDNew\nBg/Container/EvolutionInfo/Individuality/imgChart/chart: UnityEngine.UI.Extensions.UIPolygon {\"VerticesDistances\": [0, 0, 0, 0, 0, 0]}" },
             { "Prefab/GameIdle/", "RectTransform" },
