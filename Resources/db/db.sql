@@ -332,7 +332,7 @@ CREATE TABLE CCSprite (name TEXT, relativePath TEXT);
 INSERT INTO CCSprite VALUES ('items', 'images'), ('icons', 'images');
 
 -- Texts by key, in English; the other languages repeat the English text (LanguageMgr does not fall
--- back from an empty text).
+-- back from an empty text), except each language's own name.
 CREATE TABLE Language (id INTEGER PRIMARY KEY, key TEXT, en TEXT, tc TEXT, sc TEXT, jp TEXT);
 INSERT INTO Language (key, en) VALUES
 ('common/alert/yes', 'YES'),
@@ -340,8 +340,8 @@ INSERT INTO Language (key, en) VALUES
 ('common/alert/confirm', 'CONFIRM'),
 ('common/alert/100', 'Please enter your {0}.'),
 ('common/alert/101', 'Please enter a name.'),
-('common/alert/102', 'Please choose your gender.'),
-('common/alert/103', 'Please choose your age group.'),
+('common/alert/102', 'Please enter your height.'),
+('common/alert/103', 'Please enter your weight.'),
 ('common/alert/106', 'Not enough {0}. Get more?'),
 ('common/alert/107', 'Only a {0} can use the {1}.'),
 ('common/alert/109', 'You received {0} coins!'),
@@ -397,7 +397,7 @@ INSERT INTO Language (key, en) VALUES
 ('common/gems', 'gems'),
 ('common/trophies', 'TROPHIES'),
 ('common/totalrased', 'Pets raised'),
-('common/ms', 'min/km'),
+('common/ms', 'm/s'),
 ('common/steps', 'steps'),
 ('common/kcal', 'kcal'),
 ('common/km', 'km'),
@@ -460,10 +460,10 @@ INSERT INTO Language (key, en) VALUES
 ('common/gate/text', 'Collect crystals to open the gate.'),
 ('common/gate/text2', 'Extend your land to reach the castle.'),
 ('common/gate/coming', 'Coming soon!'),
-('common/gate/reg1', 'Crystals'),
-('common/gate/reg2', 'Land'),
-('common/gate/reg3', 'Pets'),
-('common/gate/reg4', 'Level'),
+('common/gate/reg1', 'Level'),
+('common/gate/reg2', 'Pets'),
+('common/gate/reg3', 'Land'),
+('common/gate/reg4', 'Crystals'),
 ('common/dormitory/bringin', 'Bring this pet out?'),
 ('common/dormitory/exchange', 'Exchange these pets?'),
 ('common/dormitory/exchange2', 'Choose a pet to exchange.'),
@@ -603,3 +603,4 @@ INSERT INTO Language (key, en) VALUES
 ('tips/12', 'Winter crops grow slowly.'),
 ('tips/19', 'Tap a pet button to switch pets.');
 UPDATE Language SET tc = en, sc = en, jp = en;
+UPDATE Language SET tc = '繁體中文', sc = '简体中文', jp = '日本語' WHERE key = 'common/setting/lang';
