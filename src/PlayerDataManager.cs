@@ -96,6 +96,7 @@ public class PlayerDataManager
 		FileUtils.Instance.writeTextFile( _ExtraPlayerData.ToJSONString(), "extraPlayerData", ".txt" );
 		// The uid is stored in PlayerPrefs, not in the three text files.
 		PlayerPrefs.SetString ("uuid", playerUid);
+		UploadProfile ();
 	}
 
 	public void load (bool createIfNotExists = true)
