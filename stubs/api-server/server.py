@@ -28,16 +28,23 @@ def ranking(q):
     rows = sorted(scores.get(q["game"], {}).values(), key=lambda r: -r["record"])
     return {"ranking": [dict(r, rank=i + 1) for i, r in enumerate(rows)]}
 
+def metres(lat1, lon1, lat2, lon2):
+    # Great-circle (haversine) distance on the Earth's mean radius.
+    p1, p2 = math.radians(lat1), math.radians(lat2)
+    a = math.sin((p2 - p1) / 2) ** 2 + math.cos(p1) * math.cos(p2) * math.sin(math.radians(lon2 - lon1) / 2) ** 2
+    return 2 * 6371008.8 * math.asin(math.sqrt(a))
+
 def neighbour(q):
-    # Three shards (items 120-122) 30, 60 and 90 m from the centre of the ~100 m cell the player is in.
+    # Three shards (items 120-122) 30, 60 and 90 m from the centre of the ~100 m cell the player is in;
+    # each one's distance is from the asked location.
     lon, lat = round(q["lon"], 3), round(q["lat"], 3)
     points = []
     for i in range(3):
         d, b = 30.0 * (i + 1), i * 2 * math.pi / 3
         plat = lat + d * math.cos(b) / 111320
         plon = lon + d * math.sin(b) / (111320 * math.cos(math.radians(lat)))
-        points.append({"lon": plon, "lat": plat, "distance": d, "radius": 150, "fragment": 120 + i,
-                       "fragment_id": "%.3f:%.3f:%d" % (lon, lat, i)})
+        points.append({"lon": plon, "lat": plat, "distance": metres(q["lat"], q["lon"], plat, plon), "radius": 150,
+                       "fragment": 120 + i, "fragment_id": "%.3f:%.3f:%d" % (lon, lat, i)})
     return {"points": points}
 
 ROUTES = {"login": login, "player/upload": upload("data"), "profile/upload": upload("profile"),
