@@ -258,12 +258,12 @@ public class RunCounterScene : FENSALIXScene, IPointerDownHandler
                 prevSteps = steps;
 
 
-                float burn = MovmentAnalyzer.calculateBurnCalories(profile.Weight, profile.Height, profile.AgeGroup, profile.Sex, time / 3600f, distance);
+                float burn = MovmentAnalyzer.calculateBurnCalories(profile.Weight, profile.Height, profile.AgeGroup, profile.Sex, time / 3600f, distance * 1000f / time);
                 // While lastCalorise is zero it only takes the baseline. The pet's weight changes
                 // only from later differences, divided by 1500.
                 if (lastCalorise != 0)
                 {
-                    float dburn = lastCalorise - burn;
+                    float dburn = burn - lastCalorise;
                     PlayerDataManager.Instance.PlayerData.CurrentPet.Weight -= dburn / 1500;
                     lastCalorise = burn;
                 }
