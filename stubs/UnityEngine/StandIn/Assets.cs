@@ -16,7 +16,8 @@ namespace UnityEngine.StandIn
         {
             { "Prefab/HUD/RenameHUD", "DonkuRenameHUD" },
             { "Prefab/HUD/PlayProfileHUD", "PlayerProfileHUD" },
-            { "Prefab/HUD/SettingHUD", "DonkuSettingHUD" },
+            { "Prefab/HUD/SettingHUD", "DonkuSettingHUD\nBg/BtnHelp/Text: Text\nBg/BtnCredit/Text: Text\nBg/BtnWebsite/Text: Text\nBg/BtnFacebook/Text: Text\nBg/Toggles/Quality/Label/Text: Text\nBg/Toggles/Quality/Slider: Slider {\"maxValue\": 2, \"wholeNumbers\": true}\nBg/Toggles/Quality/Slider/txtLow: Text\nBg/Toggles/Quality/Slider/txtHigh: Text" },
+            { "Prefab/HUD/ShareHUD", "ShareHUD\nBg/Content/Facebook: Button\nBg/Content/WhatsApp: Button\nBg/Content/WeChat: Button\nBg/Content/Instagram: Button" },
             { "Prefab/HUD/LoadingHUD", "McLoading" },
             { "Prefab/Layer/MainGame/MilkLayer", "FeedMilkLayer" },
             { "Prefab/Layer/MainGame/FishLayer", "FishingLayer" },
