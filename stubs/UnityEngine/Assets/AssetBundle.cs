@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: AssetBundle. A bundle file is plain text, one asset a line:
-// "name" (a blank asset of the asked type), "name: Comp1, Comp2" (a prefab carrying these components, its children
-// on the indented lines below, as in the scene table) or
+// "name" (a blank asset of the asked type), "name #Tag @Layer: Comp1, Comp2" (a prefab carrying these components, its
+// tag and layer optional, its children on the indented lines below, as in the scene table) or
 // "name = text" (a text asset with that text); "#" starts a comment. Any other bytes make a bundle that
 // answers every name with a blank placeholder (no text asset: data is real or absent).
 using System;
@@ -14,7 +14,7 @@ namespace UnityEngine
 {
     public sealed class AssetBundle : Object
     {
-        sealed class Entry { public string name, components, text; }
+        sealed class Entry { public string name, head, components, text; }
         List<Entry> m_Entries;
 
         static AssetBundle Make(string name, byte[] data)
@@ -29,7 +29,8 @@ namespace UnityEngine
                 if (char.IsWhiteSpace(raw[0]) && b.m_Entries.Count > 0) { b.m_Entries[b.m_Entries.Count - 1].components += "\n" + line; continue; }
                 int eq = line.IndexOf('='), colon = line.IndexOf(':');
                 int cut = eq >= 0 && (colon < 0 || eq < colon) ? eq : colon;
-                var e = new Entry { name = (cut < 0 ? line : line.Substring(0, cut)).Trim() };
+                var e = new Entry { head = cut < 0 ? line : line.Substring(0, cut) };
+                e.name = e.head.Split('#', '@')[0].Trim();
                 if (cut == eq && cut >= 0) e.text = line.Substring(eq + 1).Trim();
                 else if (cut >= 0) e.components = line.Substring(colon + 1);
                 b.m_Entries.Add(e);
@@ -60,7 +61,11 @@ namespace UnityEngine
                 var data = Assets.Cached(name + "/" + e.name + "=data", () => AssetData.Load(e.text, Path.GetFileNameWithoutExtension(e.name), type, n => LoadAsset(n, typeof(GameObject)) as GameObject));
                 return type.IsInstanceOfType(data) ? data : null;
             }
-            return Assets.Placeholder(name + "/" + Path.GetFileNameWithoutExtension(e.name), type, e.components);
+            var a = Assets.Placeholder(name + "/" + Path.GetFileNameWithoutExtension(e.name), type, e.components);
+            var go = a is Component ? ((Component)a).gameObject : a as GameObject;
+            string rest;
+            if (go != null && e.text == null) Assets.Header(e.head, n => go, out rest);
+            return a;
         }
 
         public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }

@@ -18,6 +18,8 @@ namespace UnityEngine.StandIn
             { "Prefab/HUD/PlayProfileHUD", "PlayerProfileHUD" },
             { "Prefab/HUD/SettingHUD", "DonkuSettingHUD\nBg/BtnHelp/Text: Text\nBg/BtnCredit/Text: Text\nBg/BtnWebsite/Text: Text\nBg/BtnFacebook/Text: Text\nBg/Toggles/Quality/Label/Text: Text\nBg/Toggles/Quality/Slider: Slider {\"maxValue\": 2, \"wholeNumbers\": true}\nBg/Toggles/Quality/Slider/txtLow: Text\nBg/Toggles/Quality/Slider/txtHigh: Text" },
             { "Prefab/HUD/ShareHUD", "ShareHUD\nBg/Content/Facebook: Button\nBg/Content/WhatsApp: Button\nBg/Content/WeChat: Button\nBg/Content/Instagram: Button" },
+            { "Prefab/HUD/GalleryHUD", "GalleryHUD\nBg/UI_GridView: GridView, RectTransform {\"sizeDelta\": [600, 1000]}" },
+            { "Prefab/EmojiGridViewItem", "EmojiGridViewItem\nImage: Image, RectTransform {\"anchorMin\": [0, 0], \"anchorMax\": [1, 1], \"sizeDelta\": [0, 0]}" },
             { "Prefab/HUD/LoadingHUD", "McLoading" },
             { "Prefab/Layer/MainGame/MilkLayer", "FeedMilkLayer" },
             { "Prefab/Layer/MainGame/FishLayer", "FishingLayer" },
