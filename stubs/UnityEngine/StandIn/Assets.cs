@@ -26,6 +26,7 @@ namespace UnityEngine.StandIn
             { "Prefab/Layer/MainGame/GrowFarmLayer", "GrowLayer" },
             { "Prefab/Layer/MainGame/FarmLayer", "FarmUIManager" },
             { "Prefab/Layer/MainGame/HomeLayer", "HomeLayer\nMenu: DonkuMenu" },
+            { "Prefab/FarmFragment", "BoxCollider {\"center\": [0, 0.5, 0]}, FarmFragmentHandler, MeshRenderer" },
             { "Prefab/food", "ItemCollisionHandler, Rigidbody, SpriteRenderer" },
             { "Prefab/HUD/DonkuProfileHUDNew", "DonkuProfileHUDNew\nBg/Container/EvolutionInfo/Individuality/imgChart/chart: UnityEngine.UI.Extensions.UIPolygon {\"VerticesDistances\": [0, 0, 0, 0, 0, 0]}" },
             { "Prefab/GameIdle/", "RectTransform" },
