@@ -115,7 +115,7 @@ public class HUDController : MonoBehaviour, IHUDEventReceiver
         alertQueue.Add(v);
         // With show false, the pop-up waits while another is on screen, until that one is
         // dismissed, because onHUDDismiss calls showHUD.
-        if (show || alerts.Count == 0)
+        if (show || !alerts.Exists(a => a))
         {
             showHUD();
         }

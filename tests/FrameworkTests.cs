@@ -106,7 +106,7 @@ public class FrameworkTests
     }
 
     [Fact]
-    public void AlertsShowOneAtATimeAndTheNewestQueuedComesNext()
+    public void AlertsShowOneAtATimeAndTheNewestQueuedComesNextOrAtOnceWhenNoneIsOnScreen()
     {
         TestWorld.Boot();
         var first = HUDController.createHUD("", "First", HUD.HUDType.kConfirm);
@@ -121,5 +121,12 @@ public class FrameworkTests
         newer.dismiss();
         Assert.Same(older, HUDController.Instance.findHUD<DonkuHUD>());
         older.dismiss();
+        var gone = HUDController.createHUD("", "Gone", HUD.HUDType.kConfirm);
+        gone.push(true);
+        UnityEngine.Object.DestroyImmediate(gone.gameObject);
+        var alone = HUDController.createHUD("", "Alone", HUD.HUDType.kConfirm);
+        alone.push();
+        Assert.NotSame(alone, HUDController.Instance.popHUD());
+        alone.dismiss();
     }
 }
