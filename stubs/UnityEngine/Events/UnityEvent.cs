@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: UnityEvent and UnityAction.
+// Stand-in for the Unity engine: UnityEvent and UnityAction. Persistent calls (those a scene declares) run before the
+// listeners added in code, and RemoveAllListeners leaves them.
 using System;
 using System.Collections.Generic;
 
@@ -12,11 +13,18 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [NonSerialized] protected readonly List<Delegate> m_Calls = new List<Delegate>();
+        // The persistent calls, each given the event's arguments.
+        [NonSerialized] internal readonly List<Action<object[]>> m_Persistent = new List<Action<object[]>>();
         protected void Add(Delegate d) { if (d != null) m_Calls.Add(d); }
         protected void Remove(Delegate d) { m_Calls.Remove(d); }
         public void RemoveAllListeners() { m_Calls.Clear(); }
-        protected void InvokeAll(Action<Delegate> call)
+        protected void InvokeAll(Action<Delegate> call, params object[] args)
         {
+            foreach (var p in m_Persistent.ToArray())
+            {
+                try { p(args); }
+                catch (Exception e) { Debug.LogException(e.InnerException ?? e); }
+            }
             foreach (var d in m_Calls.ToArray())
             {
                 try { call(d); }
@@ -38,6 +46,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
         public void RemoveListener(UnityAction<T0> call) { Remove(call); }
-        public void Invoke(T0 arg0) { InvokeAll(d => ((UnityAction<T0>)d)(arg0)); }
+        public void Invoke(T0 arg0) { InvokeAll(d => ((UnityAction<T0>)d)(arg0), arg0); }
     }
 }

@@ -125,6 +125,7 @@ namespace UnityEngine
         bool Simulation.IBody.Dynamic { get { return !isKinematic; } }
         Vector3 Simulation.IBody.Velocity { get { return velocity; } set { velocity = value; } }
         Vector3 Simulation.IBody.Gravity { get { return useGravity ? Physics.gravity : Vector3.zero; } }
+        float Simulation.IBody.Drag { get { return 0f; } }
     }
 
     public static class Physics

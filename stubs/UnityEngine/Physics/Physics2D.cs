@@ -76,6 +76,8 @@ namespace UnityEngine
         public Vector2 velocity { get; set; }
         public bool isKinematic { get; set; }
         public float gravityScale { get; set; } = 1f;
+        // Linear drag, as Box2D damps: each step divides the velocity by 1 + step x drag.
+        public float drag { get; set; }
         public RigidbodyConstraints2D constraints { get; set; }
         public Vector2 position
         {
@@ -94,6 +96,7 @@ namespace UnityEngine
         bool Simulation.IBody.Dynamic { get { return !isKinematic && (constraints & RigidbodyConstraints2D.FreezePosition) != RigidbodyConstraints2D.FreezePosition; } }
         Vector3 Simulation.IBody.Velocity { get { return velocity; } set { velocity = value; } }
         Vector3 Simulation.IBody.Gravity { get { return Physics2D.gravity * gravityScale; } }
+        float Simulation.IBody.Drag { get { return drag; } }
     }
 
     public static class Physics2D

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: the simple physics simulation shared by 3D and 2D. Each fixed step moves the
-// dynamic bodies (gravity, velocity), pushes them out of the colliders they overlap, bounces them by the
+// dynamic bodies (gravity, drag, velocity), pushes them out of the colliders they overlap, bounces them by the
 // materials' bounciness, and sends OnTrigger/OnCollision Enter, Stay and Exit (with the 2D suffix for 2D).
 using System.Collections.Generic;
 using System.Linq;
@@ -25,6 +25,7 @@ namespace UnityEngine.StandIn
             bool Dynamic { get; }
             Vector3 Velocity { get; set; }
             Vector3 Gravity { get; }
+            float Drag { get; }
         }
 
         internal const float ContactOffset = 0.01f;
@@ -47,7 +48,7 @@ namespace UnityEngine.StandIn
             foreach (var b in bodies)
                 if (b.Live && b.Dynamic)
                 {
-                    b.Velocity += b.Gravity * dt;
+                    b.Velocity = (b.Velocity + b.Gravity * dt) / (1f + dt * b.Drag);
                     b.transform.position += b.Velocity * dt;
                 }
             var live = shapes.Where(s => s.gameObject != null && s.Live).Cast<IShape>().ToList();

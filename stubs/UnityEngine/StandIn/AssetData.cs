@@ -55,6 +55,13 @@ namespace UnityEngine.StandIn
         {
             if (v == null) return null;
             if (type.IsEnum) return v is string ? Enum.Parse(type, (string)v) : Enum.ToObject(type, System.Convert.ToInt64(v, CultureInfo.InvariantCulture));
+            if (typeof(Object).IsAssignableFrom(type) && v is Dictionary<string, object>)
+            {
+                // An asset of its own with these values, e.g. a physics material's bounciness.
+                var asset = (Object)Activator.CreateInstance(type, true);
+                Apply(asset, (Dictionary<string, object>)v, find);
+                return asset;
+            }
             if (typeof(Object).IsAssignableFrom(type))
             {
                 var go = find == null ? null : find((string)v);
@@ -62,6 +69,7 @@ namespace UnityEngine.StandIn
                 return type == typeof(GameObject) ? go : (object)go.m_Components.FirstOrDefault(type.IsInstanceOfType);
             }
             var list = v as List<object>;
+            if (typeof(Events.UnityEventBase).IsAssignableFrom(type)) return Persistent((Events.UnityEventBase)Activator.CreateInstance(type, true), list, find);
             if (list != null && type.IsValueType && !type.IsPrimitive)
                 return Activator.CreateInstance(type, list.Select(x => (object)System.Convert.ToSingle(x, CultureInfo.InvariantCulture)).ToArray());
             if (type.IsArray)
@@ -84,6 +92,23 @@ namespace UnityEngine.StandIn
                 return o;
             }
             return System.Convert.ChangeType(v, type, CultureInfo.InvariantCulture);
+        }
+
+        // An event's persistent calls, [{"target": "Path", "method": "Component.Method", "arg": value}]: the method of that
+        // component of the object at the path, given the fixed argument, or the event's arguments where "arg" is left out.
+        static Events.UnityEventBase Persistent(Events.UnityEventBase e, List<object> calls, Func<string, GameObject> find)
+        {
+            foreach (Dictionary<string, object> call in calls)
+            {
+                var name = (string)call["method"];
+                int dot = name.LastIndexOf('.');
+                var target = find((string)call["target"]).m_Components.First(c => c.GetType().Name == name.Substring(0, dot) || c.GetType().FullName == name.Substring(0, dot));
+                var m = target.GetType().GetMethod(name.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public);
+                object arg;
+                var fixedArgs = call.TryGetValue("arg", out arg) ? new[] { Convert(arg, m.GetParameters()[0].ParameterType, find) } : null;
+                e.m_Persistent.Add(args => m.Invoke(target, fixedArgs ?? args));
+            }
+            return e;
         }
 
         // A list split at its top-level commas (not those inside braces, brackets or quotes).

@@ -107,7 +107,12 @@ namespace UnityEngine.StandIn
                 if (!d.obj.m_Destroyed) d.obj.DestroyNow();
         }
 
-        public static void Pause(bool paused) { Lifecycle.SendToAll("OnApplicationPause", paused); }
+        // A phone writes PlayerPrefs when the app goes to the background.
+        public static void Pause(bool paused)
+        {
+            Lifecycle.SendToAll("OnApplicationPause", paused);
+            if (paused) PlayerPrefs.Save();
+        }
         public static void Quit()
         {
             Lifecycle.SendToAll("OnApplicationQuit");
