@@ -1,7 +1,8 @@
 // Stand-in for the Spine runtime (Spine): skeleton data, skins and an animation state whose tracks
 // run on the clock, complete, end and raise their Start/Complete/End events as spine-csharp 3.x
 // does. Nothing is posed or drawn. The skeleton art is missing, so the data is blank: it has the
-// "default" skin, takes any other skin the code names, and every animation lasts StandInDuration.
+// "default" skin and those its asset names, takes any other skin the code names, and every animation
+// lasts StandInDuration.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -32,7 +33,11 @@ namespace Spine
     {
         public const float StandInDuration = 0.5f;
         public ExposedList<Skin> Skins { get; private set; }
-        public SkeletonData() { Skins = new ExposedList<Skin>(); Skins.Add(new Skin("default")); }
+        public SkeletonData(params string[] skins)
+        {
+            Skins = new ExposedList<Skin>();
+            foreach (var name in new[] { "default" }.Concat(skins)) Skins.Add(new Skin(name));
+        }
 
         public Skin FindSkin(string skinName)
         {

@@ -4,11 +4,13 @@ using UnityEngine;
 
 namespace Spine.Unity
 {
+    // The skeleton file is missing: the asset's data names the skins it holds after "default" ("skins").
     public class SkeletonDataAsset : ScriptableObject
     {
+        [SerializeField] string[] skins = new string[0];
         SkeletonData skeletonData;
         public void Reset() { skeletonData = null; }
-        public SkeletonData GetSkeletonData(bool quiet) { return skeletonData ?? (skeletonData = new SkeletonData()); }
+        public SkeletonData GetSkeletonData(bool quiet) { return skeletonData ?? (skeletonData = new SkeletonData(skins)); }
     }
 
     [RequireComponent(typeof(MeshRenderer), typeof(MeshFilter))]
