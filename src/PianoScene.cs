@@ -129,6 +129,8 @@ public class PianoScene : FENSALIXScene, ITouchHandler
     }
 
     private void RestartGame(){
+        // The melody index goes back first: setSong reads the beat time of the melody it names.
+        currentidx = 0;
         MusicGameLogicMgr.Instance.setSelectedSong((Song)MiniGameDataMgr.Instance.GetSelectedSong().Clone());
         btnBack2.gameObject.SetActive(false);
         objFinish.gameObject.SetActive(false);
@@ -141,7 +143,6 @@ public class PianoScene : FENSALIXScene, ITouchHandler
         }
         currentList.Clear();
         // The spawn state must be reset before ShowFirstKey, or spawning resumes mid-song.
-        currentidx = 0;
         waitTime = 0f;
         currentBeatIdx = 0f;
         lastCol = 0;

@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The music game's song select (scene MiniGame2Select): a button for each song of the song
+/// table. The chosen song is set on MiniGameDataMgr and the music game (scene MiniGame2) opened.
+/// </summary>
+public class UiMusicSelect : FENSALIXScene
+{
+    [SerializeField]
+    Button songItem;
+    [SerializeField]
+    RectTransform songList;
+    UICustomButtonBase btnBack;
+
+    public override void onSceneLoaded(Dictionary<string, object> data)
+    {
+    }
+
+    public override void Start()
+    {
+        btnBack = ShortCut.GetComp<UICustomButtonBase>(transform, "backBtn");
+        btnBack.SetOnClickCallback(() => { SceneManager.Instance.backScene(); });
+        List<Song> songs = MiniGameDataMgr.Instance.getSongs;
+        for (int i = 0; i < songs.Count; i++)
+        {
+            // The button's index is the song's index in the list, as SelectedSongIdx counts.
+            int idx = i;
+            Button item = Instantiate(songItem, songList, false);
+            item.name = "song" + songs[i].Id;
+            ShortCut.GetComp<Text>(item.transform, "Text").text = songs[i].Name;
+            item.onClick.AddListener(() => OnSelectSong(idx));
+        }
+        songItem.gameObject.SetActive(false);
+    }
+
+    void OnSelectSong(int idx)
+    {
+        McAppController.instance.SEManager.PlaySE("button_click");
+        MiniGameDataMgr.Instance.SelectedSongIdx = idx;
+        SceneManager.Instance.replaceScene("MiniGame2");
+    }
+}
