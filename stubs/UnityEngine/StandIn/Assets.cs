@@ -24,6 +24,7 @@ namespace UnityEngine.StandIn
             { "Prefab/Layer/MainGame/FarmLayer", "FarmUIManager" },
             { "Prefab/Layer/MainGame/HomeLayer", "HomeLayer\nMenu: DonkuMenu" },
             { "Prefab/food", "ItemCollisionHandler, Rigidbody, SpriteRenderer" },
+            { "Prefab/Plinko/egg", "PlinkoEgg, Rigidbody, CapsuleCollider {\"radius\": 0.15, \"height\": 0.4}" },
             { "Prefab/HUD/DonkuProfileHUDNew", "DonkuProfileHUDNew\nBg/Container/EvolutionInfo/Individuality/imgChart/chart: UnityEngine.UI.Extensions.UIPolygon {\"VerticesDistances\": [0, 0, 0, 0, 0, 0]}" },
             { "Prefab/GameIdle/", "RectTransform" },
             { "tutorial_loading/", "RectTransform" },
