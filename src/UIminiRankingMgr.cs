@@ -38,9 +38,9 @@ public class UIminiRankingMgr
     }
 
     /// <summary>
-    /// Replaces the list and picks the entry whose uuid equals the one in PlayerPrefs; if that uuid
-    /// repeats, the last match wins. It then opens RankingScene, so everything must be ready before
-    /// the final line.
+    /// Replaces the list and picks the entry whose uuid is the player's, the one the uploads carry;
+    /// if that uuid repeats, the last match wins. It then opens RankingScene, so everything must be
+    /// ready before the final line.
     /// </summary>
     public void ReceivedRankingData(JsonData data)
     {
@@ -50,7 +50,7 @@ public class UIminiRankingMgr
             MiniRankingData d = new MiniRankingData(obj.GetChild("name").AsString(string.Empty), obj.GetChild("rank").AsInt32(0),
                 obj.GetChild("record").AsInt32(0), obj.GetChild("fb_id").AsString(string.Empty), obj.GetChild("uuid").AsString(string.Empty));
             rankingData.Add(d);
-            if (PlayerPrefs.GetString("uuid").Equals(d.uuid))
+            if (PlayerDataManager.Instance.playerUid.Equals(d.uuid))
             {
                 playerData = d;
             }
@@ -64,7 +64,7 @@ public class UIminiRankingMgr
             playerData = new MiniRankingData(PlayerDataManager.Instance.PlayerProfile.Name, 0,
                 rankType == RankType.TENNIS ? PlayerDataManager.Instance.PlayerData.TennisBestScore : PlayerDataManager.Instance.PlayerData.GetMusicTotalScore(), 
                 FacebookMgr.Instance.IsLoggedInFacebook() ? FacebookMgr.Instance.SNID : string.Empty,
-                PlayerPrefs.GetString("uuid"));
+                PlayerDataManager.Instance.playerUid);
         }
         else
         {
