@@ -2,10 +2,12 @@ using UnityEngine;
 
 public static class McUtils
 {
-    // Item sprites are named "f" and the item's reference id in three digits, e.g. "f007".
+    // Item sprites are named "f" and the item's reference id in three digits, e.g. "f007"; an id with no item row
+    // (the quests' 909 caress, 910 selfie, -1 any) names its own.
     public static string GetItemSpriteName(int itemId)
     {
-        return string.Format("f{0:000}", StaticDataManager.Instance.GetItemData(itemId).ReferenceId);
+        ItemData data = StaticDataManager.Instance.GetItemData(itemId);
+        return string.Format("f{0:000}", data != null ? data.ReferenceId : itemId);
     }
 
     // The camera of the object named "UICamera" in the scene, or null.
