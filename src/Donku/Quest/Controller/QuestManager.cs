@@ -301,6 +301,7 @@ namespace Donku.Quest.Controller
 				else
 				{
 					pendingQuest.Add(petInstanceID,new List<Quest.Model.Quest>(){q});	
+					return q;
 				}
 			}
 			return null;
