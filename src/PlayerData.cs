@@ -459,7 +459,7 @@ public class PlayerData {
         qd["isClaimed"] = q?.IsClaimed ?? false;
         qd["isDone"] = q?.GetCondition(0).IsDone ?? false;
         qd["currentDoneTime"] = q?.GetCondition(0).CurDoneTime ?? 0;
-        qd["lastStartTime"] = q?.GetCondition(0).LastStartTime ?? 0;
+        qd["expireTime"] = q?.GetCondition(0).LastStartTime ?? 0;
         quests.Add(qd);
     }
     

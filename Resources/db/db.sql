@@ -249,7 +249,8 @@ INSERT INTO LvupReward SELECT n, CASE WHEN n % 5 = 0 THEN 117 ELSE 82 END, CASE 
 -- the event that counts (1 feed, 2 harvest, 3 use facility or play, 4 vaccine, 5 buy or plant,
 -- 6 gym, 7 facility with others, 8 plant, 9 bath, 10 caress, 11 selfie, 12 buy egg, 13 feed from
 -- a food group, 14 extend the farm); condition: the item (-1 any) and the count; content: the
--- text key ('' uses quest/category/<category>); display_condition: JSON read by the pool.
+-- text key ('' uses quest/category/<category>); display_condition: JSON read by the pool; order: the
+-- quest's id (the saved game names each quest by its order).
 CREATE TABLE Quest (id INTEGER PRIMARY KEY, code INTEGER, "order" INTEGER, content TEXT, category INTEGER, condition TEXT, xp_reward INTEGER, coin_reward INTEGER, gem_reward INTEGER, type INTEGER, priority INTEGER, display_condition TEXT);
 INSERT INTO Quest VALUES
 (1, 1, 1, 'quest/1', 1, '{"itemID":76,"donetime":1}', 10, 50, 0, 1, 1, ''),
@@ -262,22 +263,22 @@ INSERT INTO Quest VALUES
 (8, 8, 8, 'quest/8', 3, '{"itemID":30,"donetime":1}', 20, 80, 0, 1, 8, ''),
 (9, 9, 9, 'quest/9', 11, '{"itemID":910,"donetime":1}', 20, 80, 0, 1, 9, ''),
 (10, 10, 10, 'quest/10', 14, '{"itemID":-1,"donetime":1}', 30, 100, 5, 1, 10, ''),
-(11, 11, 1, '', 12, '{"itemID":12,"donetime":1}', 20, 0, 5, 2, 20, '{"numhoku":1,"money":1000}'),
-(12, 12, 2, '', 1, '{"itemID":40,"donetime":2}', 15, 60, 0, 2, 30, '{"growthstate":2,"isslept":false,"isexer":false}'),
-(13, 13, 3, '', 13, '{"itemID":2,"donetime":2}', 20, 80, 0, 2, 31, '{"growthstate":3,"isslept":false,"isexer":false}'),
-(14, 14, 4, '', 3, '{"itemID":31,"donetime":1}', 20, 80, 0, 2, 32, '{"growthstate":3,"isslept":false,"isexer":false}'),
-(15, 15, 5, '', 5, '{"itemID":31,"donetime":1}', 15, 50, 0, 2, 33, '{"growthstate":2,"isslept":false,"isexer":false,"contain":31}'),
-(16, 16, 6, '', 7, '{"itemID":30,"donetime":2}', 25, 100, 0, 2, 34, '{"numhoku":2,"isslept":false,"isexer":true}'),
-(17, 17, 7, '', 9, '{"itemID":67,"donetime":1}', 15, 50, 0, 2, 35, '{"isslept":false,"isexer":false}'),
-(18, 18, 8, '', 4, '{"itemID":1,"donetime":1}', 10, 30, 0, 2, 36, '{}'),
-(19, 19, 9, '', 6, '{"itemID":-1,"donetime":1}', 30, 100, 0, 2, 37, '{}'),
-(20, 20, 1, '', 2, '{"itemID":41,"donetime":3}', 20, 80, 0, 3, 40, '{"sumfacility":[903,2],"numhoku":4}'),
-(21, 21, 2, '', 14, '{"itemID":-1,"donetime":1}', 30, 0, 5, 3, 41, '{"contain":806,"sumfacility":[903,2]}'),
-(22, 22, 3, '', 8, '{"itemID":-1,"donetime":2}', 15, 50, 0, 3, 42, '{"water":true,"sumfacility":[903,1]}'),
-(23, 23, 1, '', 10, '{"itemID":909,"donetime":1}', 10, 30, 0, 4, 50, '{"starttime":6,"endtime":12}'),
-(24, 24, 2, '', 11, '{"itemID":910,"donetime":1}', 10, 30, 0, 4, 51, '{"starttime":18,"endtime":6}'),
-(25, 25, 1, '', 3, '{"itemID":10,"donetime":1}', 20, 60, 0, 5, 60, '{"starttime":0,"endtime":24}'),
-(26, 26, 2, '', 3, '{"itemID":11,"donetime":1}', 20, 60, 0, 5, 61, '{"starttime":0,"endtime":24}');
+(11, 11, 11, '', 12, '{"itemID":12,"donetime":1}', 20, 0, 5, 2, 20, '{"numhoku":1,"money":1000}'),
+(12, 12, 12, '', 1, '{"itemID":40,"donetime":2}', 15, 60, 0, 2, 30, '{"growthstate":2,"isslept":false,"isexer":false}'),
+(13, 13, 13, '', 13, '{"itemID":2,"donetime":2}', 20, 80, 0, 2, 31, '{"growthstate":3,"isslept":false,"isexer":false}'),
+(14, 14, 14, '', 3, '{"itemID":31,"donetime":1}', 20, 80, 0, 2, 32, '{"growthstate":3,"isslept":false,"isexer":false}'),
+(15, 15, 15, '', 5, '{"itemID":31,"donetime":1}', 15, 50, 0, 2, 33, '{"growthstate":2,"isslept":false,"isexer":false,"contain":31}'),
+(16, 16, 16, '', 7, '{"itemID":30,"donetime":2}', 25, 100, 0, 2, 34, '{"numhoku":2,"isslept":false,"isexer":true}'),
+(17, 17, 17, '', 9, '{"itemID":67,"donetime":1}', 15, 50, 0, 2, 35, '{"isslept":false,"isexer":false}'),
+(18, 18, 18, '', 4, '{"itemID":1,"donetime":1}', 10, 30, 0, 2, 36, '{}'),
+(19, 19, 19, '', 6, '{"itemID":-1,"donetime":1}', 30, 100, 0, 2, 37, '{}'),
+(20, 20, 20, '', 2, '{"itemID":41,"donetime":3}', 20, 80, 0, 3, 40, '{"sumfacility":[903,2],"numhoku":4}'),
+(21, 21, 21, '', 14, '{"itemID":-1,"donetime":1}', 30, 0, 5, 3, 41, '{"contain":806,"sumfacility":[903,2]}'),
+(22, 22, 22, '', 8, '{"itemID":-1,"donetime":2}', 15, 50, 0, 3, 42, '{"water":true,"sumfacility":[903,1]}'),
+(23, 23, 23, '', 10, '{"itemID":909,"donetime":1}', 10, 30, 0, 4, 50, '{"starttime":6,"endtime":12}'),
+(24, 24, 24, '', 11, '{"itemID":910,"donetime":1}', 10, 30, 0, 4, 51, '{"starttime":18,"endtime":6}'),
+(25, 25, 25, '', 3, '{"itemID":10,"donetime":1}', 20, 60, 0, 5, 60, '{"starttime":0,"endtime":24}'),
+(26, 26, 26, '', 3, '{"itemID":11,"donetime":1}', 20, 60, 0, 5, 61, '{"starttime":0,"endtime":24}');
 
 -- Achievements. catagory: 1 foods eaten, 2 crops harvested, 3 facilities used, 4 special items,
 -- 5 crops planted (type 0: daily, the target drawn from mindonetime..maxdonetime), 6 daily gym
