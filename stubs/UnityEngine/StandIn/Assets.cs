@@ -323,11 +323,16 @@ namespace UnityEngine.StandIn
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) yield return f;
         }
 
-        // The serialized fields that are still empty get blank values.
+        // The serialized fields that are still empty get blank values, and so do the empty elements of an array of assets
+        // or parts that the code sized (the prefab's array holds as many).
         internal static void FillFields(object target, GameObject host, int depth)
         {
             foreach (var f in Serialized(target.GetType()))
             {
+                var a = f.GetValue(target) as Array;
+                var e = f.FieldType.GetElementType();
+                for (int i = 0; a != null && typeof(Object).IsAssignableFrom(e) && i < a.Length; i++)
+                    if (a.GetValue(i) == null) a.SetValue(Blank(e, f.Name + i, host, depth, null, target), i);
                 if (f.GetValue(target) != null) continue;
                 var v = Blank(f.FieldType, f.Name, host, depth, null, target);
                 if (v != null) f.SetValue(target, v);
