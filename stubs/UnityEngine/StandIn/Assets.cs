@@ -18,6 +18,7 @@ namespace UnityEngine.StandIn
             { "Prefab/HUD/PlayProfileHUD", "PlayerProfileHUD" },
             { "Prefab/HUD/SettingHUD", "DonkuSettingHUD" },
             { "Prefab/HUD/LoadingHUD", "McLoading" },
+            { "Prefab/HUD/TutorialHUD", "TutorialHUD {\"prefab\": [\"grow_harvest\", \"ar\", \"feeding\", \"status\", \"tennis\", \"bathing\", \"health_personality\", \"health_volution\", \"person_taining\", \"barn\", \"quests\"], \"titleKey\": [\"tutorial/title/0\", \"tutorial/title/1\", \"tutorial/title/2\", \"tutorial/title/3\", \"tutorial/title/4\", \"tutorial/title/5\", \"tutorial/title/6\", \"tutorial/title/7\", \"tutorial/title/8\", \"tutorial/title/9\", \"tutorial/title/10\"]}" },
             { "Prefab/Layer/MainGame/MilkLayer", "FeedMilkLayer" },
             { "Prefab/Layer/MainGame/FishLayer", "FishingLayer" },
             { "Prefab/Layer/MainGame/GrowFarmLayer", "GrowLayer" },
