@@ -28,7 +28,7 @@ static class TestWorld
         if (booted)
             return;
         booted = true;
-        Scenes.Register("Boot", "App: McAppController, FensalixLibs, SEManager, BGMManager, McScheduler");
+        Scenes.Register("Boot", "App: McAppController, FensalixLibs, SEManager, BGMManager, McScheduler, QualityMgr, UiParticleMgr");
         Scenes.Register("MainMenuScene", "Title: MainMenuScene");
         AAssetBundleController.Instance.CachedSetting.save("CachedBuildList", "font");
         UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
