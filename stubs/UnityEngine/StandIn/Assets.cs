@@ -21,6 +21,7 @@ namespace UnityEngine.StandIn
             { "Prefab/HUD/GalleryHUD", "GalleryHUD\nBg/UI_GridView: GridView, RectTransform {\"sizeDelta\": [600, 1000]}" },
             { "Prefab/EmojiGridViewItem", "EmojiGridViewItem\nImage: Image, RectTransform {\"anchorMin\": [0, 0], \"anchorMax\": [1, 1], \"sizeDelta\": [0, 0]}" },
             { "Prefab/HUD/LoadingHUD", "McLoading" },
+            { "Prefab/HUD/TutorialHUD", "TutorialHUD {\"prefab\": [\"grow_harvest\", \"ar\", \"feeding\", \"status\", \"tennis\", \"bathing\", \"health_personality\", \"health_volution\", \"person_taining\", \"barn\", \"quests\"], \"titleKey\": [\"tutorial/title/0\", \"tutorial/title/1\", \"tutorial/title/2\", \"tutorial/title/3\", \"tutorial/title/4\", \"tutorial/title/5\", \"tutorial/title/6\", \"tutorial/title/7\", \"tutorial/title/8\", \"tutorial/title/9\", \"tutorial/title/10\"]}" },
             { "Prefab/Layer/MainGame/MilkLayer", "FeedMilkLayer" },
             { "Prefab/Layer/MainGame/FishLayer", "FishingLayer" },
             { "Prefab/Layer/MainGame/GrowFarmLayer", "GrowLayer" },
@@ -328,11 +329,16 @@ namespace UnityEngine.StandIn
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) yield return f;
         }
 
-        // The serialized fields that are still empty get blank values.
+        // The serialized fields that are still empty get blank values, and so do the empty elements of an array of assets
+        // or parts that the code sized (the prefab's array holds as many).
         internal static void FillFields(object target, GameObject host, int depth)
         {
             foreach (var f in Serialized(target.GetType()))
             {
+                var a = f.GetValue(target) as Array;
+                var e = f.FieldType.GetElementType();
+                for (int i = 0; a != null && typeof(Object).IsAssignableFrom(e) && i < a.Length; i++)
+                    if (a.GetValue(i) == null) a.SetValue(Blank(e, f.Name + i, host, depth, null, target), i);
                 if (f.GetValue(target) != null) continue;
                 var v = Blank(f.FieldType, f.Name, host, depth, null, target);
                 if (v != null) f.SetValue(target, v);
