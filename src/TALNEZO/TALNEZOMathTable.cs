@@ -315,22 +315,22 @@ namespace TALNEZO
                 {
                     case BuildingType.STORAGE:
                         // create building instance
-                        this._createBuildingRecord(this.BuildingData, row);
+                        this._createBuildingRecord<SDStorageBuilding>(this.BuildingData, row);
                         break;
                     case BuildingType.PRODUCT:
                         // create building instance
-                        this._createBuildingRecord(this.BuildingData, row);
+                        this._createBuildingRecord<SDProductBuilding>(this.BuildingData, row);
                         break;
                     case BuildingType.ARMFACTORY:
                         // create building instance
-                        this._createBuildingRecord(this.BuildingData, row);
+                        this._createBuildingRecord<SDArmFactoryBuilding>(this.BuildingData, row);
                         break;
                     case BuildingType.DEFENSE:
                         // create building instance
-                        this._createBuildingRecord(this.BuildingData, row);
+                        this._createBuildingRecord<SDDefenseBuilding>(this.BuildingData, row);
                         break;
                     case BuildingType.OBSTACLE:
-                        this._createBuildingRecord(this.BuildingData, row);
+                        this._createBuildingRecord<SDObstacleBuilding>(this.BuildingData, row);
                         break;
                 }
             }
@@ -360,7 +360,7 @@ namespace TALNEZO
             this._readBuildingLvMathTable<SDDefenseBuildingLv>("building_defense_lv", x => x.ID, x => x.Lv);
         }
 
-        private void _createBuildingRecord<B>(Dictionary<int, B> mathTable, Dictionary<string, object> entry) where B : SDBuilding, new()
+        private void _createBuildingRecord<B>(Dictionary<int, SDBuilding> mathTable, Dictionary<string, object> entry) where B : SDBuilding, new()
         {
             B building = new B();
             building.setData(entry);

@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using TALNEZO;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+// The second game as the program joins it: the phone's side calls initWorriesData, the math table comes from
+// the asset host's files, and its rows become their own record types.
+public class TalnezoJobTests
+{
+    // While the action runs, the asset host the code names is the stand-in's files (as UNITY_HOST_MAP does).
+    static void WithAssetHost(Action action)
+    {
+        var hosts = (Dictionary<string, string>)typeof(WWW).Assembly.GetType("UnityEngine.WebTransfer").GetField("s_Hosts", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        hosts["assets.example"] = new Uri(TestWorld.Repo("stubs/asset-server")).AbsoluteUri;
+        try { action(); } finally { hosts.Remove("assets.example"); }
+    }
+
+    [Fact]
+    public void TheWorriesStartDownloadsTheMathTableAndOpensWorriesWorld()
+    {
+        TestWorld.Boot();
+        TestWorld.UseSceneTable();
+        WithAssetHost(() =>
+        {
+            Assert.True(Commands.Execute("message App initWorriesData"));
+            TestWorld.RunUntil(() => Player.ActiveSceneName == "WorriesWorld");
+        });
+        Assert.Equal("WorriesWorld", Player.ActiveSceneName);
+        Assert.True(File.Exists(FileUtils.Instance.getInternalPath() + "talnezo.sqlite"));
+        Assert.Equal(1f, PlayerPrefs.GetFloat("GFGDBVersion"));
+        Assert.Equal(60, TALNEZOMathTable.Instance.ArmyData[2].getHp(0));
+    }
+
+    [Fact]
+    public void DefenseObstacleAndFactoryRowsBecomeTheirOwnBuildingTypes()
+    {
+        TestWorld.Boot();
+        File.Copy(TestWorld.Repo("stubs/asset-server/testing/talnezo.sqlite"), FileUtils.Instance.getInternalPath() + "talnezo.sqlite", true);
+        TALNEZOMathTable.Instance.readMathTable();
+        var table = TALNEZOMathTable.Instance.BuildingData;
+        var cannon = Assert.IsType<SDDefenseBuilding>(table[4]);
+        Assert.Equal(9f, cannon.AttRangeMax);
+        Assert.Equal(8, cannon.getDamage(0));
+        Assert.Equal(100, Assert.IsType<SDObstacleBuilding>(table[5]).RemoveCube);
+        Assert.Equal(30, Assert.IsType<SDArmFactoryBuilding>(table[3]).getQueueLimit(1));
+        Assert.Equal(1000, Assert.IsType<SDStorageBuilding>(table[1]).getAdditCapacity(0).coin);
+    }
+}
