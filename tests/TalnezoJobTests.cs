@@ -49,4 +49,27 @@ public class TalnezoJobTests
         Assert.Equal(30, Assert.IsType<SDArmFactoryBuilding>(table[3]).getQueueLimit(1));
         Assert.Equal(1000, Assert.IsType<SDStorageBuilding>(table[1]).getAdditCapacity(0).coin);
     }
+
+    [Fact]
+    public void AKeepAttackRoundFromWorriesWorldKillsTheUnitThePlayerAimsAt()
+    {
+        TestWorld.Boot();
+        TestWorld.UseSceneTable();
+        SceneManager.Instance.replaceScene("WorriesWorld");
+        Player.RunSeconds(0.5f);
+        Assert.True(Commands.Execute("tap btnKeepAttack"));
+        TestWorld.RunUntil(() => Player.ActiveSceneName == "KeepAttack");
+        Player.RunFrame();
+        Assert.True(Commands.Execute("tap btnStart"));
+        Player.RunFrame();
+        var unit = UnityEngine.Object.FindObjectOfType<ShootDefender>();
+        var player = ShootMgr.instance.Player.transform;
+        for (int i = 0; i < 500 && unit.gameObject.activeSelf; i++)
+        {
+            player.LookAt(unit.transform.position);
+            Player.RunFrame();
+        }
+        Assert.False(unit.gameObject.activeSelf);
+        Assert.Equal(0f, unit.CurrentHp);
+    }
 }

@@ -51,23 +51,26 @@ namespace UnityEngine.StandIn
                     b.transform.position += b.Velocity * dt;
                 }
             var live = shapes.Where(s => s.gameObject != null && s.Live).Cast<IShape>().ToList();
+            // Each shape's box and body as the step finds them (a push moves the two shapes' boxes).
+            var box = live.ToDictionary(s => s, s => s.Box);
+            var body = live.ToDictionary(s => s, s => s.Body);
             HashSet<KeyValuePair<IShape, IShape>> before;
             if (!s_Contacts.TryGetValue(suffix, out before)) before = new HashSet<KeyValuePair<IShape, IShape>>();
             var now = new HashSet<KeyValuePair<IShape, IShape>>();
             foreach (var a in live)
             {
-                var ba = a.Body;
+                var ba = body[a];
                 if (ba == null || !ba.Live) continue;
                 foreach (var o in live)
                 {
-                    var bo = o.Body;
-                    if (o == a || bo == ba) continue;
+                    var bo = body[o];
+                    if (o == a || bo == ba || !Touching(box[a], box[o])) continue;
                     var pair = Pair(a, o);
-                    if (now.Contains(pair) || !Touching(a.Box, o.Box)) continue;
+                    if (now.Contains(pair)) continue;
                     now.Add(pair);
                     bool trigger = a.Trigger || o.Trigger;
                     Vector3 rel = ba.Velocity - (bo != null ? bo.Velocity : Vector3.zero);
-                    if (!trigger) Resolve(a, ba, o, bo);
+                    if (!trigger) { Resolve(a, ba, o, bo); box[a] = a.Box; box[o] = o.Box; }
                     Send(pair, trigger, before.Contains(pair) ? "Stay" : "Enter", suffix, pair.Key == a ? rel : -rel);
                 }
             }

@@ -26,6 +26,14 @@ namespace UnityEngine.StandIn
             { "Prefab/GameIdle/", "RectTransform" },
             { "tutorial_loading/", "RectTransform" },
             { "fragments/", "FragmentInstance" },
+            // KeepAttack: the units stop the player's bullets (layer 8) and take their damage (tag Defender); a unit's attack
+            // range is a trigger sphere; the bullet's trigger box is as long as it moves in a frame (200 u/s), so it passes no unit.
+            { "Prefab/TALNEZO/KeepAttack/SoldierBat", "#Defender @8: BoxCollider, Rigidbody {\"isKinematic\": true}, TALNEZO.ShootBat {\"_attackRange\": \"Range\"}\nRange: SphereCollider {\"isTrigger\": true}, TALNEZO.ShootAttackRange" },
+            { "Prefab/TALNEZO/KeepAttack/SoldierFighter", "#Defender @8: BoxCollider {\"size\": [1, 2, 1]}, Rigidbody {\"isKinematic\": true}, TALNEZO.ShootFighter {\"_attackRange\": \"Range\"}\nRange: SphereCollider {\"isTrigger\": true}, TALNEZO.ShootAttackRange" },
+            { "Prefab/TALNEZO/KeepAttack/SoldierThrower", "#Defender @8: BoxCollider {\"size\": [1, 2, 1]}, Rigidbody {\"isKinematic\": true}, TALNEZO.ShootThrower {\"_attackRange\": \"Range\"}\nRange: SphereCollider {\"isTrigger\": true}, TALNEZO.ShootAttackRange" },
+            { "Prefab/TALNEZO/KeepAttack/Supporter", "BoxCollider {\"size\": [1, 2, 1]}, Rigidbody {\"isKinematic\": true}, TALNEZO.ShootCharacterBaseObj {\"_attackRange\": \"Range\"}\nRange: SphereCollider {\"isTrigger\": true}, TALNEZO.ShootAttackRange" },
+            { "Prefab/TALNEZO/KeepAttack/Bullet", "BoxCollider {\"isTrigger\": true, \"size\": [0.2, 0.2, 4], \"center\": [0, 0, -2]}, Rigidbody {\"isKinematic\": true}, TALNEZO.ShootBullet" },
+            { "Prefab/TALNEZO/KeepAttack/BloodHit", "ParticleSystem, TALNEZO.ShootHitParticle {\"objectKey\": \"Prefab/TALNEZO/KeepAttack/BloodHit\"}" },
         };
         static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
@@ -143,13 +151,14 @@ namespace UnityEngine.StandIn
 
         // What a scene or a prefab holds, in one syntax (the scene table, the prefab table, asset bundle lines): the object's
         // components, "Component, !Component, Component {\"field\": value}" ("!" starts it disabled; the JSON sets fields or
-        // properties), then its children, a line each, "Child/Path #Tag @Layer: components". A reference value is a path
+        // properties; a prefab's own "#Tag @Layer:" may lead them), then its children, a line each, "Child/Path #Tag @Layer: components". A reference value is a path
         // (a scene root and below it, or below the prefab), else a Resources path; [x, y, z] makes a vector, rect or colour.
         // Makes the children and adds the components; the values wait for Finish, when every object of the scene is made.
         internal static void Build(GameObject go, string spec, List<GameObject> made, List<KeyValuePair<Component, string>> values)
         {
             var lines = (spec ?? "").Split('\n');
             made.Add(go);
+            if (lines[0].TrimStart().StartsWith("#") || lines[0].TrimStart().StartsWith("@")) Header(lines[0], n => go, out lines[0]);
             AddComponents(go, lines[0], values);
             foreach (var line in lines.Skip(1).Select(l => l.Trim()).Where(l => l.Length > 0))
             {
