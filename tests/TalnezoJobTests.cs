@@ -1,8 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
+using BSON;
 using TALNEZO;
+using TALNEZO.Network;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -71,5 +77,76 @@ public class TalnezoJobTests
         }
         Assert.False(unit.gameObject.activeSelf);
         Assert.Equal(0f, unit.CurrentHp);
+    }
+
+    static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    // Frames on the wall clock until the condition holds (at most 5 s): the chat client's notices come from its sockets.
+    static void WaitFor(Func<bool> done)
+    {
+        for (int i = 0; i < 500 && !done(); i++)
+        {
+            Player.RunFrame();
+            Thread.Sleep(10);
+        }
+    }
+
+    [Fact]
+    public void TwoChatClientsExchangeAMessageThroughTheChatServer()
+    {
+        TestWorld.Boot();
+        int port = FreePort(), joined = 0;
+        string got = null;
+        Action<object> onJoin = d => joined++;
+        Action<object> onReceive = d => got = ((SimpleChatReceive)d).data["msg"];
+        NotificationHelper.Instance.register(NotificationDef.kEventChatUserList, onJoin);
+        NotificationHelper.Instance.register(NotificationDef.kEventChatReceive, onReceive);
+        var server = Process.Start(new ProcessStartInfo("python3", "\"" + TestWorld.Repo("stubs/chat-server/server.py") + "\" " + port) { UseShellExecute = false, RedirectStandardOutput = true });
+        try
+        {
+            server.StandardOutput.ReadLine();
+            var first = new NetworkHelper();
+            first.ConnectSocket("127.0.0.1", port);
+            new NetworkHelper().ConnectSocket("127.0.0.1", port);
+            WaitFor(() => joined == 2);
+            var msg = new BSONObject();
+            msg["type"] = 3;
+            msg["msg"] = "hello";
+            first.send(msg);
+            WaitFor(() => got != null);
+            Assert.Equal("hello", got);
+        }
+        finally
+        {
+            server.Kill();
+            NotificationHelper.Instance.unregister(NotificationDef.kEventChatUserList, onJoin);
+            NotificationHelper.Instance.unregister(NotificationDef.kEventChatReceive, onReceive);
+        }
+    }
+
+    [Fact]
+    public void ARefusedChatConnectionIsReportedAsDisconnectedNotConnected()
+    {
+        TestWorld.Boot();
+        var seen = new List<string>();
+        Action<object> onConnected = d => seen.Add("connected");
+        Action<object> onDisconnected = d => seen.Add("disconnected");
+        NotificationHelper.Instance.register(NotificationDef.kEventSocketConnected, onConnected);
+        NotificationHelper.Instance.register(NotificationDef.kEventSocketDisconnected, onDisconnected);
+        new NetworkHelper().ConnectSocket("127.0.0.1", FreePort());
+        WaitFor(() => seen.Count > 0);
+        Thread.Sleep(200);
+        Player.RunFrame();
+        NotificationHelper.Instance.unregister(NotificationDef.kEventSocketConnected, onConnected);
+        NotificationHelper.Instance.unregister(NotificationDef.kEventSocketDisconnected, onDisconnected);
+        Assert.Contains("disconnected", seen);
+        Assert.DoesNotContain("connected", seen);
     }
 }

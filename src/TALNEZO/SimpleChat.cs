@@ -5,15 +5,21 @@ using BSON;
 // coming or going.
 public class SimpleChatUserList
 {
+  public BSONObject data;
+
   public SimpleChatUserList (BSONObject bs)
   {
+    data = bs;
   }
 }
 
 public class SimpleChatReceive
 {
+  public BSONObject data;
+
   public SimpleChatReceive (BSONObject bs)
   {
+    data = bs;
   }
 }
 

@@ -28,6 +28,15 @@ public class SimpleSocket
 
   private void OnSocketConnected(IAsyncResult result)
   {
+    try {
+      ((Socket)result.AsyncState).EndConnect (result);
+    } catch(SocketException ex) {
+      Debug.Log("[SocketException] " + ex.SocketErrorCode);
+      if (OnDisconnectedEvent != null)
+        OnDisconnectedEvent (this);
+      return;
+    }
+
     if (OnConnectedEvent != null)
       OnConnectedEvent (this);
 
