@@ -618,7 +618,7 @@ public class McPet
 	public BuffResult CalcAttribute(McBuff buff, float xpMultiplier = 1f, float bonus = 1)
 	{
 		// bonus scales only the eight attributes, each floored. XP uses xpMultiplier, while money
-		// and gems are unscaled. Requires playerData.
+		// and gems are unscaled and go to the pet's player, when it has one.
 		float creativity = Mathf.Floor(buff.Creativity.RandValue * bonus);
 		float leadership = Mathf.Floor(buff.Leadership.RandValue * bonus);
 		float sociability = Mathf.Floor(buff.Sociability.RandValue * bonus);
@@ -640,14 +640,17 @@ public class McPet
 		this.Stamina += stamina;
 		this.Strengh += strenth;
 		this.Agility += agility;
-		this.playerData.Money += Mathf.RoundToInt(money);
-		this.playerData.Gems += Mathf.RoundToInt(gem);
+		if (this.playerData != null)
+		{
+			this.playerData.Money += Mathf.RoundToInt(money);
+			this.playerData.Gems += Mathf.RoundToInt(gem);
+		}
 		this.XP += Mathf.RoundToInt(xp);
     	
     	Debug.LogFormat("[MCPet] C{0:+#;-#;#}={1} L{2:+#;-#;#}={3} S{4:+#;-#;#}={5} K{6:+#;-#;#}={7} E{8:+#;-#;#}={9} ID:{10}", creativity
 			      , this.creativity, leadership, this.leadership, sociability, this.sociability, kindness, this.kindness, endurance, this.endurance, this.PID);
 		Debug.LogFormat("[MCPet] STA{0:+#;-#;#}={1} STR{2:+#;-#;#}={3} AGI{4:+#;-#;#}={5} XP{6:+#;-#;#}={7} ${8:+#;-#;#}={9}", stamina, this.stamina
-			      , strenth, this.strengh, agility, this.agility, xp, this.xp, money, this.playerData.Money);
+			      , strenth, this.strengh, agility, this.agility, xp, this.xp, money, this.playerData != null ? this.playerData.Money : 0);
 
 		// Gems are applied to the player but are not part of the returned result.
 		return new BuffResult(

@@ -33,8 +33,9 @@ public class TalnezoJobTests
         WithAssetHost(() =>
         {
             Assert.True(Commands.Execute("message App initWorriesData"));
-            TestWorld.RunUntil(() => Player.ActiveSceneName == "WorriesWorld");
+            TestWorld.RunUntil(() => PlayerPrefs.GetFloat("GFGDBVersion") > 0);
         });
+        Player.RunFrame();
         Assert.Equal("WorriesWorld", Player.ActiveSceneName);
         Assert.True(File.Exists(FileUtils.Instance.getInternalPath() + "talnezo.sqlite"));
         Assert.Equal(1f, PlayerPrefs.GetFloat("GFGDBVersion"));
@@ -148,5 +149,61 @@ public class TalnezoJobTests
         NotificationHelper.Instance.unregister(NotificationDef.kEventSocketDisconnected, onDisconnected);
         Assert.Contains("disconnected", seen);
         Assert.DoesNotContain("connected", seen);
+    }
+}
+
+// The debug HUD with the Boot scene's useDebugBundle set, and the scenes that are played on their own.
+public class DebugSceneTests
+{
+    [Fact]
+    public void WithUseDebugBundleTheGemButtonOpensTheDebugHudWhoseButtonsChangeMoneyAndThePet()
+    {
+        TestWorld.Boot();
+        TestWorld.UseSceneTable();
+        TestWorld.LoadBundles("pet_212");
+        PlayerDataManager.Instance.createNewData();
+        PlayerDataManager.Instance.PlayerData.createNewPetData(212);
+        SceneManager.Instance.replaceScene("MainGameScene");
+        TestWorld.RunUntil(() => GameWorld.Instance != null && GameWorld.Instance.CurGameMode == GameWorld.GameMode.kGameModeFarm);
+        McAppController.instance.useDebugBundle = true;
+        // The HUDs that earlier screens left open (a tutorial) would take the taps.
+        foreach (var hud in UnityEngine.Object.FindObjectsOfType<HUD>())
+            hud.dismiss();
+        Player.RunSeconds(1f);
+        try
+        {
+            int money = PlayerDataManager.Instance.PlayerData.Money;
+            Assert.True(Commands.Execute("tap btnGem"));
+            Player.RunSeconds(0.5f);
+            Assert.True(Commands.Execute("tap DebugHUD/btnADDMoney"));
+            Assert.True(Commands.Execute("tap DebugHUD/BtnHurgryStatus"));
+            Assert.True(PlayerDataManager.Instance.PlayerData.Money >= money + 10000);
+            Assert.Equal(0f, PlayerDataManager.Instance.PlayerData.CurrentPet.Hunger);
+        }
+        finally
+        {
+            McAppController.instance.useDebugBundle = false;
+        }
+    }
+
+    [Fact]
+    public void TheTrailerOpensTheNextSceneItsDataNamesTwoSecondsAfterTheVideoStarts()
+    {
+        TestWorld.Boot();
+        TestWorld.UseSceneTable();
+        SceneManager.Instance.replaceScene("DonkuTrailerScene", new Dictionary<string, object> { { "videoName", "trailer.mp4" }, { "nextScene", "WorriesWorld" } });
+        Player.RunSeconds(1.5f);
+        Assert.Equal("DonkuTrailerScene", Player.ActiveSceneName);
+        Player.RunSeconds(1f);
+        Assert.Equal("WorriesWorld", Player.ActiveSceneName);
+    }
+
+    [Fact]
+    public void APetWithoutAPlayerAsTheCheckSceneMakesItEatsAndGrows()
+    {
+        TestWorld.Boot();
+        var pet = new McPet { PID = 203 };
+        pet.EatFood(StaticDataManager.Instance.getAllFoods()[3]);
+        Assert.True(pet.XP > 0);
     }
 }
