@@ -62,7 +62,7 @@ namespace UnityEngine.StandIn
             if (words.Count == 0 || words[0].StartsWith("#")) return true;
             Action<string[]> run;
             if (!s_Commands.TryGetValue(words[0], out run)) return Error("unknown command " + words[0]);
-            try { run(words.Skip(1).ToArray()); return true; }
+            try { s_Failed = false; run(words.Skip(1).ToArray()); return !s_Failed; }
             catch (Exception e) when ((e is IndexOutOfRangeException || e is FormatException) && Own(e)) { return Error("bad arguments: " + line.Trim()); }
             catch (Exception e) { Debug.LogException(e); return Error(words[0] + ": " + e.Message); }
         }
@@ -73,7 +73,9 @@ namespace UnityEngine.StandIn
             return new System.Diagnostics.StackTrace(e).GetFrames().All(f => f.GetMethod().DeclaringType.FullName.StartsWith("System") || f.GetMethod().DeclaringType.FullName.StartsWith(typeof(Commands).FullName));
         }
 
-        static bool Error(string message) { Out.WriteLine("error: " + message); return false; }
+        // Set when a command finds nothing to act on.
+        static bool s_Failed;
+        static bool Error(string message) { Out.WriteLine("error: " + message); s_Failed = true; return false; }
         static float F(string[] a, int i) { return float.Parse(a[i], CultureInfo.InvariantCulture); }
 
         // Words split at spaces; "double quotes" keep spaces in one word.
