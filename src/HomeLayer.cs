@@ -525,7 +525,7 @@ public class HomeLayer : DonkuSubLayer, IDropItemMgr
         // Item 76 is also the id OnSelectedFood turns into milk feeding, so the two must stay in
         // step.
         bool isBaby_n_hasMilk = data.growthState == McPetDef.McPetGrowthState.Baby && PlayerInventory.Instance.GetItemCount(76) > 0;
-        if (!isBaby_n_hasMilk && foodCount < 0)
+        if (!isBaby_n_hasMilk && foodCount <= 0)
         {
             NotificationHelper.Instance.notice("Event/FoodNotEnoughEvent", null);
             return;

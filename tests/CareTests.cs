@@ -1,0 +1,57 @@
+using System;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+// Pet care on the farm, entered through the scene table as after the hatch, with typed commands for the
+// player's finger: feeding.
+public class CareTests
+{
+    // A new player whose pet (pid) the edit sets up, on the farm with its tutorial closed.
+    internal static McPet Farm(int pid, Action<McPet> edit = null)
+    {
+        TestWorld.Boot();
+        TestWorld.UseSceneTable();
+        TestWorld.LoadBundles("farm", "pet_" + pid);
+        PlayerDataManager.Instance.createNewData();
+        var pet = PlayerDataManager.Instance.PlayerData.createNewPetData(pid);
+        edit?.Invoke(pet);
+        SceneManager.Instance.replaceScene("MainGameScene");
+        TestWorld.RunUntil(() => GameWorld.Instance != null && GameWorld.Instance.CurGameMode == GameWorld.GameMode.kGameModeFarm);
+        Player.RunSeconds(1f);
+        for (int i = 0; i < 3 && UnityEngine.Object.FindObjectOfType<TutorialHUD>() != null; i++)
+        {
+            Commands.Execute("tap TutorialHUD/Bg/Container/BtnClose#1");
+            Player.RunSeconds(1f);
+        }
+        return pet;
+    }
+
+    [Fact]
+    public void ACarrotFlickedUpFromThePlateIsCaughtAndFeedsTheTeen()
+    {
+        var pet = Farm(301, p => { p.Hunger = 40; PlayerInventory.Instance.AddItem(40, 1); });
+        Commands.Execute("tap BtnFood");
+        Player.RunSeconds(1f);
+        Commands.Execute("tap DonkuFoodGridItem(Clone)");
+        Player.RunSeconds(3f);
+        var food = UnityEngine.Object.FindObjectOfType<PetFood2D>();
+        var at = Array.Find(UnityEngine.Object.FindObjectsOfType<Camera>(), c => c.name == "UICamera").WorldToScreenPoint(food.transform.position);
+        Assert.True(Commands.Execute(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {0} 1270 0.4", at.x, at.y)));
+        Player.RunSeconds(5f);
+        Assert.InRange(pet.Hunger, 50f, 100f);
+        Assert.True(pet.XP > 0);
+        Assert.Equal(0, PlayerInventory.Instance.GetItemCount(40));
+    }
+
+    [Fact]
+    public void WithNoFoodTheFoodButtonAsksToGetMore()
+    {
+        Farm(301);
+        Commands.Execute("tap BtnFood");
+        var ask = string.Format(LanguageMgr.getText("common/alert/106"), LanguageMgr.getText("common/shop/spitem"));
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.text == ask);
+        Assert.True(Commands.Execute("tap BtnNo"));
+        Assert.Null(UnityEngine.Object.FindObjectOfType<FeedPetLayer>());
+    }
+}
