@@ -1,0 +1,57 @@
+using System;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+// The bedroom scene of the scene table, as the bath quest's GO and the farm's bedroom open it: the awake pet's bath
+// (scrubbed with typed drags) and the sleeping pets' beds.
+public class BedroomTests
+{
+    // A player with an awake teen (uid 1) and a second pet that the edit sets up, in the bedroom.
+    static McPet[] Bedroom(Action<McPet> second)
+    {
+        TestWorld.Boot();
+        TestWorld.UseSceneTable();
+        TestWorld.LoadBundles("pet_301", "pet_212");
+        PlayerDataManager.Instance.createNewData();
+        PlayerDataManager.Instance.PlayerProfile.Name = "Alice";
+        var data = PlayerDataManager.Instance.PlayerData;
+        var pets = new[] { data.createNewPetData(301), data.createNewPetData(212) };
+        second(pets[1]);
+        SceneManager.Instance.replaceScene("BedRoomScene");
+        Player.RunSeconds(2f);
+        return pets;
+    }
+
+    [Fact]
+    public void ScrubbingTheAwakePetInTheBathCleansIt()
+    {
+        var pets = Bedroom(p => { p.IsActive = false; p.WakeUpTime = 60; });
+        pets[0].Hygiene = 30;
+        Assert.Equal("BedRoomScene", Player.ActiveSceneName);
+        Assert.True(Commands.Execute("drag 200 640 520 640 1"));
+        Assert.Equal(100f, pets[0].Hygiene);
+    }
+
+    [Fact]
+    public void ASleepingPetLiesInABedAndTheRoomClosesWhenItWakes()
+    {
+        var pets = Bedroom(p => { p.Energy = 30; p.WakeUpTime = 60; });
+        var bed = GameObject.Find("Beds/Bed1").transform;
+        Assert.Equal(1, bed.childCount);
+        // The scheduler's minute ticks while the player is away.
+        for (int minute = 0; minute < 3000 && pets[1].IsSleeped; minute++)
+            pets[1].CalculateGrowth(1f);
+        Player.RunSeconds(1f);
+        Assert.False(pets[1].IsSleeped);
+        Assert.True(pets[1].Energy > 80);
+        Assert.Equal("MainGameScene", Player.ActiveSceneName);
+    }
+
+    [Fact]
+    public void WithEveryPetAwakeTheBedroomSendsThePlayerBackToTheFarm()
+    {
+        Bedroom(p => { });
+        Assert.Equal("MainGameScene", Player.ActiveSceneName);
+    }
+}
