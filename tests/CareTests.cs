@@ -13,6 +13,8 @@ public class CareTests
         TestWorld.Boot();
         TestWorld.UseSceneTable();
         TestWorld.LoadBundles("farm", "pet_" + pid);
+        // The pet's settings come with its bundle, which the tests' boot did not fetch.
+        StaticDataManager.Instance.getPetModelTexture(pid).initData();
         PlayerDataManager.Instance.createNewData();
         var pet = PlayerDataManager.Instance.PlayerData.createNewPetData(pid);
         edit?.Invoke(pet);
