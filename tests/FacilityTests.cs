@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// The farm's facilities from the farm bundle, used with typed commands as a player does: fishing.
+// The farm's facilities from the farm bundle, used with typed commands as a player does: fishing, exercise, the gym.
 public class FacilityTests
 {
     [Fact]
@@ -35,5 +35,38 @@ public class FacilityTests
             GDSetting.datas["FISHING_TIME_MIN"] = wait[0];
             GDSetting.datas["FISHING_TIME_MAX"] = wait[1];
         }
+    }
+
+    [Fact]
+    public void ATrampolineExerciseQueuedFromItsHudEndsWithTheStatsChanged()
+    {
+        var pet = CareTests.Farm(212);
+        GameWorld.Instance.farm.Create(30, 7, 8, 0);
+        Assert.True(Commands.Execute("tap building_30(Clone)"));
+        Assert.Equal("Trampoline", UnityEngine.Object.FindObjectOfType<DonkuQueueHUD>().GetComp<UnityEngine.UI.Text>("Bg/Container/txtTitle").text);
+        Assert.True(Commands.Execute("tap Queue0/Empty"));
+        TestWorld.RunUntil(() => GameWorld.Instance.Pet.DisplayNew.State == DonkuCommonBehavior.BehaviorState.IN_FRONT_OF_FACILITY);
+        Assert.Equal(30, pet.ExerciseId);
+        Assert.True(pet.EndExerciseTime > 0);
+        // The player comes back after the exercise's end and touches the farm.
+        pet.EndExerciseTimeStamp -= 3600;
+        Assert.True(Commands.Execute("touch 360 1000"));
+        Assert.True(pet.ExerciseId <= 0);
+        Assert.True(pet.Agility >= 2 && pet.XP >= 8);
+    }
+
+    [Fact]
+    public void TheGymOpensItsRoomWithTheDailyMissionAndLeavingReturnsToTheFarm()
+    {
+        CareTests.Farm(212);
+        GameWorld.Instance.farm.Create(901, 3, 6, 0);
+        Assert.True(Commands.Execute("tap building_901(Clone)"));
+        Player.RunSeconds(2f);
+        Assert.Equal("GymRoomScene", Player.ActiveSceneName);
+        Assert.Equal("$ 100", GameObject.Find("GymRoomScene/Low/Text").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("0 / 1", GameObject.Find("Condition/Right/Mission1").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(Commands.Execute("tap backButton"));
+        Player.RunSeconds(3f);
+        Assert.Equal("MainGameScene", Player.ActiveSceneName);
     }
 }
