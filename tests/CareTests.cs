@@ -4,7 +4,7 @@ using UnityEngine.StandIn;
 using Xunit;
 
 // Pet care on the farm, entered through the scene table as after the hatch, with typed commands for the
-// player's finger: feeding.
+// player's finger: feeding, the vaccine.
 public class CareTests
 {
     // A new player whose pet (pid) the edit sets up, on the farm with its tutorial closed.
@@ -55,5 +55,35 @@ public class CareTests
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.text == ask);
         Assert.True(Commands.Execute("tap BtnNo"));
         Assert.Null(UnityEngine.Object.FindObjectOfType<FeedPetLayer>());
+    }
+
+    // A sick teen (the minute tick latches the sickness) and the coins the player has.
+    static McPet Sick(int money)
+    {
+        var pet = Farm(301, p => { p.Sickness = 100; p.CalculateGrowth(0.1f); });
+        PlayerDataManager.Instance.PlayerData.Money = money;
+        Assert.True(pet.IsSick);
+        Assert.True(Commands.Execute("tap BtnFood"));
+        return pet;
+    }
+
+    [Fact]
+    public void ASickPetAskedToEatIsOfferedTheVaccineAndCuredForItsPrice()
+    {
+        var pet = Sick(500);
+        Assert.True(Commands.Execute("tap VaccineHUD/Bg/Buttons/BtnYes"));
+        Player.RunSeconds(5f);
+        Assert.False(pet.IsSick);
+        Assert.Equal(400, PlayerDataManager.Instance.PlayerData.Money);
+    }
+
+    [Fact]
+    public void WithTooFewCoinsTheVaccineCannotBeBought()
+    {
+        var pet = Sick(50);
+        Assert.True(Commands.Execute("tap VaccineHUD/Bg/Buttons/BtnYes"));
+        Assert.True(pet.IsSick);
+        Assert.Equal(50, PlayerDataManager.Instance.PlayerData.Money);
+        Assert.True(Commands.Execute("tap VaccineHUD/Bg/Buttons/BtnNo"));
     }
 }

@@ -10,7 +10,7 @@
 -- (1 special items, 2 facilities, 4 farm; 0 none). refid: the row of the joined table.
 CREATE TABLE Item (id INTEGER PRIMARY KEY, type INTEGER, refid INTEGER, cost INTEGER, gem INTEGER, "order" INTEGER, category INTEGER, action TEXT, calories REAL, name TEXT);
 INSERT INTO Item VALUES
-(1, 4, 1, 0, 5, 1, 1, NULL, NULL, 'Vaccine'),
+(1, 4, 1, 100, 0, 1, 1, NULL, NULL, 'Vaccine'),
 (82, 4, 82, 0, 0, 0, 0, NULL, NULL, 'Coins'),
 (83, 4, 83, 0, 0, 0, 0, NULL, NULL, 'Creativity'),
 (84, 4, 84, 0, 0, 0, 0, NULL, NULL, 'Leadership'),
