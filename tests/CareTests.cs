@@ -16,6 +16,7 @@ public class CareTests
         // The pet's settings come with its bundle, which the tests' boot did not fetch.
         StaticDataManager.Instance.getPetModelTexture(pid).initData();
         PlayerDataManager.Instance.createNewData();
+        PlayerInventory.Instance.Clear();
         var pet = PlayerDataManager.Instance.PlayerData.createNewPetData(pid);
         edit?.Invoke(pet);
         SceneManager.Instance.replaceScene("MainGameScene");
@@ -36,6 +37,8 @@ public class CareTests
         Commands.Execute("tap BtnFood");
         Player.RunSeconds(1f);
         Commands.Execute("tap DonkuFoodGridItem(Clone)");
+        // The pet comes to the player, and the food settles on the plate.
+        TestWorld.RunUntil(() => GameWorld.Instance.Pet.DisplayNew.State == DonkuCommonBehavior.BehaviorState.IN_FRONT_OF_PLAYER);
         Player.RunSeconds(3f);
         var food = UnityEngine.Object.FindObjectOfType<PetFood2D>();
         var at = Array.Find(UnityEngine.Object.FindObjectsOfType<Camera>(), c => c.name == "UICamera").WorldToScreenPoint(food.transform.position);
