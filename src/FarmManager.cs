@@ -1,3 +1,4 @@
+using System.Linq;
 using Builder;
 using Donku.Quest.Controller;
 using LitJson;
@@ -61,7 +62,8 @@ public class FarmManager : AbstractBuilderManager
         return regions.Add(region.bounds);
     }
 
-    // A new item's handler starts when its placement ends.
+    // A new item's handler starts when its placement ends; a placed or moved room links up with
+    // its neighbours.
     public override void Apply()
     {
         var placing = createMode;
@@ -71,6 +73,8 @@ public class FarmManager : AbstractBuilderManager
             SelectedInstance.InitHandler();
             Save();
         }
+
+        (SelectedInstance?.Handler as VIPRoomHandler)?.UpdateChainData();
     }
 
     // confirm ends a purchase: the placed item is paid for and counts for quests.
@@ -160,7 +164,7 @@ public class FarmManager : AbstractBuilderManager
     }
 
     // Runs in Awake, before the grids are laid and the boundary is worked out; the water amount
-    // follows the loaded layout.
+    // and the rooms' links follow the loaded layout.
     protected override void Load()
     {
         var data = PlayerDataManager.Instance.PlayerData.FarmData;
@@ -180,5 +184,6 @@ public class FarmManager : AbstractBuilderManager
 
         loaded = true;
         UpdateWaterAmount();
+        Instances.Select(instance => instance.Handler).OfType<VIPRoomHandler>().FirstOrDefault()?.UpdateChainData();
     }
 }

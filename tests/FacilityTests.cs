@@ -4,7 +4,8 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// The farm's facilities from the farm bundle, used with typed commands as a player does: fishing, exercise, the gym.
+// The farm's facilities from the farm bundle, used with typed commands as a player does: fishing, exercise, the gym,
+// the dormitory's rooms.
 public class FacilityTests
 {
     [Fact]
@@ -77,5 +78,57 @@ public class FacilityTests
         Assert.True(Commands.Execute("tap backButton"), "tap backButton");
         Player.RunSeconds(3f);
         Assert.Equal("MainGameScene", Player.ActiveSceneName);
+    }
+
+    // A dormitory bought and placed as the shop does, and entered from the farm.
+    static void EnterDormitory()
+    {
+        var farm = GameWorld.Instance.farm;
+        if (!farm.hasFacility(904))
+        {
+            farm.Create(904);
+            farm.SelectedInstance.SetPosition(3, 6);
+            farm.Apply(true);
+            farm.SelectItem(-1);
+        }
+        Assert.True(Commands.Execute("tap building_904(Clone)"), "tap building_904(Clone)");
+        Player.RunSeconds(2f);
+        Assert.Equal("VIPRoom", Player.ActiveSceneName);
+    }
+
+    [Fact]
+    public void APetStoredInTheDormitoryIsSeenInItsRoomAndBroughtOutAgain()
+    {
+        var momo = CareTests.Farm(212);
+        var lulu = PlayerDataManager.Instance.PlayerData.createNewPetData(203);
+        lulu.Alias = "LULU";
+        EnterDormitory();
+        Assert.True(Commands.Execute("tap BtnEnter"));
+        Assert.True(Commands.Execute("tap BtnYes"));
+        Player.RunSeconds(2f);
+        Assert.Equal("MainGameScene", Player.ActiveSceneName);
+        Assert.False(momo.IsActive);
+        Assert.Same(lulu, PlayerDataManager.Instance.PlayerData.CurrentPet);
+
+        EnterDormitory();
+        Assert.Equal(momo.Alias, GameObject.Find("Slot1/Bed(Clone)/Name").GetComponent<TextMesh>().text);
+        var stored = GameObject.Find("Slot1/Bed(Clone)/Locator").transform.GetChild(0).gameObject;
+        Assert.True(Commands.Execute("tap " + stored.name));
+        Assert.True(Commands.Execute("tap BtnNo"));
+        Player.RunSeconds(2f);
+        Assert.True(momo.IsActive && lulu.IsActive);
+    }
+
+    [Fact]
+    public void TheLastActivePetCannotBeStored()
+    {
+        var momo = CareTests.Farm(212);
+        EnterDormitory();
+        Assert.True(Commands.Execute("tap BtnEnter"));
+        Assert.Equal(LanguageMgr.getText("common/alert/145"), GameObject.Find("DonkuHUD/Bg/ContentContainer/Container/Text").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(Commands.Execute("tap BtnConfirm"));
+        Assert.True(Commands.Execute("tap BtnBack"));
+        Player.RunSeconds(2f);
+        Assert.True(momo.IsActive);
     }
 }

@@ -468,7 +468,7 @@ INSERT INTO Language (key, en) VALUES
 ('common/gate/reg2', 'Land'),
 ('common/gate/reg3', 'Pets'),
 ('common/gate/reg4', 'Level'),
-('common/dormitory/bringin', 'Bring this pet out?'),
+('common/dormitory/bringin', 'Bring this pet into the dormitory?'),
 ('common/dormitory/exchange', 'Exchange these pets?'),
 ('common/dormitory/exchange2', 'Choose a pet to exchange.'),
 ('common/dormitory/bring_btn', 'BRING OUT'),

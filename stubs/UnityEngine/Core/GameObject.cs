@@ -172,8 +172,9 @@ namespace UnityEngine
         {
             if (m_Destroyed) return;
             if (activeInHierarchy) Lifecycle.Deactivate(this);
-            foreach (var ch in m_Transform.m_Children.ToArray()) ch.m_GameObject.DestroyNow();
+            // The object's OnDestroy runs while its children are still there, as in Unity.
             foreach (var c in m_Components.ToArray()) Lifecycle.Destroyed(c);
+            foreach (var ch in m_Transform.m_Children.ToArray()) ch.m_GameObject.DestroyNow();
             if (m_Transform.m_Parent != null) m_Transform.m_Parent.m_Children.Remove(m_Transform);
             foreach (var c in m_Components) c.m_Destroyed = true;
             m_Transform.m_Parent = null;
