@@ -5,7 +5,7 @@ using UnityEngine.StandIn;
 using Xunit;
 
 // The farm's facilities from the farm bundle, used with typed commands as a player does: fishing, exercise, the gym,
-// the dormitory's rooms.
+// the dormitory's rooms, the castle's gate.
 public class FacilityTests
 {
     [Fact]
@@ -130,5 +130,47 @@ public class FacilityTests
         Assert.True(Commands.Execute("tap BtnBack"));
         Player.RunSeconds(2f);
         Assert.True(momo.IsActive);
+    }
+
+    static string Text(string path)
+    {
+        return GameObject.Find(path).GetComponent<UnityEngine.UI.Text>().text;
+    }
+
+    [Fact]
+    public void TheCastleShowsTheFarmsProgressAndItsLandButtonSellsTheNextExtension()
+    {
+        CareTests.Farm(212);
+        Assert.True(Commands.Execute("tap Castle"));
+        Assert.Equal("Land", Text("Progress/LandExtended/Title"));
+        Assert.Equal("25%", Text("Progress/LandExtended/Text"));
+        Assert.Equal("1/2", Text("Progress/Require2/Text"));
+        Assert.True(Commands.Execute("tap LandExtended/Button"));
+        Player.RunSeconds(1f);
+        Assert.True(Commands.Execute("tap ShopItemGrid(Clone)"));
+        Player.RunSeconds(1f);
+        Assert.True(GameWorld.Instance.farm.HasItem(804));
+        Assert.True(Commands.Execute("tap Castle"));
+        Assert.Equal("33%", Text("Progress/LandExtended/Text"));
+        Assert.True(Commands.Execute("tap CastleHUD/Bg/Container/BtnClose"));
+    }
+
+    [Fact]
+    public void TheLandBarCountsTwelveRegionsAndTheGateOpensWithAllOfThemAndTheCrystals()
+    {
+        CareTests.Farm(212);
+        for (int id = 804; id <= 811; id++)
+            GameWorld.Instance.farm.Create(id);
+        Assert.True(Commands.Execute("tap Castle"));
+        Assert.Equal("92%", Text("Progress/LandExtended/Text"));
+        Assert.True(Commands.Execute("tap CastleHUD/Bg/Container/BtnClose"));
+        Player.RunSeconds(1f);
+        GameWorld.Instance.farm.Create(812);
+        for (int id = 105; id <= 111; id++)
+            PlayerInventory.Instance.AddItem(id, 101);
+        Player.RunSeconds(1f);
+        Assert.True(Commands.Execute("tap Castle"));
+        Assert.Equal(PlayerDataManager.Instance.PlayerData.CurrentPet.Alias, Text("CharAttr/Left/TxtName"));
+        Assert.True(Commands.Execute("tap CastleGateOpenHUD/Bg/Container/BtnClose"));
     }
 }

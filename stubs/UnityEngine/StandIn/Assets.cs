@@ -27,6 +27,7 @@ namespace UnityEngine.StandIn
             { "Prefab/VIPRoom/Room", "VIPRoomSlot {\"slotsTransform\": [\"Slot1\", \"Slot2\", \"Slot3\", \"Slot4\"], \"slotColliders\": [\"Slot1\", \"Slot2\", \"Slot3\", \"Slot4\"]}\nSlot1: BoxCollider, Transform {\"localPosition\": [0, 0, -2.25]}\nSlot2: BoxCollider, Transform {\"localPosition\": [0, 0, -0.75]}\nSlot3: BoxCollider, Transform {\"localPosition\": [0, 0, 0.75]}\nSlot4: BoxCollider, Transform {\"localPosition\": [0, 0, 2.25]}" },
             { "Prefab/VIPRoom/Bed", "VIPRoomSlotContent {\"locator\": \"Locator\", \"nameText\": \"Name\"}\nLocator: Transform\nName: TextMesh" },
             { "Prefab/food", "ItemCollisionHandler, Rigidbody, SpriteRenderer, SphereCollider {\"radius\": 0.15}" },
+            { "Prefab/HUD/CastleGateOpenHUD", "CastleGateOpenHUD\nBg/Container/Content/Middle/CharAttr/Right/imgChart/chart: UnityEngine.UI.Extensions.UIPolygon {\"VerticesDistances\": [0, 0, 0, 0, 0, 0]}" },
             { "Prefab/HUD/DonkuProfileHUDNew", "DonkuProfileHUDNew\nBg/Container/EvolutionInfo/Individuality/imgChart/chart: UnityEngine.UI.Extensions.UIPolygon {\"VerticesDistances\": [0, 0, 0, 0, 0, 0]}" },
             { "Prefab/GameIdle/", "RectTransform" },
             { "tutorial_loading/", "RectTransform" },
