@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// The bedroom scene of the scene table, as the bath quest's GO and the farm's bedroom open it: the awake pet's bath
+// The bedroom scene of the scene table, as the bath quest's GO, the farm's bath and the farm's bedroom open it: the awake pet's bath
 // (scrubbed with typed drags) and the sleeping pets' beds.
 public class BedroomTests
 {
@@ -53,5 +53,21 @@ public class BedroomTests
     {
         Bedroom(p => { });
         Assert.Equal("MainGameScene", Player.ActiveSceneName);
+    }
+
+    [Fact]
+    public void TheFarmsBathWalksThePetToTheBathroom()
+    {
+        CareTests.Farm(212, p =>
+        {
+            PlayerDataManager.Instance.PlayerProfile.Name = "Alice";
+            var asleep = PlayerDataManager.Instance.PlayerData.createNewPetData(212);
+            asleep.IsActive = false;
+            asleep.WakeUpTime = 60;
+        });
+        Assert.True(Commands.Execute("tap building_67(Clone)"));
+        Assert.Equal(GameWorld.GameMode.kGameModeBath, GameWorld.Instance.CurGameMode);
+        TestWorld.RunUntil(() => Player.ActiveSceneName == "BedRoomScene");
+        Assert.Equal("BedRoomScene", Player.ActiveSceneName);
     }
 }

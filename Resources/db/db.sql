@@ -568,6 +568,7 @@ INSERT INTO Language (key, en) VALUES
 ('common/train_guide/31', 'Run to train stamina.'),
 ('common/train_guide/32', 'Pull to train strength.'),
 ('common/train_guide/33', 'Enjoy a show with friends.'),
+('common/train_guide/67', 'A bath keeps your pet clean.'),
 ('common/train_guide/95', 'Watch a video for a bonus.'),
 ('common/train_guide/901', 'A full workout.'),
 ('quest/1', 'Feed your baby some milk.'), ('quest/1_end', 'Your baby is happy and full!'),
