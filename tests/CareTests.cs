@@ -1,0 +1,92 @@
+using System;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+// Pet care on the farm, entered through the scene table as after the hatch, with typed commands for the
+// player's finger: feeding, the vaccine.
+public class CareTests
+{
+    // A new player whose pet (pid) the edit sets up, on the farm with its tutorial closed.
+    internal static McPet Farm(int pid, Action<McPet> edit = null)
+    {
+        TestWorld.Boot();
+        TestWorld.UseSceneTable();
+        TestWorld.LoadBundles("farm", "pet_" + pid);
+        // The pet's settings come with its bundle, which the tests' boot did not fetch.
+        StaticDataManager.Instance.getPetModelTexture(pid).initData();
+        PlayerDataManager.Instance.createNewData();
+        PlayerInventory.Instance.Clear();
+        var pet = PlayerDataManager.Instance.PlayerData.createNewPetData(pid);
+        edit?.Invoke(pet);
+        SceneManager.Instance.replaceScene("MainGameScene");
+        TestWorld.RunUntil(() => GameWorld.Instance != null && GameWorld.Instance.CurGameMode == GameWorld.GameMode.kGameModeFarm);
+        Player.RunSeconds(1f);
+        for (int i = 0; i < 3 && UnityEngine.Object.FindObjectOfType<TutorialHUD>() != null; i++)
+        {
+            Commands.Execute("tap TutorialHUD/Bg/Container/BtnClose#1");
+            Player.RunSeconds(1f);
+        }
+        return pet;
+    }
+
+    [Fact]
+    public void ACarrotFlickedUpFromThePlateIsCaughtAndFeedsTheTeen()
+    {
+        var pet = Farm(301, p => { p.Hunger = 40; PlayerInventory.Instance.AddItem(40, 1); });
+        Commands.Execute("tap BtnFood");
+        Player.RunSeconds(1f);
+        Commands.Execute("tap DonkuFoodGridItem(Clone)");
+        // The pet comes to the player, and the food settles on the plate.
+        TestWorld.RunUntil(() => GameWorld.Instance.Pet.DisplayNew.State == DonkuCommonBehavior.BehaviorState.IN_FRONT_OF_PLAYER);
+        Player.RunSeconds(3f);
+        var food = UnityEngine.Object.FindObjectOfType<PetFood2D>();
+        var at = Array.Find(UnityEngine.Object.FindObjectsOfType<Camera>(), c => c.name == "UICamera").WorldToScreenPoint(food.transform.position);
+        Assert.True(Commands.Execute(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {0} 1270 0.4", at.x, at.y)));
+        Player.RunSeconds(5f);
+        Assert.InRange(pet.Hunger, 50f, 100f);
+        Assert.True(pet.XP > 0);
+        Assert.Equal(0, PlayerInventory.Instance.GetItemCount(40));
+    }
+
+    [Fact]
+    public void WithNoFoodTheFoodButtonAsksToGetMore()
+    {
+        Farm(301);
+        Commands.Execute("tap BtnFood");
+        var ask = string.Format(LanguageMgr.getText("common/alert/106"), LanguageMgr.getText("common/shop/spitem"));
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.text == ask);
+        Assert.True(Commands.Execute("tap BtnNo"));
+        Assert.Null(UnityEngine.Object.FindObjectOfType<FeedPetLayer>());
+    }
+
+    // A sick teen (the minute tick latches the sickness) and the coins the player has.
+    static McPet Sick(int money)
+    {
+        var pet = Farm(301, p => { p.Sickness = 100; p.CalculateGrowth(0.1f); });
+        PlayerDataManager.Instance.PlayerData.Money = money;
+        Assert.True(pet.IsSick);
+        Assert.True(Commands.Execute("tap BtnFood"));
+        return pet;
+    }
+
+    [Fact]
+    public void ASickPetAskedToEatIsOfferedTheVaccineAndCuredForItsPrice()
+    {
+        var pet = Sick(500);
+        Assert.True(Commands.Execute("tap VaccineHUD/Bg/Buttons/BtnYes"));
+        Player.RunSeconds(5f);
+        Assert.False(pet.IsSick);
+        Assert.Equal(400, PlayerDataManager.Instance.PlayerData.Money);
+    }
+
+    [Fact]
+    public void WithTooFewCoinsTheVaccineCannotBeBought()
+    {
+        var pet = Sick(50);
+        Assert.True(Commands.Execute("tap VaccineHUD/Bg/Buttons/BtnYes"));
+        Assert.True(pet.IsSick);
+        Assert.Equal(50, PlayerDataManager.Instance.PlayerData.Money);
+        Assert.True(Commands.Execute("tap VaccineHUD/Bg/Buttons/BtnNo"));
+    }
+}
