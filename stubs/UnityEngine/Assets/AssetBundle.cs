@@ -14,7 +14,7 @@ namespace UnityEngine
 {
     public sealed class AssetBundle : Object
     {
-        sealed class Entry { public string name, head, components, text; }
+        sealed class Entry { public string name, components, text; }
         List<Entry> m_Entries;
 
         static AssetBundle Make(string name, byte[] data)
@@ -29,10 +29,12 @@ namespace UnityEngine
                 if (char.IsWhiteSpace(raw[0]) && b.m_Entries.Count > 0) { b.m_Entries[b.m_Entries.Count - 1].components += "\n" + line; continue; }
                 int eq = line.IndexOf('='), colon = line.IndexOf(':');
                 int cut = eq >= 0 && (colon < 0 || eq < colon) ? eq : colon;
-                var e = new Entry { head = cut < 0 ? line : line.Substring(0, cut) };
-                e.name = e.head.Split('#', '@')[0].Trim();
+                var head = cut < 0 ? line : line.Substring(0, cut);
+                int mark = head.IndexOfAny(new[] { '#', '@' });
+                var e = new Entry { name = (mark < 0 ? head : head.Substring(0, mark)).Trim() };
                 if (cut == eq && cut >= 0) e.text = line.Substring(eq + 1).Trim();
-                else if (cut >= 0) e.components = line.Substring(colon + 1);
+                // A prefab's own tag and layer lead its components, as Assets.Build reads them.
+                else if (cut >= 0 || mark >= 0) e.components = (mark < 0 ? "" : head.Substring(mark) + ":") + (cut < 0 ? "" : line.Substring(colon + 1));
                 b.m_Entries.Add(e);
             }
             return b;
@@ -61,11 +63,7 @@ namespace UnityEngine
                 var data = Assets.Cached(name + "/" + e.name + "=data", () => AssetData.Load(e.text, Path.GetFileNameWithoutExtension(e.name), type, n => LoadAsset(n, typeof(GameObject)) as GameObject));
                 return type.IsInstanceOfType(data) ? data : null;
             }
-            var a = Assets.Placeholder(name + "/" + Path.GetFileNameWithoutExtension(e.name), type, e.components);
-            var go = a is Component ? ((Component)a).gameObject : a as GameObject;
-            string rest;
-            if (go != null && e.text == null) Assets.Header(e.head, n => go, out rest);
-            return a;
+            return Assets.Placeholder(name + "/" + Path.GetFileNameWithoutExtension(e.name), type, e.components);
         }
 
         public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }

@@ -108,8 +108,8 @@ namespace UnityEngine.StandIn
         // A press on the object, released after the seconds given.
         static void Tap(string name, float seconds)
         {
-            var go = Find(name);
-            if (go == null) { Error("no active object " + name); return; }
+            var go = Target(name);
+            if (go == null) return;
             PointerInput.s_Forced[0] = go;
             try { Stroke(ScreenPoint(go), ScreenPoint(go), seconds); }
             finally { PointerInput.s_Forced.Remove(0); }
@@ -120,9 +120,16 @@ namespace UnityEngine.StandIn
         {
             float x;
             if (float.TryParse(a[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)) { Stroke(new Vector2(x, F(a, 1)), new Vector2(F(a, 2), F(a, 3)), F(a, 4)); return; }
-            var go = Find(string.Join(" ", a.Take(a.Length - 3)));
-            if (go == null) { Error("no active object " + string.Join(" ", a.Take(a.Length - 3))); return; }
-            Stroke(ScreenPoint(go), new Vector2(F(a, a.Length - 3), F(a, a.Length - 2)), F(a, a.Length - 1));
+            var go = Target(string.Join(" ", a.Take(a.Length - 3)));
+            if (go != null) Stroke(ScreenPoint(go), new Vector2(F(a, a.Length - 3), F(a, a.Length - 2)), F(a, a.Length - 1));
+        }
+
+        // The object a finger acts on; none (reported) when it is not on screen.
+        static GameObject Target(string name)
+        {
+            var go = Find(name);
+            if (go == null) Error("no active object " + name);
+            return go;
         }
 
         static void Message(string name, string method, string arg)

@@ -40,8 +40,8 @@ namespace UnityEngine.StandIn
         public static void RunFrame()
         {
             Time.Advance(FrameStep);
-            double ahead = Time.realtimeSinceStartup - s_Clock.Elapsed.TotalSeconds;
-            if (s_WallClock && ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+            double ahead = s_WallClock ? Time.realtimeSinceStartup - s_Clock.Elapsed.TotalSeconds : 0;
+            if (ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time)
             {
                 Time.BeginFixed();

@@ -116,9 +116,10 @@ namespace UnityEngine.StandIn
             foreach (var root in Table.First(e => e.Key == name).Value)
             {
                 string spec;
-                var go = Assets.Header(root.Split('\n')[0], n => new GameObject(n), out spec);
+                int nl = root.IndexOf('\n');
+                var go = Assets.Header(nl < 0 ? root : root.Substring(0, nl), n => new GameObject(n), out spec);
                 go.m_ActiveSelf = false;
-                Assets.Build(go, spec + root.Substring(root.Split('\n')[0].Length), all, values);
+                Assets.Build(go, spec + (nl < 0 ? "" : root.Substring(nl)), all, values);
                 made.Add(go);
             }
             Assets.Finish(all, values, p =>
