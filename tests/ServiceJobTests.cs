@@ -25,6 +25,7 @@ public class ServiceJobTests
     public void AGemPackIsGrantedOnlyWhenBillingReportsItPaid()
     {
         TestWorld.Boot();
+        TestWorld.CloseHuds();
         PlayerDataManager.Instance.createNewData();
         var shop = (IapHUD)HUDController.Instance.pushHUD("IapHUD", true);
         shop.SetUiMode(IapHUD.UiMode.Gems);

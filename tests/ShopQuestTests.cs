@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Donku.Quest.Controller;
 using Donku.Quest.Model;
 using UnityEngine;
@@ -15,13 +14,7 @@ public class ShopQuestTests : IDisposable
     // The HUDs left on screen go, as they do with their scene.
     public void Dispose()
     {
-        foreach (var list in new[] { "alerts", "alertQueue" })
-        {
-            var huds = (List<HUD>)typeof(HUDController).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(HUDController.Instance);
-            foreach (var hud in huds.Where(h => h != null))
-                UnityEngine.Object.Destroy(hud.gameObject);
-            huds.Clear();
-        }
+        TestWorld.CloseHuds();
     }
 
     // A new player with a baby pet on the farm, the first visit's status tutorial closed.

@@ -167,8 +167,7 @@ public class DebugSceneTests
         TestWorld.RunUntil(() => GameWorld.Instance != null && GameWorld.Instance.CurGameMode == GameWorld.GameMode.kGameModeFarm);
         McAppController.instance.useDebugBundle = true;
         // The HUDs that earlier screens left open (a tutorial) would take the taps.
-        foreach (var hud in UnityEngine.Object.FindObjectsOfType<HUD>())
-            hud.dismiss();
+        TestWorld.CloseHuds();
         Player.RunSeconds(1f);
         try
         {

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -56,6 +58,15 @@ static class TestWorld
     {
         AAssetBundleController.Instance.loadAssetList(string.Join("\n", names), new Uri(Repo("stubs/asset-server/Donku/v1.7/android/")).AbsoluteUri, false);
         Player.RunSeconds(0.2f);
+    }
+
+    // The HUDs that earlier tests left on screen or waiting go, as they would with their scene.
+    public static void CloseHuds()
+    {
+        foreach (var list in new[] { "alerts", "alertQueue" })
+            ((List<HUD>)typeof(HUDController).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(HUDController.Instance)).Clear();
+        foreach (var hud in UnityEngine.Object.FindObjectsOfType<HUD>())
+            UnityEngine.Object.DestroyImmediate(hud.gameObject);
     }
 
     // Runs frames until the condition holds (at most 1000).
