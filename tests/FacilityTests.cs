@@ -45,6 +45,7 @@ public class FacilityTests
         GameWorld.Instance.farm.Create(30, 7, 8, 0);
         Assert.True(Commands.Execute("tap building_30(Clone)"), "tap building_30(Clone)");
         Assert.Equal("Trampoline", UnityEngine.Object.FindObjectOfType<DonkuQueueHUD>().GetComp<UnityEngine.UI.Text>("Bg/Container/txtTitle").text);
+        Player.RunSeconds(1f);
         Assert.True(Commands.Execute("tap Queue0/Empty"), "tap Queue0/Empty");
         TestWorld.RunUntil(() => GameWorld.Instance.Pet.DisplayNew.State == DonkuCommonBehavior.BehaviorState.IN_FRONT_OF_FACILITY);
         Assert.Equal(30, pet.ExerciseId);

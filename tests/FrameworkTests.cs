@@ -93,7 +93,6 @@ public class FrameworkTests
     public void AnAlertOpensAndClosesOnATapOfItsButton()
     {
         TestWorld.Boot();
-        TestWorld.CloseHuds();
         int pressed = -1;
         var hud = HUDController.createHUD("", "Sure?", HUD.HUDType.kTrueFalse);
         hud.OnAlertButtonDidClickEvent += (h, button) => pressed = button;
@@ -110,7 +109,6 @@ public class FrameworkTests
     public void AlertsShowOneAtATimeAndTheNewestQueuedComesNextOrAtOnceWhenNoneIsOnScreen()
     {
         TestWorld.Boot();
-        TestWorld.CloseHuds();
         var first = HUDController.createHUD("", "First", HUD.HUDType.kConfirm);
         first.push(true);
         var older = HUDController.createHUD("", "Older", HUD.HUDType.kConfirm);

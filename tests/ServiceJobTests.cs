@@ -25,7 +25,6 @@ public class ServiceJobTests
     public void AGemPackIsGrantedOnlyWhenBillingReportsItPaid()
     {
         TestWorld.Boot();
-        TestWorld.CloseHuds();
         PlayerDataManager.Instance.createNewData();
         var shop = (IapHUD)HUDController.Instance.pushHUD("IapHUD", true);
         shop.SetUiMode(IapHUD.UiMode.Gems);

@@ -9,19 +9,12 @@ using Xunit;
 
 // The farm's shop, quests, trophies, tutorials and home menu, tapped through the typed commands on the farm
 // that the scene table opens.
-public class ShopQuestTests : IDisposable
+public class ShopQuestTests
 {
-    // The HUDs left on screen go, as they do with their scene.
-    public void Dispose()
-    {
-        TestWorld.CloseHuds();
-    }
-
     // A new player with a baby pet on the farm, the first visit's status tutorial closed.
     PlayerData EnterFarm()
     {
         TestWorld.Boot();
-        Dispose();
         TestWorld.UseSceneTable();
         TestWorld.LoadBundles("farm", "pet_212", "tutorial_loading");
         TestWorld.RunUntil(() => AAssetBundleController.Instance.GetBundleAsset<GameObject>("tutorial_loading", "status") != null);

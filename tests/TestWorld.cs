@@ -25,10 +25,17 @@ static class TestWorld
     // The scene the boot ended on (later tests move on to other scenes).
     public static string BootScene;
 
+    // Each test starts here: once booted, what earlier tests left waiting goes (delayed calls, which outlive
+    // their scene and may open another), a scene load they queued ends, and their HUDs go.
     public static void Boot()
     {
         if (booted)
+        {
+            DG.Tweening.DOTween.Kill(null);
+            Player.RunSeconds(0.1f);
+            CloseHuds();
             return;
+        }
         booted = true;
         Scenes.Register("Boot", "App: McAppController, FensalixLibs, SEManager, BGMManager, McScheduler, QualityMgr, UiParticleMgr");
         Scenes.Register("MainMenuScene", "Title: MainMenuScene");
