@@ -63,6 +63,19 @@ public class ShopQuestTests
     }
 
     [Fact]
+    public void TheWaterShortagesShopListsItsFiveItemsSellsWaterAndCloses()
+    {
+        var player = EnterFarm();
+        NotificationHelper.Instance.notice("Event/WaterNotEnoughEvent");
+        Tap("BtnYes");
+        Assert.Equal(5, UnityEngine.Object.FindObjectsOfType<ShopGridViewItem>().Length);
+        Tap("ShopItemGrid(Clone)#1");
+        Assert.Equal(4950, player.Money);
+        Assert.Equal(1, player.ExtraWater);
+        Assert.Null(HUDController.Instance.findHUD<ShopHUD>());
+    }
+
+    [Fact]
     public void TheFirstQuestIsDoneByFeedingMilkAndItsClaimPaysAndOffersTheNext()
     {
         var player = EnterFarm();
