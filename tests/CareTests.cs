@@ -60,6 +60,20 @@ public class CareTests
         Assert.Null(UnityEngine.Object.FindObjectOfType<FeedPetLayer>());
     }
 
+    [Fact]
+    public void WithNoFoodTheAlertsYesOpensTheFoodShopWhichSellsACarrotAndCloses()
+    {
+        Farm(301);
+        Commands.Execute("tap BtnFood");
+        Assert.True(Commands.Execute("tap BtnYes"));
+        Player.RunSeconds(1f);
+        Assert.True(Commands.Execute("tap ShopItemGrid(Clone)#1"));
+        Player.RunSeconds(1f);
+        Assert.Equal(5, PlayerInventory.Instance.GetItemCount(40));
+        Assert.Equal(4990, PlayerDataManager.Instance.PlayerData.Money);
+        Assert.Null(HUDController.Instance.findHUD<ShopHUD>());
+    }
+
     // A sick teen (the minute tick latches the sickness) and the coins the player has.
     static McPet Sick(int money)
     {

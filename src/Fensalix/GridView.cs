@@ -81,6 +81,11 @@ public class GridView : MonoBehaviour
 
     public void reloadData()
     {
+        // Nothing to lay out before a data source is set (a HUD given its data before its Start).
+        if (dataSource == null)
+        {
+            return;
+        }
         foreach (var cell in cells)
         {
             cell.gameObject.SetActive(false);
