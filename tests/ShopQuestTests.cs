@@ -43,6 +43,24 @@ public class ShopQuestTests
 
     static DonkuQuest Quest(int id) { return QuestManager.Instance.allQuest()[id]; }
 
+    static string Shown(string path) { return GameObject.Find(path).GetComponent<UnityEngine.UI.Text>().text; }
+
+    // The egg shop's slot picked and bought, the egg warmed by rubbing until it hatches, the pet named; back on the farm.
+    static void BuyAndHatch(int slot, string name)
+    {
+        Tap("eggPos" + slot + "/egg/oneEgg/eggshell", 0.5f);
+        Tap("btnBuy", 0.5f);
+        Tap("BtnYes");
+        TestWorld.RunUntil(() => Player.ActiveSceneName == "EggScene");
+        for (int i = 0; i < 4; i++)
+            Assert.True(Commands.Execute("drag 100 600 700 700 1") && Commands.Execute("drag 700 700 100 600 1"));
+        TestWorld.RunUntil(() => GameObject.Find("RenameHUD/Bg/InputField") != null);
+        Assert.True(Commands.Execute("type RenameHUD/Bg/InputField " + name));
+        Tap("RenameHUD/Bg/BtnNext");
+        TestWorld.RunUntil(() => Player.ActiveSceneName == "MainGameScene");
+        Player.RunSeconds(2f);
+    }
+
     static void Reset(DonkuQuest q)
     {
         q.IsClaimed = false;
@@ -73,6 +91,31 @@ public class ShopQuestTests
         Assert.Equal(4950, player.Money);
         Assert.Equal(1, player.ExtraWater);
         Assert.Null(HUDController.Instance.findHUD<ShopHUD>());
+    }
+
+    [Fact]
+    public void TwoEggsBoughtInTurnHatchOntoTheFarmAndAnEggDearerThanTheCoinsIsRefused()
+    {
+        var player = EnterFarm();
+        TestWorld.LoadBundles("pet_101", "pet_206", "pet_201");
+        player.Money = 1700;
+        SceneManager.Instance.replaceScene("EggShop");
+        Player.RunSeconds(1f);
+        Assert.Equal("$ 1200", Shown("cost1"));
+        BuyAndHatch(1, "Pico");
+        Assert.Equal(500, player.Money);
+        SceneManager.Instance.replaceScene("EggShop");
+        Player.RunSeconds(1f);
+        Tap("eggPos0/egg/oneEgg/eggshell", 0.5f);
+        Tap("btnBuy", 0.5f);
+        Tap("BtnYes");
+        Assert.Equal("Not enough coins. Get more?", Shown("DonkuHUD/Bg/ContentContainer/Container/Text"));
+        Tap("BtnNo");
+        BuyAndHatch(5, "Kiki");
+        Assert.Equal(0, player.Money);
+        Assert.Equal(new[] { "PICO", "KIKI" }, player.PetList.Skip(1).Select(p => p.Alias + "").ToArray());
+        Assert.Equal(new[] { 206, 201 }, player.PetList.Skip(1).Select(p => p.PID).ToArray());
+        Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Count(b => b.name == "donkuSwitchButtonPrefab(Clone)"));
     }
 
     [Fact]
