@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// Puts each sleeping pet into a free slot and removes pets that wake up. It returns to the main
-/// scene as soon as no pet sleeps.
+/// scene as soon as no pet sleeps, unless the awake current pet is in the bath.
 /// </summary>
 public class BedRoomScene : MonoBehaviour
 {
@@ -40,8 +40,6 @@ public class BedRoomScene : MonoBehaviour
             // 펫의 상태가 바뀌는건 펫매니저 통해서 하기때문에, OnAwake에 콜백을 연결시킨다.
             pet.OnAwake += UpdateState;
         }
-        //처음 한번 실행해준다. (펫의 상태가 바뀔때 실행됨으로 초기상태를 위해 요 코드 필요함)
-        UpdateState(null);
 
         McPet pet2 = PlayerDataManager.Instance.PlayerData.CurrentPet;
         if (pet2 != null)
@@ -55,6 +53,8 @@ public class BedRoomScene : MonoBehaviour
                 bathLayer.donku = curPet;
             }
         }
+        //처음 한번 실행해준다. (펫의 상태가 바뀔때 실행됨으로 초기상태를 위해 요 코드 필요함)
+        UpdateState(null);
 
         backButton.SetOnClickCallback(Back);
         McAppController.instance.BGMManager.LoopBGMSimple(0);
@@ -119,8 +119,8 @@ public class BedRoomScene : MonoBehaviour
         }
 
         // This also runs on the first call from Start, so the scene closes right away when no pet
-        // sleeps.
-        if (!containsSingingDonku)
+        // sleeps and none is in the bath.
+        if (!containsSingingDonku && curPet == null)
         {
             Back();
         }

@@ -1,10 +1,12 @@
 using System;
+using System.Linq;
+using Donku.Quest.Controller;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// The bedroom scene of the scene table, as the bath quest's GO, the farm's bath and the farm's bedroom open it: the awake pet's bath
-// (scrubbed with typed drags) and the sleeping pets' beds.
+// The bedroom scene of the scene table, as the bath quest's GO, the farm's bath and the farm's bedroom open it: the awake current
+// pet's bath (scrubbed with typed drags) and the sleeping pets' beds.
 public class BedroomTests
 {
     // A player with an awake teen (uid 1) and a second pet that the edit sets up, in the bedroom.
@@ -24,19 +26,47 @@ public class BedroomTests
     }
 
     [Fact]
-    public void ScrubbingTheAwakePetInTheBathCleansIt()
+    public void TheBathQuestsGoTakesALonePetToTheBathWhereAScrubCleansItAndDoesTheQuest()
     {
-        var pets = Bedroom(p => { p.IsActive = false; p.WakeUpTime = 60; });
-        pets[0].Hygiene = 30;
-        Assert.Equal("BedRoomScene", Player.ActiveSceneName);
-        Assert.True(Commands.Execute("drag 200 640 520 640 1"));
-        Assert.Equal(100f, pets[0].Hygiene);
+        var pet = CareTests.Farm(301, p => p.Hygiene = 30);
+        var quests = QuestManager.Instance.allQuest();
+        var pending = QuestManager.Instance.allPendingQuest();
+        var before = pending.ToDictionary(p => p.Key, p => p.Value.ToList());
+        try
+        {
+            // The compulsory quests before the bath (5) are claimed.
+            for (int id = 1; id <= 4; id++)
+                quests[id].IsClaimed = quests[id].GetCondition(0).IsDone = true;
+            pending.Clear();
+            Assert.True(Commands.Execute("tap btnQuest"));
+            Player.RunSeconds(1f);
+            Assert.True(Commands.Execute("tap FoodBg"));
+            TestWorld.RunUntil(() => Player.ActiveSceneName == "BedRoomScene");
+            Player.RunSeconds(1f);
+            Assert.Equal("BedRoomScene", Player.ActiveSceneName);
+            Assert.True(Commands.Execute("drag 200 640 520 640 1"));
+            Assert.Equal(100f, pet.Hygiene);
+            Assert.True(quests[5].GetCondition(0).IsDone);
+        }
+        finally
+        {
+            for (int id = 1; id <= 5; id++)
+            {
+                quests[id].IsClaimed = quests[id].GetCondition(0).IsDone = false;
+                quests[id].GetCondition(0).CurDoneTime = 0;
+                quests[id].GetCondition(0).LastStartTime = 0;
+            }
+            pending.Clear();
+            foreach (var p in before)
+                pending[p.Key] = p.Value;
+        }
     }
 
     [Fact]
     public void ASleepingPetLiesInABedAndTheRoomClosesWhenItWakes()
     {
-        var pets = Bedroom(p => { p.Energy = 30; p.WakeUpTime = 60; });
+        // The sleeper is the current pet, so no pet is in the bath.
+        var pets = Bedroom(p => { p.Energy = 30; p.WakeUpTime = 60; PlayerDataManager.Instance.PlayerData.CurrentPetID = p.UID; });
         var bed = GameObject.Find("Beds/Bed1").transform;
         Assert.Equal(1, bed.childCount);
         // The scheduler's minute ticks while the player is away.
@@ -45,13 +75,6 @@ public class BedroomTests
         Player.RunSeconds(1f);
         Assert.False(pets[1].IsSleeped);
         Assert.True(pets[1].Energy > 80);
-        Assert.Equal("MainGameScene", Player.ActiveSceneName);
-    }
-
-    [Fact]
-    public void WithEveryPetAwakeTheBedroomSendsThePlayerBackToTheFarm()
-    {
-        Bedroom(p => { });
         Assert.Equal("MainGameScene", Player.ActiveSceneName);
     }
 
