@@ -80,6 +80,25 @@ public class TalnezoJobTests
         Assert.Equal(0f, unit.CurrentHp);
     }
 
+    [Fact]
+    public void AKeepAttackRoundWhereThePlayerLooksAwayIsLostToTheUnitsAttacks()
+    {
+        TestWorld.Boot();
+        TestWorld.UseSceneTable();
+        SceneManager.Instance.replaceScene("WorriesWorld");
+        Player.RunSeconds(0.5f);
+        Assert.True(Commands.Execute("tap btnKeepAttack"));
+        TestWorld.RunUntil(() => Player.ActiveSceneName == "KeepAttack");
+        Player.RunFrame();
+        Assert.True(Commands.Execute("tap btnStart"));
+        // The units come from ahead; the player's bullets fly the other way.
+        ShootMgr.instance.Player.transform.rotation = Quaternion.Euler(0, 180, 0);
+        for (int i = 0; i < 6000 && ShootMgr.instance.GameRunning; i++)
+            Player.RunFrame();
+        Assert.Equal("HP: 0/100", GameObject.Find("KeepAttack/txtPlayerHp").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.StartsWith("Game Over", GameObject.Find("KeepAttack/Image/txtSummary").GetComponent<UnityEngine.UI.Text>().text);
+    }
+
     static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);

@@ -40,13 +40,26 @@ namespace UnityEngine.StandIn
             { "fragments/", "FragmentInstance" },
             // KeepAttack: the units stop the player's bullets (layer 8) and take their damage (tag Defender); a unit's attack
             // range is a trigger sphere; the bullet's trigger box is as long as it moves in a frame (200 u/s), so it passes no unit.
-            { "Prefab/TALNEZO/KeepAttack/SoldierBat", "#Defender @8: BoxCollider, Rigidbody {\"isKinematic\": true}, TALNEZO.ShootBat {\"_attackRange\": \"Range\"}\nRange: SphereCollider {\"isTrigger\": true}, TALNEZO.ShootAttackRange" },
-            { "Prefab/TALNEZO/KeepAttack/SoldierFighter", "#Defender @8: BoxCollider {\"size\": [1, 2, 1]}, Rigidbody {\"isKinematic\": true}, TALNEZO.ShootFighter {\"_attackRange\": \"Range\"}\nRange: SphereCollider {\"isTrigger\": true}, TALNEZO.ShootAttackRange" },
-            { "Prefab/TALNEZO/KeepAttack/SoldierThrower", "#Defender @8: BoxCollider {\"size\": [1, 2, 1]}, Rigidbody {\"isKinematic\": true}, TALNEZO.ShootThrower {\"_attackRange\": \"Range\"}\nRange: SphereCollider {\"isTrigger\": true}, TALNEZO.ShootAttackRange" },
-            { "Prefab/TALNEZO/KeepAttack/Supporter", "BoxCollider {\"size\": [1, 2, 1]}, Rigidbody {\"isKinematic\": true}, TALNEZO.ShootCharacterBaseObj {\"_attackRange\": \"Range\"}\nRange: SphereCollider {\"isTrigger\": true}, TALNEZO.ShootAttackRange" },
+            // Each unit's Animator (on its model, Model) plays Idle, move and Attack (UnitAnimator); the fighter's weapon is a
+            // trigger box in front of it; the bat drops its bomb from its locator, whose scale sizes the bomb and its blast.
+            { "Prefab/TALNEZO/KeepAttack/SoldierBat", "#Defender @8: BoxCollider, Rigidbody {\"isKinematic\": true}, TALNEZO.ShootBat {\"_attackRange\": \"Range\", \"_animMgr\": \"Model\", \"_bombLocator\": \"BombLocator\"}\nRange: SphereCollider {\"isTrigger\": true}, TALNEZO.ShootAttackRange\nBombLocator: Transform {\"localScale\": [3, 3, 3]}" + UnitAnimator("") },
+            { "Prefab/TALNEZO/KeepAttack/SoldierFighter", "#Defender @8: BoxCollider {\"size\": [1, 2, 1]}, Rigidbody {\"isKinematic\": true}, TALNEZO.ShootFighter {\"_attackRange\": \"Range\", \"_animMgr\": \"Model\", \"_weapon\": \"Weapon\"}\nRange: SphereCollider {\"isTrigger\": true}, TALNEZO.ShootAttackRange\nWeapon: BoxCollider {\"isTrigger\": true, \"size\": [1, 1, 1.5], \"center\": [0, 0, 2.5]}, TALNEZO.ShootMeleeWeapon" + UnitAnimator(AttackHit) },
+            { "Prefab/TALNEZO/KeepAttack/SoldierThrower", "#Defender @8: BoxCollider {\"size\": [1, 2, 1]}, Rigidbody {\"isKinematic\": true}, TALNEZO.ShootThrower {\"_attackRange\": \"Range\", \"_animMgr\": \"Model\"}\nRange: SphereCollider {\"isTrigger\": true}, TALNEZO.ShootAttackRange" + UnitAnimator(AttackHit) },
+            { "Prefab/TALNEZO/KeepAttack/Supporter", "BoxCollider {\"size\": [1, 2, 1]}, Rigidbody {\"isKinematic\": true}, TALNEZO.ShootCharacterBaseObj {\"_attackRange\": \"Range\", \"_animMgr\": \"Model\"}\nRange: SphereCollider {\"isTrigger\": true}, TALNEZO.ShootAttackRange" + UnitAnimator(AttackHit) },
+            { "Prefab/TALNEZO/KeepAttack/Bomb", "SphereCollider {\"isTrigger\": true}, Rigidbody {\"isKinematic\": true}, MeshRenderer, TALNEZO.ShootBomb" },
             { "Prefab/TALNEZO/KeepAttack/Bullet", "BoxCollider {\"isTrigger\": true, \"size\": [0.2, 0.2, 4], \"center\": [0, 0, -2]}, Rigidbody {\"isKinematic\": true}, TALNEZO.ShootBullet" },
             { "Prefab/TALNEZO/KeepAttack/BloodHit", "ParticleSystem, TALNEZO.ShootHitParticle {\"objectKey\": \"Prefab/TALNEZO/KeepAttack/BloodHit\"}" },
         };
+        // A KeepAttack unit's Animator and its controller: the trigger Attack plays Attack from any other state, the bool isMove
+        // switches between Idle and move, and Attack goes back to Idle at its clip's end through a 0.25 s transition. Each
+        // clip is a second long; the attack clip sends AttackHit (the damage) halfway, the bat's nothing (its damage is the bomb).
+        const string AttackHit = "{\"time\": 0.5, \"functionName\": \"AttackHit\"}";
+        static string UnitAnimator(string events)
+        {
+            return "\nModel: Animator {\"runtimeAnimatorController\": {\"states\": [{\"name\": \"Idle\"}, {\"name\": \"move\"}, {\"name\": \"Attack\", \"events\": [" + events + "]}], "
+                + "\"transitions\": [{\"to\": \"Attack\", \"parameter\": \"Attack\"}, {\"from\": \"Idle\", \"to\": \"move\", \"parameter\": \"isMove\"}, "
+                + "{\"from\": \"move\", \"to\": \"Idle\", \"parameter\": \"isMove\", \"value\": false}, {\"from\": \"Attack\", \"to\": \"Idle\", \"exitTime\": 1, \"duration\": 0.25}]}}, TALNEZO.ShootAnimatorMgr";
+        }
         static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
         static string s_Root;
