@@ -89,6 +89,9 @@ namespace TALNEZO
             }
             GamePause = !GamePause;
             GameRunning = !GamePause;
+            // The clock stops too: the units' Animators run on it, and an attack that ended unseen during the pause
+            // would leave its unit attacking for good.
+            Time.timeScale = GamePause ? 0 : 1;
         }
 
         /// <summary>
