@@ -40,7 +40,10 @@ public class APIManager : MonoBehaviour
         LoginHandler.RequestLoginIfNeeded(enter, enter);
     }
 
-    // A player with no pet on this device gets the data the server keeps for the uuid.
+    // Cleared by the title's reset: the sign-in that follows it starts a new game.
+    public bool restorePlayer = true;
+
+    // A player with no pet on this device gets the data the server keeps for the uuid, unless after a reset.
     internal void login(Action<bool> done)
     {
         var manager = PlayerDataManager.Instance;
@@ -51,7 +54,7 @@ public class APIManager : MonoBehaviour
         Post("login", new JsonData(), answer =>
         {
             JsonData data, profile;
-            if (answer != null && !manager.hasProfile && answer.TryGetChild("data", out data) && answer.TryGetChild("profile", out profile))
+            if (answer != null && restorePlayer && !manager.hasProfile && answer.TryGetChild("data", out data) && answer.TryGetChild("profile", out profile))
             {
                 manager.loadPlayerData(data);
                 manager.loadPlayerProfile(profile);

@@ -45,7 +45,7 @@ public class MainMenuScene : FENSALIXScene
         btnReset.AddOnClickListener(a =>
         {
             // After confirmation with button 1, this clears PlayerPrefs and the three save files,
-            // then logs in.
+            // then logs in without the server's copy of the player: a new game.
             var hud = HUDController.createHUD(string.Empty, LanguageMgr.getText("common/alert/146"), HUD.HUDType.kTrueFalse, null);
             hud.OnAlertButtonDidClickEvent += (name, button) =>
             {
@@ -56,6 +56,7 @@ public class MainMenuScene : FENSALIXScene
                     FileUtils.Instance.deleteFile(string.Empty, "playerProfile.txt");
                     FileUtils.Instance.deleteFile(string.Empty, "extraPlayerData.txt");
 
+                    APIManager.getInstance().restorePlayer = false;
                     DoLogin();
                 }
             };
