@@ -583,7 +583,7 @@ public class PlayerData {
     }
 
     var activePetId = root.GetChild("activePet").AsInt32();
-    if (activePetId >= 0 && activePetId < _petList.Count)
+    if (activePetId >= 0)
     {
         _currentPet = _petList.FirstOrDefault(pet => pet.UID == activePetId);
     }

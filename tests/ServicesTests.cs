@@ -91,6 +91,19 @@ public class ServicesTests
     }
 
     [Fact]
+    public void TheChosenPetIsTheCurrentOneAgainAfterALoadThoughItIsTheNewest()
+    {
+        TestWorld.Boot();
+        var data = PlayerDataManager.Instance;
+        data.createNewData();
+        data.PlayerData.createNewPetData(201);
+        data.PlayerData.CurrentPetID = data.PlayerData.createNewPetData(203).UID;
+        var loaded = new PlayerData();
+        loaded.parse(data.PlayerData.ToJSONString());
+        Assert.Equal(2, loaded.CurrentPetID);
+    }
+
+    [Fact]
     public void UnixTimesAreUtcSecondsKeptToTheTick()
     {
         var fix = new MutableLocationInfo(1577880000.25, 1f, 2f, 0f, 0f, 0f);
