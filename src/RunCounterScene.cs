@@ -81,6 +81,8 @@ public class RunCounterScene : FENSALIXScene, IPointerDownHandler
             StepCounterController.Instance.saveRecord();
             DonkuRunnerNative.Instance.StopService();
             isRunning = false;
+            prevSteps = 0;
+            lastCalorise = 0;
             UpdateHandle(false);
         });
 

@@ -143,9 +143,10 @@ public class MenuJobTests
     const string Helper = "android com.valletix.donku.runner.DonkuStepCounterHelper.";
 
     [Fact]
-    public void AnsweredStepsGiveDistanceSpeedCaloriesAndTimeAndResetKeepsTheDay()
+    public void AnsweredStepsGiveDistanceSpeedCaloriesAndTimeAndResetKeepsTheDayAndStartsTheCountAgain()
     {
         NewPlayer("CounterScene");
+        var pet = PlayerDataManager.Instance.PlayerData.CurrentPet;
         int day = StepCounterController.Instance.findRecod(DateTime.Now.ToShortDateString());
         try
         {
@@ -157,6 +158,11 @@ public class MenuJobTests
             Assert.Equal("10:00", Shown("CounterScene/TimerNode/Text"));
             Assert.True(Run("tap BtnReset"));
             Assert.Equal(day + 1200, StepCounterController.Instance.findRecod(DateTime.Now.ToShortDateString()));
+            // The next run's first answer is its own baseline: the pet's weight does not change.
+            float weight = pet.Weight;
+            Assert.True(Run(Helper + "_getStepsJNI 800\n" + Helper + "_getdurationJNI 300000\ntap CounterScene/txtTips"));
+            Assert.Equal("800 <color=#ffff00>steps</color>", Shown("CounterScene/Result/Step/Text"));
+            Assert.Equal(weight, pet.Weight);
         }
         finally
         {
