@@ -37,11 +37,26 @@ public class MiniGameTests
     }
 
     [Fact]
-    public void TheChosenSongPlaysTouchesHitAndMissAndBackEndsTheRunWithItsScoreSaved()
+    public void ASongAboveThePetsLevelCannotBeChosenUntilThePetReachesIt()
     {
         var player = NewPlayer();
         Open("MiniGame2Select");
         Assert.True(Commands.Execute("tap song2"));
+        Player.RunSeconds(0.5f);
+        Assert.Equal("MiniGame2Select", Player.ActiveSceneName);
+        player.CurrentPet.XP = StaticDataManager.Instance.GetExperience(5);
+        Open("MiniGame2Select");
+        Assert.True(Commands.Execute("tap song2"));
+        Player.RunSeconds(0.5f);
+        Assert.Equal("MiniGame2", Player.ActiveSceneName);
+    }
+
+    [Fact]
+    public void TheChosenSongPlaysTouchesHitAndMissAndBackEndsTheRunWithItsScoreSaved()
+    {
+        var player = NewPlayer();
+        Open("MiniGame2Select");
+        Assert.True(Commands.Execute("tap song1"));
         Player.RunSeconds(0.5f);
         Assert.Equal("MiniGame2", Player.ActiveSceneName);
         Assert.True(Commands.Execute("tap btnStart"));
@@ -51,8 +66,8 @@ public class MiniGameTests
         Assert.True(Commands.Execute("touch 700 1200"));
         Assert.Equal(0.875f, MusicGameLogicMgr.Instance.HP);
         Assert.True(Commands.Execute("tap btnBack"));
-        Assert.Contains("objFinish/txtSongName \"Rainy Day\"", Screen());
-        Assert.Equal(1, player.GetMusicGameData(2).BestScore);
+        Assert.Contains("objFinish/txtSongName \"Morning Farm\"", Screen());
+        Assert.Equal(1, player.GetMusicGameData(1).BestScore);
     }
 
     [Fact]
