@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using LitJson;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -125,18 +126,32 @@ public class MiniGameTests
     }
 
     [Fact]
-    public void APlinkoDropIsChargedPaysTheSlotItFallsInAndIsRefusedWithoutTheCoins()
+    public void PlinkoDropsFromOnePointAreChargedPayTheSlotsTheyFallInAndAreRefusedWithoutTheCoins()
     {
         var player = NewPlayer();
+        Random.InitState(3);
         Open("Plinko");
-        int money = player.Money, spent = PlayerDataManager.Instance.ExtraPlayerData.SpentPlinko;
-        Assert.True(Commands.Execute("touch 173 932"));
-        Assert.True(Commands.Execute("touch 547 932"));
-        Assert.Equal(money - 100, player.Money);
-        Player.RunSeconds(2f);
-        Assert.Equal(money, player.Money);
-        Assert.Equal(spent + 100, PlayerDataManager.Instance.ExtraPlayerData.SpentPlinko);
-        Player.RunSeconds(2f);
+        var plinko = PlinkoGameMgr.instance;
+        var hit = typeof(PlinkoGameMgr).GetField("hitSlotIdx", BindingFlags.NonPublic | BindingFlags.Instance);
+        System.Func<int, int> held = item => item == 82 ? player.Money : PlayerInventory.Instance.GetItemCount(item);
+        var slots = new HashSet<int>();
+        for (int drop = 0; drop < 4; drop++)
+        {
+            int money = player.Money, spent = PlayerDataManager.Instance.ExtraPlayerData.SpentPlinko;
+            Assert.True(Commands.Execute("touch 173 932"));
+            Assert.True(Commands.Execute("touch 547 932"));
+            Assert.Equal(money - 100, player.Money);
+            Assert.Equal(spent + 100, PlayerDataManager.Instance.ExtraPlayerData.SpentPlinko);
+            var before = plinko.CurrentSlotItem.Select(p => held(p.ItemId)).ToArray();
+            // The pins deflect the egg into one slot, which pays its prize.
+            TestWorld.RunUntil(() => (int)hit.GetValue(plinko) >= 0);
+            int slot = (int)hit.GetValue(plinko);
+            var prize = plinko.CurrentSlotItem[slot];
+            Assert.Equal(before[slot] + prize.Count, held(prize.ItemId));
+            slots.Add(slot);
+            TestWorld.RunUntil(() => plinko.CanDropEgg);
+        }
+        Assert.True(slots.Count > 1);
         player.Money = 50;
         Assert.True(Commands.Execute("touch 360 932"));
         Assert.Equal(50, player.Money);

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: 3D physics. Raycasts and overlaps test the colliders' boxes (a sphere or
-// capsule counts as its bounding box); rigidbodies fall and bounce in the simple simulation of Simulation.cs.
+// capsule counts as its bounding box); rigidbodies fall and bounce in the simple simulation of Simulation.cs,
+// where a sphere or capsule is round.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.StandIn;
@@ -52,6 +53,10 @@ namespace UnityEngine
         // The shape in local space, as a box.
         internal virtual Bounds LocalBox { get { return new Bounds(Vector3.zero, Vector3.one); } }
         public Bounds bounds { get { return Simulation.WorldBox(transform.localToWorldMatrix, LocalBox); } }
+        // A round shape's radius (scaled by the largest axis) and core, for the simulation's contacts; a box has none.
+        internal virtual float Radius { get { return 0f; } }
+        internal virtual Vector3 Nearest(Vector3 p) { return bounds.ClosestPoint(p); }
+        internal float Scaled(float r) { var s = transform.lossyScale; return r * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)); }
         internal bool Live { get { return !m_Destroyed && enabled && gameObject.activeInHierarchy; } }
 
         internal bool Raycast(Ray ray, float maxDistance, out RaycastHit hit)
@@ -72,6 +77,8 @@ namespace UnityEngine
         bool Simulation.IShape.Trigger { get { return isTrigger; } }
         float Simulation.IShape.Bounce { get { return m_Material == null ? 0f : m_Material.bounciness; } }
         Bounds Simulation.IShape.Box { get { return bounds; } }
+        float Simulation.IShape.Radius { get { return Radius; } }
+        Vector3 Simulation.IShape.Nearest(Vector3 p) { return Nearest(p); }
         Simulation.IBody Simulation.IShape.Body { get { return attachedRigidbody; } }
         object Simulation.IShape.Collision(Simulation.IShape other, Vector3 relativeVelocity) { return new Collision((Collider)other, relativeVelocity); }
     }
@@ -88,6 +95,8 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         internal override Bounds LocalBox { get { return new Bounds(center, Vector3.one * 2f * radius); } }
+        internal override float Radius { get { return Scaled(radius); } }
+        internal override Vector3 Nearest(Vector3 p) { return transform.TransformPoint(center); }
     }
 
     // The engine's default capsule: radius 0.5, height 2, along y.
@@ -97,6 +106,13 @@ namespace UnityEngine
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
         internal override Bounds LocalBox { get { return new Bounds(center, new Vector3(2f * radius, Mathf.Max(height, 2f * radius), 2f * radius)); } }
+        internal override float Radius { get { return Scaled(radius); } }
+        internal override Vector3 Nearest(Vector3 p)
+        {
+            var half = Vector3.up * Mathf.Max(height * 0.5f - radius, 0f);
+            Vector3 top = transform.TransformPoint(center + half), axis = transform.TransformPoint(center - half) - top;
+            return top + axis * (axis.sqrMagnitude > 0f ? Mathf.Clamp01(Vector3.Dot(p - top, axis) / axis.sqrMagnitude) : 0f);
+        }
     }
 
     public class Collision

@@ -44,6 +44,8 @@ namespace UnityEngine
         bool Simulation.IShape.Trigger { get { return isTrigger; } }
         float Simulation.IShape.Bounce { get { return sharedMaterial == null ? 0f : sharedMaterial.bounciness; } }
         Bounds Simulation.IShape.Box { get { return bounds; } }
+        float Simulation.IShape.Radius { get { return 0f; } }
+        Vector3 Simulation.IShape.Nearest(Vector3 p) { return bounds.ClosestPoint(p); }
         Simulation.IBody Simulation.IShape.Body { get { return attachedRigidbody; } }
         object Simulation.IShape.Collision(Simulation.IShape other, Vector3 relativeVelocity) { return new Collision2D((Collider2D)other, relativeVelocity); }
     }

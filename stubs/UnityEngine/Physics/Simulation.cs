@@ -15,6 +15,10 @@ namespace UnityEngine.StandIn
             bool Trigger { get; }
             float Bounce { get; }
             Bounds Box { get; }
+            // A sphere's or capsule's radius and the point of its core (centre, axis segment) nearest to p; a box's are 0
+            // and its own nearest point.
+            float Radius { get; }
+            Vector3 Nearest(Vector3 p);
             IBody Body { get; }
             object Collision(IShape other, Vector3 relativeVelocity);
         }
@@ -92,7 +96,8 @@ namespace UnityEngine.StandIn
             return a.Intersects(b);
         }
 
-        // Pushes the dynamic body (or both, half each) out along the axis of least overlap and bounces it.
+        // Pushes the dynamic body (or both, half each) out along the axis of least overlap and bounces it; where a sphere
+        // or capsule takes part, along the line between the two shapes' nearest points.
         static void Resolve(IShape a, IBody ba, IShape o, IBody bo)
         {
             Bounds A = a.Box, B = o.Box;
@@ -103,9 +108,15 @@ namespace UnityEngine.StandIn
                 float d = Mathf.Min(A.max[i] - B.min[i], B.max[i] - A.min[i]);
                 if (d < depth) { depth = d; axis = i; }
             }
-            if (depth <= 0f) return;
             var n = Vector3.zero;
             n[axis] = A.center[axis] < B.center[axis] ? -1f : 1f;
+            if (a.Radius > 0f || o.Radius > 0f)
+            {
+                var pa = a.Nearest(o.Nearest(A.center));
+                var line = pa - o.Nearest(pa);
+                if (line.sqrMagnitude > 0f) { depth = a.Radius + o.Radius - line.magnitude; n = line.normalized; }
+            }
+            if (depth <= 0f) return;
             bool da = ba.Dynamic, db = bo != null && bo.Live && bo.Dynamic;
             if (!da && !db) return;
             float share = da && db ? 0.5f : 1f;

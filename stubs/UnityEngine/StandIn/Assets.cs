@@ -30,6 +30,7 @@ namespace UnityEngine.StandIn
             { "Prefab/Layer/MainGame/HomeLayer", "HomeLayer\nMenu: DonkuMenu" },
             { "Prefab/FarmFragment", "BoxCollider {\"center\": [0, 0.5, 0]}, FarmFragmentHandler, MeshRenderer" },
             { "Prefab/Plinko/egg", "PlinkoEgg, Rigidbody, CapsuleCollider {\"radius\": 0.15, \"height\": 0.4}" },
+            { "Prefab/Plinko/PlinkoPin", "PlinkoPin, SphereCollider {\"radius\": 0.1}" },
             { "Prefab/VIPRoom/Room", "VIPRoomSlot {\"slotsTransform\": [\"Slot1\", \"Slot2\", \"Slot3\", \"Slot4\"], \"slotColliders\": [\"Slot1\", \"Slot2\", \"Slot3\", \"Slot4\"]}\nSlot1: BoxCollider, Transform {\"localPosition\": [0, 0, -2.25]}\nSlot2: BoxCollider, Transform {\"localPosition\": [0, 0, -0.75]}\nSlot3: BoxCollider, Transform {\"localPosition\": [0, 0, 0.75]}\nSlot4: BoxCollider, Transform {\"localPosition\": [0, 0, 2.25]}" },
             { "Prefab/VIPRoom/Bed", "VIPRoomSlotContent {\"locator\": \"Locator\", \"nameText\": \"Name\"}\nLocator: Transform\nName: TextMesh" },
             { "Prefab/food", "ItemCollisionHandler, Rigidbody, SpriteRenderer, SphereCollider {\"radius\": 0.15}" },
