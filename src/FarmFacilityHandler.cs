@@ -347,9 +347,10 @@ public class FarmFacilityHandler : MonoBehaviour
 
     public virtual bool OnClick()
     {
-        // The click is ignored while a farm item is selected (id >= 0) or outside farm mode.
-        if (parent.farmManager.SelectedItemId >= 0
-            || GameWorld.CurGameMode != GameWorld.GameMode.kGameModeFarm)
+        // The click is ignored while a farm item is selected (id >= 0) or outside farm mode; a
+        // machine of a scene outside the farm (staticParent) has neither.
+        if (!staticParent && (parent.farmManager.SelectedItemId >= 0
+            || GameWorld.CurGameMode != GameWorld.GameMode.kGameModeFarm))
         {
             return false;
         }
@@ -390,7 +391,7 @@ public class FarmFacilityHandler : MonoBehaviour
                 }
             }
 
-            return GameWorld.didSelectedFacility(this, triggerMin, triggerMax, false);
+            return staticParent ? staticParent.StartExercise(this) : GameWorld.didSelectedFacility(this, triggerMin, triggerMax, false);
         }
 
         // A facility with no static data counts as used, with no further action.

@@ -81,6 +81,33 @@ public class FacilityTests
         Assert.Equal("MainGameScene", Player.ActiveSceneName);
     }
 
+    [Fact]
+    public void AMachineTappedInTheGymExercisesThePetUntilAReducerEndsIt()
+    {
+        var pet = CareTests.Farm(212);
+        var data = PlayerDataManager.Instance.PlayerData;
+        GameWorld.Instance.farm.Create(901, 3, 6, 0);
+        Assert.True(Commands.Execute("tap building_901(Clone)"), "tap building_901(Clone)");
+        Player.RunSeconds(2f);
+        Assert.True(Commands.Execute("tap Facilities/RunningMachine"), "tap Facilities/RunningMachine");
+        Assert.Equal(31, pet.ExerciseId);
+        Assert.StartsWith("00:09:", GameObject.Find("Facilities/RunningMachine/timeLeftDisplay").GetComponent<TextMesh>().text);
+        // $250 with 200 coins is refused.
+        data.Money = 200;
+        Assert.True(Commands.Execute("tap Middle") && Commands.Execute("tap BtnYes"));
+        Assert.Equal(200, data.Money);
+        Assert.Equal(31, pet.ExerciseId);
+        TestWorld.CloseHuds();
+        // $100 takes the 10 minutes off: the exercise ends with its rewards.
+        Assert.True(Commands.Execute("tap Low") && Commands.Execute("tap BtnYes"));
+        Assert.True(pet.ExerciseId <= 0);
+        Assert.InRange(data.Money, 105, 110);
+        Assert.Equal(8, pet.XP);
+        Assert.True(Commands.Execute("tap backButton"), "tap backButton");
+        Player.RunSeconds(3f);
+        Assert.Same(pet, GameWorld.Instance.Pet.PetData);
+    }
+
     // A dormitory bought and placed as the shop does, and entered from the farm.
     static void EnterDormitory()
     {
