@@ -200,5 +200,9 @@ public class FacilityTests
         Assert.True(Commands.Execute("tap Castle"));
         Assert.Equal(PlayerDataManager.Instance.PlayerData.CurrentPet.Alias, Text("CharAttr/Left/TxtName"));
         Assert.True(Commands.Execute("tap CastleGateOpenHUD/Bg/Container/BtnClose"));
+        // The castle now opens its gate; the crystal mine opens the crystals' unlock screen.
+        Assert.True(Commands.Execute("tap building_905(Clone)"));
+        Player.RunSeconds(2f);
+        Assert.Equal("CrystalUnlock", Player.ActiveSceneName);
     }
 }
