@@ -5,7 +5,7 @@ using UnityEngine.StandIn;
 using Xunit;
 
 // The farm's facilities from the farm bundle, used with typed commands as a player does: fishing, exercise, the gym,
-// the dormitory's rooms, the castle's gate.
+// the dormitory's rooms, the castle's gate; the farm camera they are tapped through.
 public class FacilityTests
 {
     [Fact]
@@ -106,6 +106,18 @@ public class FacilityTests
         Assert.True(Commands.Execute("tap backButton"), "tap backButton");
         Player.RunSeconds(3f);
         Assert.Same(pet, GameWorld.Instance.Pet.PetData);
+    }
+
+    [Fact]
+    public void ATouchOnTheFarmKeepsTheCameraAtItsStartView()
+    {
+        CareTests.Farm(212);
+        Player.RunSeconds(2f);
+        var camera = GameWorld.Instance.mainCamera.transform;
+        var start = camera.position;
+        Assert.True(Commands.Execute("touch 360 1000"), "touch 360 1000");
+        Player.RunSeconds(2f);
+        Assert.InRange(Vector3.Distance(start, camera.position), 0f, 0.1f);
     }
 
     // A dormitory bought and placed as the shop does, and entered from the farm.
