@@ -102,6 +102,29 @@ public class FarmTests
     }
 
     [Fact]
+    public void AfterAPlotIsRemovedANewItemIsDraggedWithNothingFailing()
+    {
+        var farm = NewFarm();
+        farm.Create(903, 2, 2, 0);
+        farm.FindInstance(903).Remove();
+        UnityEngine.StandIn.Player.RunFrame();
+        var log = new System.IO.StringWriter();
+        var error = Console.Error;
+        Console.SetError(log);
+        try
+        {
+            // A new item is dragged as it is created.
+            farm.Create(34);
+            farm.StopDrag();
+        }
+        finally
+        {
+            Console.SetError(error);
+        }
+        Assert.DoesNotContain("Exception", log.ToString());
+    }
+
+    [Fact]
     public void PlantingACropOnAPlotTakesWaterThatTheTowersGive()
     {
         var farm = NewFarm();

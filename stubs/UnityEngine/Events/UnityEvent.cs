@@ -27,6 +27,8 @@ namespace UnityEngine.Events
             }
             foreach (var d in m_Calls.ToArray())
             {
+                // As Unity does, a listener whose target object is destroyed is skipped.
+                if (d.Target is Object o && o == null) continue;
                 try { call(d); }
                 catch (Exception e) { Debug.LogException(e); }
             }
