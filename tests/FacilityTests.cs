@@ -5,7 +5,7 @@ using UnityEngine.StandIn;
 using Xunit;
 
 // The farm's facilities from the farm bundle, used with typed commands as a player does: fishing, exercise, the gym,
-// the dormitory's rooms, the castle's gate.
+// the dormitory's rooms, the castle's gate; the farm camera they are tapped through.
 public class FacilityTests
 {
     [Fact]
@@ -79,6 +79,45 @@ public class FacilityTests
         Assert.True(Commands.Execute("tap backButton"), "tap backButton");
         Player.RunSeconds(3f);
         Assert.Equal("MainGameScene", Player.ActiveSceneName);
+    }
+
+    [Fact]
+    public void AMachineTappedInTheGymExercisesThePetUntilAReducerEndsIt()
+    {
+        var pet = CareTests.Farm(212);
+        var data = PlayerDataManager.Instance.PlayerData;
+        GameWorld.Instance.farm.Create(901, 3, 6, 0);
+        Assert.True(Commands.Execute("tap building_901(Clone)"), "tap building_901(Clone)");
+        Player.RunSeconds(2f);
+        Assert.True(Commands.Execute("tap Facilities/RunningMachine"), "tap Facilities/RunningMachine");
+        Assert.Equal(31, pet.ExerciseId);
+        Assert.StartsWith("00:09:", GameObject.Find("Facilities/RunningMachine/timeLeftDisplay").GetComponent<TextMesh>().text);
+        // $250 with 200 coins is refused.
+        data.Money = 200;
+        Assert.True(Commands.Execute("tap Middle") && Commands.Execute("tap BtnYes"));
+        Assert.Equal(200, data.Money);
+        Assert.Equal(31, pet.ExerciseId);
+        TestWorld.CloseHuds();
+        // $100 takes the 10 minutes off: the exercise ends with its rewards.
+        Assert.True(Commands.Execute("tap Low") && Commands.Execute("tap BtnYes"));
+        Assert.True(pet.ExerciseId <= 0);
+        Assert.InRange(data.Money, 105, 110);
+        Assert.Equal(8, pet.XP);
+        Assert.True(Commands.Execute("tap backButton"), "tap backButton");
+        Player.RunSeconds(3f);
+        Assert.Same(pet, GameWorld.Instance.Pet.PetData);
+    }
+
+    [Fact]
+    public void ATouchOnTheFarmKeepsTheCameraAtItsStartView()
+    {
+        CareTests.Farm(212);
+        Player.RunSeconds(2f);
+        var camera = GameWorld.Instance.mainCamera.transform;
+        var start = camera.position;
+        Assert.True(Commands.Execute("touch 360 1000"), "touch 360 1000");
+        Player.RunSeconds(2f);
+        Assert.InRange(Vector3.Distance(start, camera.position), 0f, 0.1f);
     }
 
     // A dormitory bought and placed as the shop does, and entered from the farm.
@@ -173,5 +212,9 @@ public class FacilityTests
         Assert.True(Commands.Execute("tap Castle"));
         Assert.Equal(PlayerDataManager.Instance.PlayerData.CurrentPet.Alias, Text("CharAttr/Left/TxtName"));
         Assert.True(Commands.Execute("tap CastleGateOpenHUD/Bg/Container/BtnClose"));
+        // The castle now opens its gate; the crystal mine opens the crystals' unlock screen.
+        Assert.True(Commands.Execute("tap building_905(Clone)"));
+        Player.RunSeconds(2f);
+        Assert.Equal("CrystalUnlock", Player.ActiveSceneName);
     }
 }
