@@ -57,8 +57,8 @@ public class TalnezoJobTests
         Assert.Equal(1000, Assert.IsType<SDStorageBuilding>(table[1]).getAdditCapacity(0).coin);
     }
 
-    [Fact]
-    public void AKeepAttackRoundFromWorriesWorldKillsTheUnitThePlayerAimsAt()
+    // WorriesWorld's button opens KeepAttack, whose start button starts a round.
+    static void StartKeepAttack()
     {
         TestWorld.Boot();
         TestWorld.UseSceneTable();
@@ -68,6 +68,12 @@ public class TalnezoJobTests
         TestWorld.RunUntil(() => Player.ActiveSceneName == "KeepAttack");
         Player.RunFrame();
         Assert.True(Commands.Execute("tap btnStart"));
+    }
+
+    [Fact]
+    public void AKeepAttackRoundFromWorriesWorldKillsTheUnitThePlayerAimsAt()
+    {
+        StartKeepAttack();
         Player.RunFrame();
         var unit = UnityEngine.Object.FindObjectOfType<ShootDefender>();
         var player = ShootMgr.instance.Player.transform;
@@ -83,14 +89,7 @@ public class TalnezoJobTests
     [Fact]
     public void AKeepAttackRoundWhereThePlayerLooksAwayIsLostToTheUnitsAttacks()
     {
-        TestWorld.Boot();
-        TestWorld.UseSceneTable();
-        SceneManager.Instance.replaceScene("WorriesWorld");
-        Player.RunSeconds(0.5f);
-        Assert.True(Commands.Execute("tap btnKeepAttack"));
-        TestWorld.RunUntil(() => Player.ActiveSceneName == "KeepAttack");
-        Player.RunFrame();
-        Assert.True(Commands.Execute("tap btnStart"));
+        StartKeepAttack();
         // The units come from ahead; the player's bullets fly the other way.
         ShootMgr.instance.Player.transform.rotation = Quaternion.Euler(0, 180, 0);
         for (int i = 0; i < 6000 && ShootMgr.instance.GameRunning; i++)
