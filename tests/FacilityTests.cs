@@ -67,21 +67,6 @@ public class FacilityTests
     }
 
     [Fact]
-    public void TheGymOpensItsRoomWithTheDailyMissionAndLeavingReturnsToTheFarm()
-    {
-        CareTests.Farm(212);
-        GameWorld.Instance.farm.Create(901, 3, 6, 0);
-        Assert.True(Commands.Execute("tap building_901(Clone)"), "tap building_901(Clone)");
-        Player.RunSeconds(2f);
-        Assert.Equal("GymRoomScene", Player.ActiveSceneName);
-        Assert.Equal("$ 100", GameObject.Find("GymRoomScene/Low/Text").GetComponent<UnityEngine.UI.Text>().text);
-        Assert.Equal("0 / 1", GameObject.Find("Condition/Right/Mission1").GetComponent<UnityEngine.UI.Text>().text);
-        Assert.True(Commands.Execute("tap backButton"), "tap backButton");
-        Player.RunSeconds(3f);
-        Assert.Equal("MainGameScene", Player.ActiveSceneName);
-    }
-
-    [Fact]
     public void AMachineTappedInTheGymExercisesThePetUntilAReducerEndsIt()
     {
         var pet = CareTests.Farm(212);
@@ -89,6 +74,9 @@ public class FacilityTests
         GameWorld.Instance.farm.Create(901, 3, 6, 0);
         Assert.True(Commands.Execute("tap building_901(Clone)"), "tap building_901(Clone)");
         Player.RunSeconds(2f);
+        Assert.Equal("GymRoomScene", Player.ActiveSceneName);
+        Assert.Equal("$ 100", GameObject.Find("GymRoomScene/Low/Text").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("0 / 1", GameObject.Find("Condition/Right/Mission1").GetComponent<UnityEngine.UI.Text>().text);
         Assert.True(Commands.Execute("tap Facilities/RunningMachine"), "tap Facilities/RunningMachine");
         Assert.Equal(31, pet.ExerciseId);
         Assert.StartsWith("00:09:", GameObject.Find("Facilities/RunningMachine/timeLeftDisplay").GetComponent<TextMesh>().text);
@@ -103,8 +91,10 @@ public class FacilityTests
         Assert.True(pet.ExerciseId <= 0);
         Assert.InRange(data.Money, 105, 110);
         Assert.Equal(8, pet.XP);
+        Assert.Equal("1 / 1", GameObject.Find("Condition/Right/Mission1").GetComponent<UnityEngine.UI.Text>().text);
         Assert.True(Commands.Execute("tap backButton"), "tap backButton");
         Player.RunSeconds(3f);
+        Assert.Equal("MainGameScene", Player.ActiveSceneName);
         Assert.Same(pet, GameWorld.Instance.Pet.PetData);
     }
 
