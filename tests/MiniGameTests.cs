@@ -129,27 +129,28 @@ public class MiniGameTests
     public void PlinkoDropsFromOnePointAreChargedPayTheSlotsTheyFallInAndAreRefusedWithoutTheCoins()
     {
         var player = NewPlayer();
-        Random.InitState(3);
+        Random.InitState(217);
         Open("Plinko");
         var plinko = PlinkoGameMgr.instance;
         var hit = typeof(PlinkoGameMgr).GetField("hitSlotIdx", BindingFlags.NonPublic | BindingFlags.Instance);
-        System.Func<int, int> held = item => item == 82 ? player.Money : PlayerInventory.Instance.GetItemCount(item);
+        System.Func<int, int> held = item => item == 82 ? player.Money : item == 117 ? player.Gems : PlayerInventory.Instance.GetItemCount(item);
         var slots = new HashSet<int>();
         for (int drop = 0; drop < 4; drop++)
         {
             int money = player.Money, spent = PlayerDataManager.Instance.ExtraPlayerData.SpentPlinko;
-            Assert.True(Commands.Execute("touch 173 932"));
+            Assert.True(Commands.Execute("touch 360 932"));
             Assert.True(Commands.Execute("touch 547 932"));
             Assert.Equal(money - 100, player.Money);
             Assert.Equal(spent + 100, PlayerDataManager.Instance.ExtraPlayerData.SpentPlinko);
-            var before = plinko.CurrentSlotItem.Select(p => held(p.ItemId)).ToArray();
-            // The pins deflect the egg into one slot, which pays its prize.
+            var prizes = plinko.CurrentSlotItem.ToArray();
+            var before = prizes.Select(p => held(p.ItemId)).ToArray();
+            // The pins deflect the egg into one slot, which pays its prize, and it pays no other.
             TestWorld.RunUntil(() => (int)hit.GetValue(plinko) >= 0);
             int slot = (int)hit.GetValue(plinko);
-            var prize = plinko.CurrentSlotItem[slot];
-            Assert.Equal(before[slot] + prize.Count, held(prize.ItemId));
             slots.Add(slot);
             TestWorld.RunUntil(() => plinko.CanDropEgg);
+            for (int i = 0; i < prizes.Length; i++)
+                Assert.Equal(before[i] + (prizes[i].ItemId == prizes[slot].ItemId ? prizes[slot].Count : 0), held(prizes[i].ItemId));
         }
         Assert.True(slots.Count > 1);
         player.Money = 50;
