@@ -72,7 +72,8 @@ public class AchievementController
         BaseAchievement record = null;
         if (false == achievementRecords.TryGetValue(id, out record))
         {
-            achievementRecords[id] = record;
+            // No registered achievement for this id; nothing is stored.
+            return null;
         }
         return record;
     }
