@@ -55,7 +55,7 @@ public class AnalyticsManager
         FirebaseAnalytics.SetAnalyticsCollectionEnabled(true);
         // The value joins app name, key and value: key PLAYER_AGE with value 12 gives
         // HOKU_PLAYER_AGE_12.
-        FirebaseAnalytics.SetUserProperty(GetAccount(), string.Format("{0}_{1}_{2}", GA_APP_NAME, key, value));
+        FirebaseAnalytics.SetUserProperty(GA_APP_NAME, string.Format("{0}_{1}_{2}", GA_APP_NAME, key, value));
 
         FirebaseAnalytics.LogEvent(key, new Parameter("userid", GetAccount()),
                 new Parameter(key, string.Format("item {0}", value)));
