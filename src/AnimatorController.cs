@@ -52,7 +52,8 @@ public class AnimatorController : FENSALIXBaseObject
     {
         // LateUpdate overwrites this every frame, so the value taken here is only a starting
         // point.
-        defaultHeadRotation = headTrans.rotation;
+        if (headTrans != null)
+            defaultHeadRotation = headTrans.rotation;
         additiveGlowMaterials.Clear();
         // Particle renderers are left out so the emission tint reaches body materials only.
         // Reading .materials gives per-renderer instances, so the tint does not change the shared
