@@ -30,8 +30,8 @@ namespace BSON
 
             static int GetMachineHash()
             {
-                // Uses the first interface that is up. With none, the machine part is 0.
-                var networkInterface = NetworkInterface.GetAllNetworkInterfaces().Where(n => n.OperationalStatus == OperationalStatus.Up).FirstOrDefault();
+                // Uses the first interface that is up and has a hardware address of at least 6 bytes. With none, the machine part is 0.
+                var networkInterface = NetworkInterface.GetAllNetworkInterfaces().Where(n => n.OperationalStatus == OperationalStatus.Up && n.GetPhysicalAddress().GetAddressBytes().Length >= 6).FirstOrDefault();
                 if (networkInterface == null)
                 {
                     return 0;
@@ -63,7 +63,7 @@ namespace BSON
 
             internal static int Epoch
             {
-                get { return (int)((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).Ticks / TimeSpan.TicksPerMillisecond); }
+                get { return (int)((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).Ticks / TimeSpan.TicksPerSecond); }
             }
         }
 		#endregion
@@ -219,10 +219,10 @@ namespace BSON
 
             return new ObjectId()
             {
-                Epoch = int.Parse(hexString.Substring(0, 4), NumberStyles.HexNumber),
-                MachineIdentifier = int.Parse(hexString.Substring(5, 3), NumberStyles.HexNumber),
-                ProcessIdentifier = short.Parse(hexString.Substring(7, 2), NumberStyles.HexNumber),
-                Counter = int.Parse(hexString.Substring(9, 3), NumberStyles.HexNumber)
+                Epoch = int.Parse(hexString.Substring(0, 8), NumberStyles.HexNumber),
+                MachineIdentifier = int.Parse(hexString.Substring(8, 6), NumberStyles.HexNumber),
+                ProcessIdentifier = short.Parse(hexString.Substring(14, 4), NumberStyles.HexNumber),
+                Counter = int.Parse(hexString.Substring(18, 6), NumberStyles.HexNumber)
             };
         }
 		#region serialization methods
