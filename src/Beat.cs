@@ -28,7 +28,7 @@ public class Beat
 		{
 			string[] tmpones = json.Split('~');
 			// The text after "~" must parse as a number, or Convert throws.
-			duration = Convert.ToSingle(tmpones[1]);
+			duration = Convert.ToSingle(tmpones[1], System.Globalization.CultureInfo.InvariantCulture);
 			//check wather is special char
 			var specialChar = CheckSpecialChar(tmpones [0]);
 			if(specialChar != null){
