@@ -469,7 +469,7 @@ namespace Builder
 			contentTransform = null;
 			initialized = false;
 
-			_farmManager = null;
+			farmManager = null;
 
 			gameObject.SetActive (false);
 		}
