@@ -59,6 +59,7 @@ public class CameraLerp : MonoBehaviour
     private Vector3 lerpPosition;
     private Vector3 lerpAim;
     private Quaternion lerpRotation;
+    private bool wasLerpByAim;
 
     public float delta = 0;
     public bool lerpByAim = false;
@@ -157,6 +158,8 @@ public class CameraLerp : MonoBehaviour
         lerpPosition = Vector3.Lerp(lerpPosition, targetPosition, t);
         if (lerpByAim)
         {
+            if (!wasLerpByAim)
+                lerpAim = lerpPosition + lerpRotation * Vector3.forward * Vector3.Distance(lerpPosition, targetAim);
             lerpAim = Vector3.Lerp(lerpAim, targetAim, t);
             // In aim mode the rotation is rebuilt from the eased aim point, so the camera keeps
             // facing it while position and aim ease at the same rate.
@@ -164,6 +167,7 @@ public class CameraLerp : MonoBehaviour
         }
         else
             lerpRotation = Quaternion.Lerp(lerpRotation, targetRotation, t);
+        wasLerpByAim = lerpByAim;
 
 
         if (dof)
