@@ -156,7 +156,7 @@ internal class ColliderHandler : MonoBehaviour, ICollection<Collider>
                 if (collider is BoxCollider self1)
                 {
                     count = Physics.OverlapBoxNonAlloc(self1.center + otherTransform.position,
-                        Vector3.Scale(self1.size, otherTransform.lossyScale), colliders, otherTransform.rotation);
+                        Vector3.Scale(self1.size * 0.5f, otherTransform.lossyScale), colliders, otherTransform.rotation);
                     HandleColliders(ref colliders, count);
                 }
                 else if (collider is SphereCollider self2)
