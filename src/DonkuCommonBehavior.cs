@@ -776,8 +776,6 @@ public class DonkuCommonBehavior : DonkuAIBaseBehavior
                             bubbleHandler.cleanBubble();//把泡泡清掉
                             decidedState = BehaviorState.BATHING;
                             timePassed = -5;
-
-                            currentPet.PerformAction(McPetDef.McPetAction.Bath);
                         }
                     }
                 }
