@@ -111,6 +111,9 @@ public class DonkuEvolutionLogicCheckScene : FENSALIXScene
 			return;
 		}
 
+		if (currentPet == null) {
+			changePet (donkuList [dropLs_donku.value]);
+		}
 		currentPet.EatFood (foodList [selectFoodIndex]);
 		text.text = string.Format(" Agreeableness : {0} \n Openness : {1} \n Conscientiousness : {2} \n Neuroticism : {3} \n Extraversion : {4} \n GrowthValue : {5}",
 				currentPet.Kindness, currentPet.Creativity, currentPet.Leadership, currentPet.Endurance, currentPet.Sociability, currentPet.Growth);
