@@ -147,7 +147,7 @@ public class FENSALIXAnimationClip
 	
 	public void addRightEyeFrame(FENSALIXPartFrame f)
 	{
-		eyeframes.Add(f);
+		rightEyeframes.Add(f);
 	}
 }
 
