@@ -72,7 +72,7 @@ public class FarmCameraController : MonoBehaviour, ICameraLerpHandler
     /// <summary>
     /// The gyro rotation
     /// </summary>
-    Quaternion gyroRotation;
+    Quaternion gyroRotation = Quaternion.identity;
     /// <summary>
     /// The target rotation
     /// </summary>
