@@ -771,6 +771,7 @@ public class FarmFacilityHandler : MonoBehaviour
     /// </summary>
     protected void RegisterCountDown()
     {
+        UnregisterCountDown();
         updateTimeScheduler = McScheduler.Instance.SetInterval(TimeSpanAccurate.FromSecond(1), UpdateTime, McScheduler.ScheduleFlags.DoNotQueue);
         UpdateTime();
     }
