@@ -368,6 +368,12 @@ public class FarmGrowable : MonoBehaviour, IFarmHandler
         var now = DateTimeScaler.dateTime;
 		time = Compare.Clamp (time, TimeSpan.Zero, harvestTime - now);
 		endTime -= time;
+		var scheduler = McScheduler.Instance;
+		for (int i = 0; i < alarms.Length; i++) {
+			if (alarms[i] > 0) scheduler.RemoveHandler(alarms[i]);
+			alarms[i] = 0;
+		}
+		OnUpdate();
 		parent.farmManager.Save ();
 	}
 
