@@ -37,7 +37,7 @@ public struct FarmRegion : IFormattable, IEquatable<FarmRegion>
 	/// Both points are inclusive corners: (0, 0) and (2, 1) give w = 3, h = 2.
 	/// </summary>
 	public FarmRegion(Coordinate2D point1, Coordinate2D point2)
-		: this(point1.x, point1.y, point2.x - point1.x + 1, point2.y - point1.y + 1)
+		: this(point1.x, point1.y, InclusiveLength(point1.x, point2.x), InclusiveLength(point1.y, point2.y))
 	{
 	}
 
@@ -368,7 +368,7 @@ public struct FarmRegion : IFormattable, IEquatable<FarmRegion>
 		{
 			return new FarmRegion[0];
 		}
-		if (x1 <= ox1 && y1 <= oy1 && x2 >= ox2 && y1 >= oy2)
+		if (ox1 <= x1 && oy1 <= y1 && ox2 >= x2 && oy2 >= y2)
 		{
 			return new FarmRegion[0];
 		}
@@ -377,7 +377,7 @@ public struct FarmRegion : IFormattable, IEquatable<FarmRegion>
 		int resultW = x2 - x1 + 1;
 		int cy1 = Math.Max(y1, oy1);
 		int cy2 = Math.Min(y2, oy2);
-		int cyl = cy2 - cy1;
+		int cyl = cy2 - cy1 + 1;
 
 		int v;
 		List<FarmRegion> collection = new List<FarmRegion>(4);
@@ -394,12 +394,12 @@ public struct FarmRegion : IFormattable, IEquatable<FarmRegion>
 			});
 		}
 		// 상 직사각형
-		if ((v = y2 - oy2 + 1) > 0)
+		if ((v = y2 - oy2) > 0)
 		{
 			collection.Add(new FarmRegion
 			{
 				x = x1,
-				y = oy2,
+				y = oy2 + 1,
 				w = resultW,
 				h = v
 			});
@@ -416,11 +416,11 @@ public struct FarmRegion : IFormattable, IEquatable<FarmRegion>
 			});
 		}
 		// 우 직사각형
-		if ((v = x2 - ox2 + 1) > 0)
+		if ((v = x2 - ox2) > 0)
 		{
 			collection.Add(new FarmRegion
 			{
-				x = ox2,
+				x = ox2 + 1,
 				y = cy1,
 				w = v,
 				h = cyl
@@ -540,7 +540,7 @@ public struct FarmRegion : IFormattable, IEquatable<FarmRegion>
 	/// <param name="length">영역 크기</param>
 	private static void SetMax(int newValue, ref int value, ref int length)
 	{
-		if (newValue < value + length)
+		if (newValue < value)
 		{
 			length = value - newValue + 1;
 			value = newValue;
@@ -585,5 +585,11 @@ public struct FarmRegion : IFormattable, IEquatable<FarmRegion>
 	private static int GetMin(int value, int length)
 	{
 		return length < 0 ? value + length + 1 : value;
+	}
+
+	/// <summary>두 좌표를 모두 포함하는 부호 있는 길이</summary>
+	private static int InclusiveLength(int from, int to)
+	{
+		return to >= from ? to - from + 1 : to - from - 1;
 	}
 }
