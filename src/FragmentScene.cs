@@ -359,7 +359,7 @@ public class FragmentScene : FENSALIXScene
             }
 
             // Spawn extra items
-            if (fragPtData.extraItem > 0 && fragPtData.extraItemDisappearTime < dateTime)
+            if (fragPtData.extraItem > 0 && fragPtData.extraItemDisappearTime > dateTime)
             {
                 PlaceFragment(fragPtData, work.distance, bearing, true);
                 hasAnyFragment = true;
