@@ -363,7 +363,7 @@ public class GameWorld : FENSALIXBaseObject
     public void changeDonku(McPet pet)
     {
         clean();
-        createDonku(pet);
+        curPet = createDonku(pet);
 		CurGameMode = GameMode.kGameModeFarm;
 		curPet.startBehavior();
     }
@@ -466,7 +466,6 @@ public class GameWorld : FENSALIXBaseObject
                 }
 
                 if (isCurrentPet) selectedPet = spawnedPet;
-                currentPetList.Add(spawnedPet);
 
                 if (usingToy) {
                     FarmItemInstance farmInstance = farm.GetInstance(pet.ExerciseInstanceId);
@@ -821,6 +820,8 @@ public class GameWorld : FENSALIXBaseObject
 
         // The path runs from the current pet's position to the trigger rectangle; hasPath was
         // reset at the top of this call.
+        if (curPet == null)
+            return false;
         hasPath = Builder.FarmPathFinder.HasPath(farm, curPet.transform.position, triggerMin, triggerMax);
         if (!hasPath) {
 			NotificationHelper.Instance.notice ("Event/BlockWayEvent");
