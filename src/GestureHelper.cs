@@ -303,7 +303,10 @@ public class GestureHelper : MonoBehaviour, ITouchHandler
                     // The next step anchors either on the ideal target or on where the finger
                     // actually is.
                     referencePoint = gesture.UseCenterPoint ? centerPoint : screenPoint;
-                    CalcCenterPoint(detectPoint);
+                    if (gesture.GetGesturePoint(index, out detectPoint))
+                    {
+                        CalcCenterPoint(detectPoint);
+                    }
                 }
                 else if (Vector3.Distance(middlePoint, screenPoint) > detectPoint.maxTheshold)
                 {
