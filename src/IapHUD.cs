@@ -52,11 +52,12 @@ public class IapHUD : HUD,IGridViewDataSourceDelegate, IGridViewDelegate
 		}
 
 		/// <summary>
-		/// SetData appends to iapData without clearing it, so entries from earlier calls stay in
-		/// the list.
+		/// iapData is cleared before SetData appends the packs, so entries from earlier calls do
+		/// not stay in the list.
 		/// </summary>
 		public void SetUiMode(UiMode mode){
 			this.mode = mode;
+			iapData.Clear();
 			SetData();
 			InitGridView();
 		}
