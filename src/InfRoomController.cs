@@ -63,9 +63,9 @@ public class InfRoomController : MonoBehaviour, ITouchHandler
             return;
         }
 
-        // While the gyro is off and the joystick is moving, drags are ignored. This includes new
-        // touches, which then never become tracked.
-        if (!gyroController.isActiveAndEnabled && joystick.Moving)
+        // While the gyro is off and the joystick is moving, drags are ignored, but a lift still ends
+        // the tracked touch. New touches then never become tracked.
+        if (touchState != TouchState.EndTouch && !gyroController.isActiveAndEnabled && joystick.Moving)
         {
             // 조이스틱이 있는 경우에는 이벤트를 처리해선 안된다.
             return;
@@ -119,8 +119,7 @@ public class InfRoomController : MonoBehaviour, ITouchHandler
         get { return lerpScale; }
         set
 		{
-            // NaN or a value of zero or below becomes 0. The camera then stays at this object's
-            // position.
+            // NaN or a value of zero or below becomes 0. The camera then stays where it is.
             lerpScale = !float.IsNaN(value) && value > 0 ? value : 0;
         }
     }
@@ -176,13 +175,13 @@ public class InfRoomController : MonoBehaviour, ITouchHandler
     private void Update()
     {
         var lerpStep = Time.deltaTime * lerpScale;
-        // The lerp starts from this object's position, not the camera's. When both are the same
-        // transform, the camera eases toward the target at a frame-rate dependent pace.
-        cameraTransform.position = Vector3.Lerp(transform.position, targetPosition, lerpStep);
+        // The lerp starts from the camera's own position, so the camera eases toward the target
+        // at a frame-rate dependent pace.
+        cameraTransform.position = Vector3.Lerp(cameraTransform.position, targetPosition, lerpStep);
 
         if (gyroController.isActiveAndEnabled)
         {
-            cameraTransform.rotation = Quaternion.Lerp(transform.rotation, gyroController.Rotation, lerpStep);
+            cameraTransform.rotation = Quaternion.Lerp(cameraTransform.rotation, gyroController.Rotation, lerpStep);
         }
         else
         {
