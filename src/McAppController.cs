@@ -348,7 +348,7 @@ public class McAppController : AppController
     private bool CompareAppVersion(float serVersion)
     {
         Debug.Log("Ser Version " + serVersion + " / AppVErsion " + Application.version);
-        if ((Convert.ToSingle(Application.version) < serVersion) && serVersion - Convert.ToSingle(Application.version) >= 0.1f)
+        if ((Convert.ToSingle(Application.version, System.Globalization.CultureInfo.InvariantCulture) < serVersion) && serVersion - Convert.ToSingle(Application.version, System.Globalization.CultureInfo.InvariantCulture) >= 0.1f)
         {
             return true;
         }
