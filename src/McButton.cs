@@ -26,7 +26,7 @@ public class McButton : FENSALIXButtonBase
     }
 
     /// <summary>
-    /// While a scale tween runs, new touches are ignored. The state returns to unknown only when
+    /// While a scale tween runs, new presses are ignored. The state returns to unknown only when
     /// the tween completes.
     /// </summary>
     AnimatingState currentState = AnimatingState.unknown;
@@ -55,7 +55,7 @@ public class McButton : FENSALIXButtonBase
     public override void onTouchUp(Vector2 pos)
     {
         if (currentState != AnimatingState.unknown) {
-            return;
+            imgMain.transform.DOKill();
         }        
         ((RectTransform)imgMain.transform).localScale = new Vector3(0f,0f,0f);
         ((RectTransform)imgMain.transform).DOScale(new Vector3(1f, 1f, 1), 1f).SetEase(Ease.OutElastic).OnStart(() =>
