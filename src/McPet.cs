@@ -921,11 +921,11 @@ public class McPet
 			}
 
 			// 飽足度
-			this.Hunger -= CalculateDelta(checkTimeDuration, hungerReducePerMin, this.creativity/2 + clskeMax , clskeMax);
+			this.Hunger -= CalculateDelta(finalGmDuration, hungerReducePerMin, this.creativity/2 + clskeMax , clskeMax);
 			// Fun drain grows with sociability, while the hygiene drain below shrinks as kindness
 			// rises.
-			this.Fun -= CalculateDelta(checkTimeDuration, this.funReducePerMin, this.sociability/2 + clskeMax, clskeMax);
-			this.Hygiene -= CalculateDelta(checkTimeDuration, RealHygieneReducePerMin, clskeMax - this.kindness / 2, clskeMax);
+			this.Fun -= CalculateDelta(finalGmDuration, this.funReducePerMin, this.sociability/2 + clskeMax, clskeMax);
+			this.Hygiene -= CalculateDelta(finalGmDuration, RealHygieneReducePerMin, clskeMax - this.kindness / 2, clskeMax);
 
 			// 精神
 			EnergySleepCycleCalculation(finalGmDuration);
@@ -933,7 +933,7 @@ public class McPet
 			// 生病
 			if (hygiene <= sickHygeineVaildation || hunger <= sickHungerVaildation)
 			{
-				this.Sickness += CalculateDelta(checkTimeDuration, sicknessAddPerMin, clskeMax - this.endurance / 2, clskeMax);
+				this.Sickness += CalculateDelta(finalGmDuration, sicknessAddPerMin, clskeMax - this.endurance / 2, clskeMax);
 			}
 
 			// 髒污
@@ -1248,7 +1248,8 @@ public class McPet
 			case McPetDef.McPetGrowthState.unknown:
 				if (this.temperature > 95f)
 				{
-					this.growthState = McPetDef.McPetGrowthState.Baby;
+					if (!testOnly)
+						this.growthState = McPetDef.McPetGrowthState.Baby;
 					if (this.PID.Between(100, 200))
 					{
 						if (testOnly)
