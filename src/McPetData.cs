@@ -114,19 +114,19 @@ public class McPetData : McModelData
         if (ta != null)
         {
             SimpleJSON.JSONNode jn = SimpleJSON.JSONNode.Parse(ta.ToString());
-            eatOffset = System.Convert.ToSingle((string)jn["eatOffset"]);
-            mouthOffset = System.Convert.ToSingle((string)jn["mouthOffset"]);
-            moveSpeed = System.Convert.ToSingle((string)jn["moveSpeed"]);
-            maxMoveDistance = System.Convert.ToSingle((string)jn["moveArea"]);
+            eatOffset = System.Convert.ToSingle((string)jn["eatOffset"], System.Globalization.CultureInfo.InvariantCulture);
+            mouthOffset = System.Convert.ToSingle((string)jn["mouthOffset"], System.Globalization.CultureInfo.InvariantCulture);
+            moveSpeed = System.Convert.ToSingle((string)jn["moveSpeed"], System.Globalization.CultureInfo.InvariantCulture);
+            maxMoveDistance = System.Convert.ToSingle((string)jn["moveArea"], System.Globalization.CultureInfo.InvariantCulture);
             // Expects "x,y,z". Fewer than three parts throws.
             string[] position = ((string)jn["headShotPosition"]).Split(',');
 
             headshotPosition = new UnityEngine.Vector3(
-                System.Convert.ToSingle(position[0]),
-                System.Convert.ToSingle(position[1]),
-                System.Convert.ToSingle(position[2]));
+                System.Convert.ToSingle(position[0], System.Globalization.CultureInfo.InvariantCulture),
+                System.Convert.ToSingle(position[1], System.Globalization.CultureInfo.InvariantCulture),
+                System.Convert.ToSingle(position[2], System.Globalization.CultureInfo.InvariantCulture));
 
-            musicCamOffsetY = System.Convert.ToSingle((string)jn["musicCamOffsetY"]);
+            musicCamOffsetY = System.Convert.ToSingle((string)jn["musicCamOffsetY"], System.Globalization.CultureInfo.InvariantCulture);
             SimpleJSON.JSONArray ja = jn["offsets"] as SimpleJSON.JSONArray;
             if (ja != null)
             {
@@ -135,9 +135,9 @@ public class McPetData : McModelData
                     SimpleJSON.JSONNode t = ja[i];
                     string[] offset = ((string)t["offset"]).Split(',');
                     UnityEngine.Vector3 v3 = new UnityEngine.Vector3(
-                        System.Convert.ToSingle(offset[0]),
-                        System.Convert.ToSingle(offset[1]),
-                        System.Convert.ToSingle(offset[2]));
+                        System.Convert.ToSingle(offset[0], System.Globalization.CultureInfo.InvariantCulture),
+                        System.Convert.ToSingle(offset[1], System.Globalization.CultureInfo.InvariantCulture),
+                        System.Convert.ToSingle(offset[2], System.Globalization.CultureInfo.InvariantCulture));
                     // Add throws on a repeated facilityID, or if this runs twice on the same
                     // instance.
                     int facilityID = System.Convert.ToInt32((string)t["facilityID"]);
