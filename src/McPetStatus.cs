@@ -23,6 +23,7 @@ public class McPetStatus : FensalixBase
     private Text txtLv;
     private RectTransform tranPetState;
     private Tweener petStateTween;
+    private McPet subscribedPet;
     private bool activePetIcon = true;
 
     /// <summary>
@@ -67,14 +68,17 @@ public class McPetStatus : FensalixBase
 
     private void RegisterExerciseEvent()
     {
-        PlayerDataManager.Instance.PlayerData.CurrentPet.OnExerciseStart += DoChangePetIcon;
-        PlayerDataManager.Instance.PlayerData.CurrentPet.OnExerciseDone += DisablePetStateIcon;
+        subscribedPet = PlayerDataManager.Instance.PlayerData.CurrentPet;
+        subscribedPet.OnExerciseStart += DoChangePetIcon;
+        subscribedPet.OnExerciseDone += DisablePetStateIcon;
     }
 
     private void UnregisterExerciseEvent()
     {
-        PlayerDataManager.Instance.PlayerData.CurrentPet.OnExerciseStart -= DoChangePetIcon;
-        PlayerDataManager.Instance.PlayerData.CurrentPet.OnExerciseDone -= DisablePetStateIcon;
+        if (subscribedPet == null)
+            return;
+        subscribedPet.OnExerciseStart -= DoChangePetIcon;
+        subscribedPet.OnExerciseDone -= DisablePetStateIcon;
     }
 
     /// <summary>
