@@ -96,12 +96,15 @@ public class McScheduler : MonoBehaviour
     private static long CurrentTicks => DateTimeScaler.dateTime.Ticks;
 
     /// <summary>
-    /// Returns true for any known id, even one already marked. The event is actually dropped at the
-    /// end of the running pass.
+    /// Returns true for any known id, even one already marked. An event still waiting to be added is
+    /// dropped at once, a scheduled one at the end of the running pass.
     /// </summary>
     public bool RemoveHandler(int id)
     {
-        if (scheduledEvents.ContainsKey(id) || addingScheduledEvents.ContainsKey(id))
+        if (addingScheduledEvents.Remove(id))
+            return true;
+
+        if (scheduledEvents.ContainsKey(id))
         {
             removingScheduledEvents.Add(id);
             return true;
