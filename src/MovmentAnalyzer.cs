@@ -50,11 +50,11 @@ public class MovmentAnalyzer
             Int64 diffTime = Convert.ToInt64(insPt.Datetime) - Convert.ToInt64(lastPt.Datetime);
             // Haversine central angle c between the two points. The leg length is RADIUS_OF_EARTH
             // * c.
-            float multi = (float)(Math.Pow(Math.Sin(delta_lat/2),2)+Math.Cos(lastPt.Latitude)*Math.Cos(insPt.Latitude)*Math.Pow(Math.Sin(delta_long/2),2));
+            float multi = (float)(Math.Pow(Math.Sin(delta_lat*Math.PI/360),2)+Math.Cos(lastPt.Latitude*Math.PI/180)*Math.Cos(insPt.Latitude*Math.PI/180)*Math.Pow(Math.Sin(delta_long*Math.PI/360),2));
             float c = (float)(2 * Math.Atan2(Math.Sqrt(multi), Math.Sqrt(1 - multi)));
 
             deltaDistance+=Math.Abs(RADIUS_OF_EARTH * c); // table in km
-            eplasedTime+=Convert.ToInt16(diffTime);
+            eplasedTime+=diffTime;
             lastPt = insPt;
         }
 
