@@ -340,6 +340,24 @@ public class NewSelfieScene : FENSALIXScene
 				}
 			}
 		}
+		else
+		{
+			// Fingers lifted while the sticker layer has the touch are still untracked here.
+			foreach (var t in Input.touches)
+			{
+				if ((t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) && touchRefList.ContainsKey(t.fingerId))
+				{
+					touchList.Remove(touchRefList[t.fingerId]);
+					touchRefList.Remove(t.fingerId);
+					touchCount--;
+					if (touchCount == 0)
+					{
+						control = Control.NONE;
+						rotateControl.gameObject.SetActive(false);
+					}
+				}
+			}
+		}
 		
 		foreach (var item in touchList) {
 			item.lastTouchPos = item.touchPos;
