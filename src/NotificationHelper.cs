@@ -39,10 +39,10 @@ public class NotificationDef
 	public const string kIsSleepEvent = "Event/isSleepEvent";
 	
 	//state menu close
-	public const string kIsHungryFinishEvent = "Event/isHungeyEvent";
-	public const string kIsSickFinishEvent = "Event/isSickEvent";
-	public const string kIsUnhappyFinishEvent = "Event/isUnhappyEvent";
-	public const string kIsSleepFinishEvent = "Event/isSleepEvent";
+	public const string kIsHungryFinishEvent = "Event/isHungryFinishEvent";
+	public const string kIsSickFinishEvent = "Event/isSickFinishEvent";
+	public const string kIsUnhappyFinishEvent = "Event/isUnhappyFinishEvent";
+	public const string kIsSleepFinishEvent = "Event/isSleepFinishEvent";
 
     // Web socket event names
     public const string kEventSocketConnected = "net/socket/connected";
