@@ -23,6 +23,10 @@ namespace ObjectPools
             
             // The shared pools always have a length of 0 or more, so TryRent always succeeds here.
             ArrayPool<T>.Get(length).TryRent(out T[] result);
+            if (cleanup)
+            {
+                Array.Clear(result, 0, result.Length);
+            }
             return result;
         }
         public static T[] RentHolder<T>(IEnumerable<T> enumerable, bool clearWhileCreating = false)
