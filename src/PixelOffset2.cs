@@ -32,6 +32,10 @@ public class PixelOffset2 : MonoBehaviour
     {
         currentDuration = 0;
         index = 0;
+        if (isEnabled && renderer != null)
+        {
+            renderer.material.mainTextureOffset = mappings[index].offset;
+        }
 
         Update();
     }
