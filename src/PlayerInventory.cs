@@ -225,7 +225,9 @@ public class PlayerInventory : IEnumerable<KeyValuePair<ItemData, ItemInstance>>
         }
         else if (itemInstance.quantity < 0)
         {
-            // A removal larger than the held stock throws here.
+            // A removal larger than the held stock restores the previous quantity and throws here.
+            itemInstance.quantity -= quantity;
+            if (itemInstance.quantity == 0) { itemInstances.Remove(item); }
             throw new InvalidOperationException("No more items!");
         }
         else
