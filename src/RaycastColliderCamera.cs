@@ -135,7 +135,8 @@ public class RaycastColliderCamera : RaycastCamera, ICollection<Component>
 
     void ICollection<Component>.CopyTo(Component[] array, int arrayIndex)
     {
-        this.ToArray().CopyTo(array, arrayIndex);
+        foreach (Component component in this)
+            array[arrayIndex++] = component;
     }
 
     bool ICollection<Component>.Remove(Component item)
