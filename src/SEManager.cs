@@ -88,8 +88,9 @@ public class SEManager : MonoBehaviour {
     }
 
     public void ResumeSE() {
+        if (isEnabled == false) return;
         foreach (AudioSource a in recyclePool.Values) 
-            if (!a.isPlaying) a.Play();
+            a.UnPause();
     }
     #endregion
 
