@@ -64,6 +64,7 @@ public class SettingToggleGroup : FensalixUIBaseObject
         set
         {
             tg_on.interactable = value;
+            tg_off.interactable = value;
         }
     }
 }
