@@ -151,6 +151,7 @@ public class ShopHUD : HUD, IGridViewDataSourceDelegate, IGridViewDelegate
 			{
 				var sdm = StaticDataManager.Instance;
 				datasources.AddRange(sdm.GetItemDatas(3).Select((item => item.ID)));
+				itemInfoOnOff = new bool[datasources.Count];
 				InitDataSource();	
 			}
 			
