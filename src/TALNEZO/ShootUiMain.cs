@@ -113,22 +113,22 @@ namespace TALNEZO {
 
       float atk = defaultAtk;
       if (!string.IsNullOrEmpty (_atkInputField.text)) {
-        atk = float.Parse (_atkInputField.text);
+        if (!float.TryParse (_atkInputField.text, out atk)) atk = defaultAtk;
       }
 
       float move = defaultMove;
       if (!string.IsNullOrEmpty (_moveInputField.text)) {
-        move = float.Parse (_moveInputField.text);
+        if (!float.TryParse (_moveInputField.text, out move)) move = defaultMove;
       }
 
       float range = defaultRange;
       if (!string.IsNullOrEmpty (_rangeInputField.text)) {
-        range = float.Parse (_rangeInputField.text);
+        if (!float.TryParse (_rangeInputField.text, out range)) range = defaultRange;
       }
 
       float atkSpd = defaultSpeed;
       if (!string.IsNullOrEmpty (_atkSpdInputField.text)) {
-        atkSpd = float.Parse (_atkSpdInputField.text);
+        if (!float.TryParse (_atkSpdInputField.text, out atkSpd)) atkSpd = defaultSpeed;
       }
 
       ShootMgr.instance.SetSupporterData (atk, atkSpd, range, move);
