@@ -356,7 +356,12 @@ public class TennisPlayerControl : MonoBehaviour, ITouchHandler
 	{
 		// A skin change only takes effect after re-initializing the skeleton.
 		this.spineAnim.initialSkinName = skinName;
+		if (this.spineAnim.state != null)
+		{
+			this.spineAnim.state.End -= this.StateEnd;
+		}
 		this.spineAnim.Initialize(true);
+		this.spineAnim.state.End += this.StateEnd;
 	}
 
 	public string GetSpineSkin()
