@@ -156,7 +156,7 @@ public static class TouchInputReceiver
 
         private void HandleTouch(Vector3 screenPoint, int touchId, TouchState state)
         {
-            foreach (ITouchHandler handler in touchHandlers)
+            foreach (ITouchHandler handler in new List<ITouchHandler>(touchHandlers))
             {
                 if (handler != null)
                 {
