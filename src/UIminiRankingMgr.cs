@@ -45,6 +45,7 @@ public class UIminiRankingMgr
     public void ReceivedRankingData(JsonData data)
     {
         rankingData.Clear();
+        playerData = null;
         foreach(JsonData obj in data)
         {
             MiniRankingData d = new MiniRankingData(obj.GetChild("name").AsString(string.Empty), obj.GetChild("rank").AsInt32(0),
