@@ -136,7 +136,7 @@ public class UiDonkuProfileLevel : MonoBehaviour
 	Image CreateDot(string name, Vector2 pos)
 	{
 		GameObject go = new GameObject(name);
-		go.transform.SetParent(dotGroup);
+		go.transform.SetParent(dotGroup, false);
 		Image img = go.AddComponent<Image>();
 
 		RectTransform rect = go.GetComponent<RectTransform>();
