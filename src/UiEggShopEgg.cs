@@ -107,14 +107,15 @@ public class UiEggShopEgg : MonoBehaviour {
         string donkuImageName = b ? _donkuName + "_tennis_2" : _donkuName + "_tennis";
         imgIcon.sprite = CCSpriteController.Instance.getSpriteByName(donkuImageName);
 
-        // Selecting starts an endless 2-unit bob every 0.3 s; deselecting kills it without
-        // completing, so the icon stays where it stopped.
+        // Selecting starts an endless 2-unit bob every 0.3 s; deselecting rewinds it to its
+        // start position and kills it.
         float posy = imgIcon.rectTransform.anchoredPosition.y;
         if (b) {
             tw = imgIcon.rectTransform.DOAnchorPosY(posy + 2, 0.3f).OnComplete(() => {
                 imgIcon.rectTransform.anchoredPosition = new Vector2(imgIcon.rectTransform.anchoredPosition.x, posy);
             }).SetLoops(-1);
         } else if (null != tw) {
+            tw.Rewind();
             tw.Kill(false);
             tw = null;
         }

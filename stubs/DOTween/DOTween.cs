@@ -245,6 +245,15 @@ namespace DG.Tweening
             t.DoKill();
         }
 
+        // Rewind sets the tween back to its start value, its first loop and its delay.
+        public static void Rewind(this Tween t, bool includeDelay = true)
+        {
+            if (!t.active || t.sequenced || !t.started) return;
+            t.completedLoops = 0;
+            if (includeDelay) t.elapsedDelay = 0f;
+            t.Goto(0f);
+        }
+
         public static float ElapsedPercentage(this Tween t, bool includeLoops = true)
         {
             if (t.duration <= 0f) return 1f;
