@@ -173,7 +173,7 @@ public class VIPRoomData : ICollection<KeyValuePair<int, int[]>>, IDictionary<in
 
         int roomIndex = vipRoomOrder.IndexOf(roomId);
 
-        if (roomIndex == 0) {
+        if (roomIndex == 0 && vipRoomOrder.Count > 1 && vipRoomOrder[1] != 0) {
             return false;
         }
 
@@ -251,7 +251,13 @@ public class VIPRoomData : ICollection<KeyValuePair<int, int[]>>, IDictionary<in
         int roomOrderCount = vipRoomOrder.Count;
         int roomIndex      = vipRoomOrder.IndexOf(roomId);
 
-        if (roomIndex < 0) { return; }
+        if (roomIndex < 0) {
+            if (withContents) {
+                vipRoomSlots.Remove(roomId);
+            }
+
+            return;
+        }
 
         // At a list edge or beside a separator, the entry is dropped. Otherwise it becomes 0,
         // splitting its group, e.g. removing 5 from [3,5,7] gives [3,0,7].
