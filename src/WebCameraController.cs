@@ -18,6 +18,8 @@ public class WebCameraController : MonoBehaviour
 
     private bool _isWebCamFront;
 
+    private bool _planeInitPending;
+
     ScreenOrientation orientation;
     float _curScrHeight;
     float _screenWidth;
@@ -70,10 +72,13 @@ public class WebCameraController : MonoBehaviour
             _webCamera.Stop();
 
         _webCamera = new WebCamTexture(deviceName, Screen.width, Screen.height);
+        GetComponent<Renderer>().material.mainTexture = _webCamera;
+        _webCamera.Play();
 
         _isWebCamFront = isFront;
 
-        initCameraPlane();
+        // The real texture size is known only after the first frame arrives; see LateUpdate.
+        _planeInitPending = true;
 
         return true;
     }
@@ -92,6 +97,11 @@ public class WebCameraController : MonoBehaviour
 
     void LateUpdate()
     {
+        if (_planeInitPending && _webCamera != null && _webCamera.didUpdateThisFrame)
+        {
+            _planeInitPending = false;
+            initCameraPlane();
+        }
     }
 
 

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: the device's cameras and movie player. Plain: there is no camera until the
-// start's typed commands add one through UnityEngine.StandIn.Devices.AddCamera, and a movie plays nothing.
+// start's typed commands add one through UnityEngine.StandIn.Devices.AddCamera, a playing camera has a new
+// (blank) frame every frame, and a movie plays nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,9 +18,11 @@ namespace UnityEngine
     {
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight) { name = deviceName; m_Width = requestedWidth; m_Height = requestedHeight; }
         public static WebCamDevice[] devices { get { return StandIn.Devices.Cameras.ToArray(); } }
-        public void Play() { }
-        public void Pause() { }
-        public void Stop() { }
+        bool m_Playing;
+        public bool didUpdateThisFrame { get { return m_Playing; } }
+        public void Play() { m_Playing = true; }
+        public void Pause() { m_Playing = false; }
+        public void Stop() { m_Playing = false; }
     }
 
     public static class Handheld
