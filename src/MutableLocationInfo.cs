@@ -24,12 +24,12 @@ public struct MutableLocationInfo
 	/// accuracies default to 0.
 	/// </summary>
 	public MutableLocationInfo(float latitude, float longitude, float altitude)
-		: this(DateTime.UtcNow, new GeoPoint(latitude, longitude), altitude, 0f, 0f)
+		: this(DateTime.UtcNow, new GeoPoint(longitude, latitude), altitude, 0f, 0f)
 	{
 	}
 	
 	public MutableLocationInfo(float latitude, float longitude, float altitude, float horzontalAccuracy, float verticalAccuracy)
-		: this(DateTime.UtcNow, new GeoPoint(latitude, longitude), altitude, horzontalAccuracy, verticalAccuracy)
+		: this(DateTime.UtcNow, new GeoPoint(longitude, latitude), altitude, horzontalAccuracy, verticalAccuracy)
 	{
 	}
 	
