@@ -148,15 +148,15 @@ public class PlayerProfileHUD:HUD
 			}
 
 
-			// Convert.ToSingle parses with the current culture and throws FormatException on
-			// non-numeric text.
-			if (!Compare.InBetween<float>(Convert.ToSingle(tfWeight.text),5.0f,200f)) {
+			// Parsed with the current culture; text that is not a number counts as out of range.
+			float weight, height;
+			if (!float.TryParse(tfWeight.text, out weight) || !Compare.InBetween<float>(weight,5.0f,200f)) {
 				HUD hud = HUDController.createHUD(string.Empty,string.Format(LanguageMgr.getText("common/alert/100"),LanguageMgr.getText("common/profile/weight")),HUD.HUDType.kConfirm);
 				hud.push(true);
 				return false;
 			}
 			
-			if (!Compare.InBetween<float>(Convert.ToSingle(tfHeight.text),10f,250f)) {
+			if (!float.TryParse(tfHeight.text, out height) || !Compare.InBetween<float>(height,10f,250f)) {
 				HUD hud = HUDController.createHUD(string.Empty,string.Format(LanguageMgr.getText("common/alert/100"),LanguageMgr.getText("common/profile/height")),HUD.HUDType.kConfirm);
 				hud.push(true);
 				return false;
