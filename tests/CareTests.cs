@@ -74,6 +74,21 @@ public class CareTests
         Assert.Null(HUDController.Instance.findHUD<ShopHUD>());
     }
 
+    // Time away is applied in one call; a span that crosses a need's threshold is split into passes,
+    // and each pass drains only its own minutes, as the same span ticked minute by minute does.
+    [Fact]
+    public void TimeAwayDrainsTheNeedsAsMuchAsTheSameMinutesTickedOneByOne()
+    {
+        var away = Farm(301, p => { p.Creativity = 50; p.Hunger = 20; p.CalculateGrowth(100f); });
+        var ticked = PlayerDataManager.Instance.PlayerData.createNewPetData(301);
+        ticked.Creativity = 50;
+        ticked.Hunger = 20;
+        for (int i = 0; i < 100; i++)
+            ticked.CalculateGrowth(1f);
+        Assert.Equal(ticked.Hygiene, away.Hygiene, 1);
+        Assert.Equal(ticked.Fun, away.Fun, 1);
+    }
+
     // A sick teen (the minute tick latches the sickness) and the coins the player has.
     static McPet Sick(int money)
     {

@@ -123,6 +123,10 @@ public class MiniGameTests
         Assert.Contains("PveGroup/txtPveScore \"SCORE: " + returns + "\"", screen);
         Assert.Contains("objFinish/txtCoins \"+" + game.GetMoney() + "\"", screen);
         Assert.Equal(money + returns * (int)GDSetting.datas["DONKU_TENNIS_COINS"], player.Money);
+        // The bot's swings that hit the ball end in the idle loop.
+        Player.RunSeconds(3f);
+        var spine = typeof(TennisPlayerControl).GetField("spineAnim", BindingFlags.NonPublic | BindingFlags.Instance);
+        Assert.Contains(Object.FindObjectsOfType<TennisPlayerControl>(), p => ((Spine.Unity.SkeletonAnimation)spine.GetValue(p)).AnimationName == "idle");
     }
 
     [Fact]
@@ -193,5 +197,9 @@ public class MiniGameTests
         PlayerDataManager.Instance.playerUid = uid;
         Assert.True(screen.IndexOf("txtName \"Alice\"") < screen.IndexOf("txtName \"Bob\""));
         Assert.Contains("PlayerRank/imgOrder/Text \"2\"", screen);
+        // A later list without the player shows the player unranked.
+        UIminiRankingMgr.instance.ReceivedRankingData(JsonMapper.ToObject("[{\"uuid\": \"dev-alice\", \"name\": \"Alice\", \"record\": 7, \"rank\": 1}]"));
+        Player.RunSeconds(0.5f);
+        Assert.Contains("PlayerRank/imgOrder/Text \"----\"", Screen());
     }
 }

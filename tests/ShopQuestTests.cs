@@ -173,6 +173,11 @@ public class ShopQuestTests
         AchievementController.Instance.SetData(1, 3, true, true, now - 86400);
         Assert.False(hungry.IsGet || hungry.IsDone);
         Assert.Equal(0, hungry.DoneTime);
+        // A saved trophy that is not registered (today) is skipped, and trophies still count.
+        AchievementController.Instance.SetData(9999, 1, false, false, now);
+        Assert.DoesNotContain(null, AchievementController.Instance.GetAll());
+        AchievementController.Instance.DoAcheivement(1, 0, 76, 1f);
+        hungry.Reset();
     }
 
     [Fact]

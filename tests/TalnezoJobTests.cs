@@ -58,7 +58,7 @@ public class TalnezoJobTests
     }
 
     // WorriesWorld's button opens KeepAttack, whose start button starts a round.
-    static void StartKeepAttack()
+    static void StartKeepAttack(string supporterAttack = null)
     {
         TestWorld.Boot();
         TestWorld.UseSceneTable();
@@ -67,7 +67,16 @@ public class TalnezoJobTests
         Assert.True(Commands.Execute("tap btnKeepAttack"));
         TestWorld.RunUntil(() => Player.ActiveSceneName == "KeepAttack");
         Player.RunFrame();
+        if (supporterAttack != null)
+            Assert.True(Commands.Execute("type SupporterOption/Attack/atkInputField " + supporterAttack));
         Assert.True(Commands.Execute("tap btnStart"));
+    }
+
+    [Fact]
+    public void ASupporterAttackThatIsNotANumberStartsTheRoundWithTheDefault()
+    {
+        StartKeepAttack("abc");
+        Assert.True(ShootMgr.instance.GameRunning);
     }
 
     [Fact]
