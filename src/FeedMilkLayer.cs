@@ -229,7 +229,7 @@ public class FeedMilkLayer : DonkuSubLayer
 	{
 		Ray ray = Camera.main.ScreenPointToRay(new Vector3(screenPos.x, screenPos.y + 10f, 0f));
 		RaycastHit hitInfo = default(RaycastHit);
-		if (Physics.Raycast(ray, out hitInfo, float.PositiveInfinity, 256) && ((Component)hitInfo.collider).gameObject.transform.IsChildOf(((Component)curPet).gameObject.transform))
+		if (Physics.Raycast(ray, out hitInfo, float.PositiveInfinity, 256) && hitInfo.collider.gameObject.transform.IsChildOf(curPet.gameObject.transform))
 		{
 			return true;
 		}
@@ -239,25 +239,25 @@ public class FeedMilkLayer : DonkuSubLayer
 	private void ShowBigMilk()
 	{
 		RotateMilk(Quaternion.Euler(0f, 0f, 0f));
-		((Component)rectBigMilk).gameObject.SetActive(true);
+		rectBigMilk.gameObject.SetActive(true);
 		if (milkParticle != null)
 		{
-			((Component)milkParticle).gameObject.SetActive(true);
+			milkParticle.gameObject.SetActive(true);
 		}
 	}
 
 	private void HideBigMilk()
 	{
-		((Component)rectBigMilk).gameObject.SetActive(false);
+		rectBigMilk.gameObject.SetActive(false);
 		if (milkParticle != null)
 		{
-			((Component)milkParticle).gameObject.SetActive(false);
+			milkParticle.gameObject.SetActive(false);
 		}
 	}
 
 	private void RotateMilk(Quaternion quat)
 	{
-		((Transform)((Graphic)imgMilkBig).rectTransform).localRotation = quat;
+		imgMilkBig.rectTransform.localRotation = quat;
 		if (milkParticle != null)
 		{
 			milkParticle.localRotation = quat;
@@ -274,7 +274,7 @@ public class FeedMilkLayer : DonkuSubLayer
 			// Maps the clamped velocity onto 0..1 and then onto -30..30 degrees. At width 1000,
 			// +2000 px/s gives 1 (30 degrees) and -1000 px/s gives 0.25 (-15 degrees).
 			float value = Compare.Clamp(deltaPos.x, -Screen.width * 2, Screen.width * 2);
-			value /= (float)Screen.width * 4f;
+			value /= Screen.width * 4f;
 			value += 0.5f;
 			Quaternion quaternion = Quaternion.Euler(0f, 0f, Mathf.Lerp(-30f, 30f, value));
 			RotateMilk(quaternion);
@@ -332,14 +332,14 @@ public class FeedMilkLayer : DonkuSubLayer
 	{
 		imgMilkSmall.fillAmount = _milkAmount;
 		imgMilkRemain.fillAmount = _milkAmount;
-		((Component)rectFeedBottle).gameObject.SetActive(true);
-		((Component)rectRemainMilk).gameObject.SetActive(true);
+		rectFeedBottle.gameObject.SetActive(true);
+		rectRemainMilk.gameObject.SetActive(true);
 	}
 
 	private void HideSmallMilk()
 	{
-		((Component)rectFeedBottle).gameObject.SetActive(false);
-		((Component)rectRemainMilk).gameObject.SetActive(false);
+		rectFeedBottle.gameObject.SetActive(false);
+		rectRemainMilk.gameObject.SetActive(false);
 	}
 
 	private void MilkFollowFinger(Vector2 screenPos)
@@ -348,18 +348,18 @@ public class FeedMilkLayer : DonkuSubLayer
 		{
 			return;
 		}
-		((Transform)rectFeedBottle).position = HomeLayer.uiCamera.ScreenToWorldPoint(new Vector3(screenPos.x, screenPos.y + 10f, 0.4f));
+		rectFeedBottle.position = HomeLayer.uiCamera.ScreenToWorldPoint(new Vector3(screenPos.x, screenPos.y + 10f, 0.4f));
 		if (_feedingMilk)
 		{
-			((Transform)rectFeedBottle).localRotation = Quaternion.Euler(0f, 0f, -110f);
+			rectFeedBottle.localRotation = Quaternion.Euler(0f, 0f, -110f);
 			imgMilkSmall.fillAmount = _milkAmount;
 			imgMilkRemain.fillAmount = _milkAmount;
-			((Transform)((Graphic)imgMilkSmall).rectTransform).localRotation = Quaternion.Euler(0f, 0f, 110f);
+			imgMilkSmall.rectTransform.localRotation = Quaternion.Euler(0f, 0f, 110f);
 			rectFeedBottle.pivot = new Vector2(1f, 1.72f);
 			return;
 		}
-		((Transform)rectFeedBottle).localRotation = Quaternion.Euler(0f, 0f, -30f);
-		((Transform)((Graphic)imgMilkSmall).rectTransform).localRotation = Quaternion.Euler(0f, 0f, 30f);
+		rectFeedBottle.localRotation = Quaternion.Euler(0f, 0f, -30f);
+		imgMilkSmall.rectTransform.localRotation = Quaternion.Euler(0f, 0f, 30f);
 		rectFeedBottle.pivot = new Vector2(1.67f, 0.72f);
 	}
 
@@ -387,7 +387,7 @@ public class FeedMilkLayer : DonkuSubLayer
 	{
 		if (milkParticle != null)
 		{
-			UnityEngine.Object.Destroy(((Component)milkParticle).gameObject);
+			UnityEngine.Object.Destroy(milkParticle.gameObject);
 		}
 	}
 
@@ -433,8 +433,8 @@ public class FeedMilkLayer : DonkuSubLayer
 
 	private void Create3dBottle()
 	{
-		_autoMilk = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/MilkBottle"));
-		Transform locator = Helper.DeepFindChild(((Component)curPet).transform, "Milk_Bottle_locator");
+		_autoMilk = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/MilkBottle"));
+		Transform locator = Helper.DeepFindChild(curPet.transform, "Milk_Bottle_locator");
 		// Without the locator, the bottle falls back to a fixed offset under the pet root.
 		if ((bool)locator)
 		{
@@ -445,7 +445,7 @@ public class FeedMilkLayer : DonkuSubLayer
 		}
 		else
 		{
-			_autoMilk.transform.SetParent(((Component)curPet).transform);
+			_autoMilk.transform.SetParent(curPet.transform);
 			_autoMilk.transform.localPosition = new Vector3(0f, 0.044f, 0.25f);
 			_autoMilk.transform.localRotation = Quaternion.Euler(_autoMilk.transform.rotation.eulerAngles.x, 180f, _autoMilk.transform.rotation.eulerAngles.z);
 		}
