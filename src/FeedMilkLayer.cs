@@ -154,7 +154,7 @@ public class FeedMilkLayer : DonkuSubLayer
 			_feedTime += Time.deltaTime;
 			// Linear drain over TOTAL_MILK_TIME of drinking frames: after 2 s the amount is (8 -
 			// 2) / 8 = 0.75, and after 8 s it reaches 0.
-			_milkAmount = (8f - _feedTime) / 8f;
+			_milkAmount = (TOTAL_MILK_TIME - _feedTime) / TOTAL_MILK_TIME;
 			if (!curPet.PetData.IsFeedMilk)
 			{
 				curPet.PetData.IsFeedMilk = true;
@@ -218,7 +218,7 @@ public class FeedMilkLayer : DonkuSubLayer
 			if (curMode == MilkMode.Heat && !_shakeEnd)
 			{
 				_coolingDown = true;
-				_coolDownTime = 4f;
+				_coolDownTime = COOLDOWN_TIME;
 			}
 			break;
 		}
@@ -276,17 +276,17 @@ public class FeedMilkLayer : DonkuSubLayer
 			float value = Compare.Clamp(deltaPos.x, -Screen.width * 2, Screen.width * 2);
 			value /= Screen.width * 4f;
 			value += 0.5f;
-			Quaternion quaternion = Quaternion.Euler(0f, 0f, Mathf.Lerp(-30f, 30f, value));
+			Quaternion quaternion = Quaternion.Euler(0f, 0f, Mathf.Lerp(SHAKE_ANGLE_MIN, SHAKE_ANGLE_MAX, value));
 			RotateMilk(quaternion);
 			// Heat builds only on frames with a fast enough swipe, so 2.5 s of actual shaking is
 			// needed.
 			_curTempTime += Time.deltaTime;
-			if (_curTempTime < 2.5f)
+			if (_curTempTime < TEMPERATURE_TIME)
 			{
 				UpdateTemperateBar();
 				return;
 			}
-			_curTempTime = 2.5f;
+			_curTempTime = TEMPERATURE_TIME;
 			UpdateTemperateBar();
 			// _shakeEnd makes the switch to Feed happen once, even though later drags still reach
 			// this point.
@@ -303,7 +303,7 @@ public class FeedMilkLayer : DonkuSubLayer
 	{
 		// With time capped at 2.5 the fill goes from 1 down to 0.5. For example, 1.25 s gives 1 -
 		// 1.25 / 5 = 0.75.
-		imgTemperate.fillAmount = 1f - _curTempTime / 2f / 2.5f;
+		imgTemperate.fillAmount = 1f - _curTempTime / 2f / TEMPERATURE_TIME;
 		if (imgTemperate.fillAmount >= 0.7f)
 		{
 			imgTemperate.DOColor(new Color(1f, 53f / 255f, 53f / 255f), 0.3f);
