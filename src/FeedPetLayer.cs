@@ -120,7 +120,7 @@ public class FeedPetLayer : DonkuSubLayer
 			PetFood2D petFood2D = (PetFood2D)UnityEngine.Object.Instantiate(Resources.Load("Prefab/Food2D", typeof(PetFood2D)));
 			// Sprite names are "f" plus the id padded to three digits, so id 7 becomes "f007".
 			petFood2D.setSprite(UnityEngine.Object.Instantiate(CCSpriteController.Instance.getSpriteByName($"f{id:000}")));
-			((Transform)petFood2D.rectTransform).SetParent((Transform)containner, false);
+			petFood2D.rectTransform.SetParent(containner, false);
 			float posX = UnityEngine.Random.Range(-320f, 320f);
 			// Staggered 50 units apart above the plate, so with five items the heights run from
 			// 640 to 840 and they drop one after another.
@@ -133,7 +133,7 @@ public class FeedPetLayer : DonkuSubLayer
 	{
 		foreach (PetFood2D item in currentItem)
 		{
-			UnityEngine.Object.Destroy(((Component)item).gameObject);
+			UnityEngine.Object.Destroy(item.gameObject);
 		}
 		currentItem.Clear();
 	}
@@ -243,18 +243,18 @@ public class FeedPetLayer : DonkuSubLayer
 				float num2 = time - touch.Time;
 				// Velocity is measured in screen diagonals per second and capped at 7. For a
 				// 1080x1920 reference (diagonal about 2203), 1100 units in 0.25 s gives about 2.0.
-				float num3 = (float)System.Math.Sqrt(System.Math.Pow(((Component)CanvasContainer).gameObject.GetComponent<CanvasScaler>().referenceResolution.x, 2.0) + (double)Mathf.Pow(((Component)CanvasContainer).gameObject.GetComponent<CanvasScaler>().referenceResolution.y, 2f));
+				float num3 = (float)System.Math.Sqrt(System.Math.Pow(CanvasContainer.gameObject.GetComponent<CanvasScaler>().referenceResolution.x, 2.0) + (double)Mathf.Pow(CanvasContainer.gameObject.GetComponent<CanvasScaler>().referenceResolution.y, 2f));
 				Vector2 vector3 = a / num2 / num3;
 				vector3 = ((!(vector3.magnitude > 7f)) ? vector3 : (vector3.normalized * 7f));
 				// Expressed in camera space, so an upward flick also throws away from the camera.
-				Vector3 a2 = ((Component)Camera.main).transform.rotation * new Vector3(vector3.x * NORMAL_THROW_WEIGHT.x, vector3.y * NORMAL_THROW_WEIGHT.y, 0f) + ((Component)Camera.main).transform.rotation * Vector3.forward * vector3.y * NORMAL_THROW_WEIGHT.z;
+				Vector3 a2 = Camera.main.transform.rotation * new Vector3(vector3.x * NORMAL_THROW_WEIGHT.x, vector3.y * NORMAL_THROW_WEIGHT.y, 0f) + Camera.main.transform.rotation * Vector3.forward * vector3.y * NORMAL_THROW_WEIGHT.z;
 				foreach (PetFood2D item3 in selectedItem)
 				{
 					// One inventory unit is spent for each thrown sprite.
 					GameWorld.Instance.thrownFoodToWorld(StaticDataManager.Instance.GetItemData(selectedItemInstance.id), a2, Camera.main.ScreenToWorldPoint(new Vector3(localPoint.x, Screen.height, 1f)));
 					PlayerInventory.Instance.AddItem(selectedItemInstance.id, -1);
 					currentItem.Remove(item3);
-					UnityEngine.Object.Destroy(((Component)item3).gameObject);
+					UnityEngine.Object.Destroy(item3.gameObject);
 				}
 			}
 			else
@@ -282,7 +282,7 @@ public class FeedPetLayer : DonkuSubLayer
 			return null;
 		}
 		int minIndex = 0;
-		float diagonal = (float)System.Math.Sqrt(System.Math.Pow(((Component)CanvasContainer).gameObject.GetComponent<CanvasScaler>().referenceResolution.x, 2.0) + (double)Mathf.Pow(((Component)CanvasContainer).gameObject.GetComponent<CanvasScaler>().referenceResolution.y, 2f));
+		float diagonal = (float)System.Math.Sqrt(System.Math.Pow(CanvasContainer.gameObject.GetComponent<CanvasScaler>().referenceResolution.x, 2.0) + (double)Mathf.Pow(CanvasContainer.gameObject.GetComponent<CanvasScaler>().referenceResolution.y, 2f));
 		// Checks only the latest samples, from newest down to minIndex + 1, and returns the newest
 		// one that lies more than diagonal / 8 from the release point. With 15 samples it checks
 		// indices 14..6; with fewer than 3 samples nothing is checked.
@@ -302,7 +302,7 @@ public class FeedPetLayer : DonkuSubLayer
 	{
 		// The plate area spans half its width on each side of anchoredPosition and its full height
 		// upward from it.
-		if (pos.x >= ((Graphic)imgPlate).rectTransform.anchoredPosition.x - ((Graphic)imgPlate).rectTransform.rect.width / 2f && pos.x <= ((Graphic)imgPlate).rectTransform.anchoredPosition.x + ((Graphic)imgPlate).rectTransform.rect.width / 2f && pos.y <= ((Graphic)imgPlate).rectTransform.anchoredPosition.y + ((Graphic)imgPlate).rectTransform.rect.height && pos.y >= ((Graphic)imgPlate).rectTransform.anchoredPosition.y)
+		if (pos.x >= imgPlate.rectTransform.anchoredPosition.x - imgPlate.rectTransform.rect.width / 2f && pos.x <= imgPlate.rectTransform.anchoredPosition.x + imgPlate.rectTransform.rect.width / 2f && pos.y <= imgPlate.rectTransform.anchoredPosition.y + imgPlate.rectTransform.rect.height && pos.y >= imgPlate.rectTransform.anchoredPosition.y)
 		{
 			return true;
 		}
