@@ -20,7 +20,7 @@ public class DonkuFactory : ScriptableObject {
 	/// </summary>
 	public static RuntimeDonku createDonku(int pid){
         McPetData data = StaticDataManager.Instance.getPetModelTexture(pid);
-        GameObject donku = GameObject.Instantiate(data.Prefab) as GameObject;
+        GameObject donku = GameObject.Instantiate(data.Prefab);
         RuntimeDonku ret = donku.GetComponent<RuntimeDonku>();
 		ret.transform.localPosition = Vector3.zero;
         return ret;
@@ -30,7 +30,7 @@ public class DonkuFactory : ScriptableObject {
     /// </summary>
     public static RuntimeDonku createDonku(McPet pet, bool requireAi = false)
     {
-        var donku = GameObject.Instantiate(pet.McPetStaticData.Prefab) as GameObject;
+        var donku = GameObject.Instantiate(pet.McPetStaticData.Prefab);
         var ret = donku.GetComponent<RuntimeDonku>();
         ret.requireAI = requireAi;
         ret.transform.localPosition = Vector3.zero;

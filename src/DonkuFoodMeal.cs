@@ -172,7 +172,7 @@ public class DonkuFoodMeal : DonkuSubLayer
         if (cell == null)
         {
             cell = (DonkuFoodMealGridViewItem)Resources.Load("Prefab/Layer/MainGame/DonkuFoodGridItem",typeof(DonkuFoodMealGridViewItem));
-            cell = (DonkuFoodMealGridViewItem)GameObject.Instantiate(cell);
+            cell = GameObject.Instantiate(cell);
         }
         
         // Cells past the end of the data keep whatever content they already had.

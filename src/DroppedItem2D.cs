@@ -118,7 +118,7 @@ public class DroppedItem2D : DroppedItem {
         else
         {
             GameObject countGO = Resources.Load<GameObject>("Prefab/DroppedItemCount");
-            GameObject retGo = GameObject.Instantiate(countGO) as GameObject;
+            GameObject retGo = GameObject.Instantiate(countGO);
 
             _count = retGo.GetComponent<DroppedItemCount>();
             _count.transform.SetParent(transform.parent);

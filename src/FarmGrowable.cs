@@ -261,7 +261,7 @@ public class FarmGrowable : MonoBehaviour, IFarmHandler
         if ((int)state != 0) farmAnim.SetTrigger (firstRun ? "grow_immed" : "grow");
 
         for (int i = 0, e = placeHolders.Length; i < e; i++) {
-            growElement = Instantiate (statePrefab) as GameObject;
+            growElement = Instantiate (statePrefab);
             growElement.transform.SetParent (placeHolders [i], false);
             appearances [i] = growElement;
         }

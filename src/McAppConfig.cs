@@ -21,7 +21,7 @@ public class McAppConfig
         appVersion = dataNode["appversion_"+ platformPostfix].AsFloat;
         assetPath = (string)dataNode["assets_" + platformPostfix];
         // Ends with a slash, so bundleURL becomes the "bundleUrl" value followed by "android/".
-        platform = (string)platformPostfix + "/";
+        platform = platformPostfix + "/";
         appstorepath = (string)dataNode["appstore_" + platformPostfix];
         bundleURL = (string)dataNode["bundleUrl"] + platform;
         webNewsUrl = (string)dataNode["webUrl"];

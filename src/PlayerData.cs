@@ -451,8 +451,7 @@ public class PlayerData {
 
     var quests = new JsonData();
     quests.SetJsonType(JsonType.Array);
-    foreach (var q1 in QuestManager.Instance.allQuest().Values.ToList()) {
-        var q = (DonkuQuest)q1;
+    foreach (var q in QuestManager.Instance.allQuest().Values.ToList()) {
         var qd = new JsonData();
         qd["code"] = q.Code;
         qd["current"] = q?.Order ?? -1;
@@ -615,7 +614,7 @@ public class PlayerData {
     MaxWater = root.GetChild("maxWater").AsInt32();
     ExtraWater = root.GetChild("extraWater").AsInt32();
 
-    farmData = root.GetChild("farm") as JsonData;
+    farmData = root.GetChild("farm");
 
 
     var achiev = AchievementController.Instance;
@@ -683,7 +682,7 @@ public class PlayerData {
             QuestManager.Instance.setPendingQuest(petUid,q,cd,remainingCd);
         }
     }
-    vipRoomData.Load(root.GetChild("vip") as JsonData);
+    vipRoomData.Load(root.GetChild("vip"));
     // Sets are emptied but their keys are kept, so loaded ids replace rather than merge with
     // earlier ones.
     foreach (var fSet in fragments.Values) {

@@ -122,7 +122,7 @@ public class PlinkoGameMgr : MonoBehaviour {
     {
         if (!egg)
         {
-            GameObject instance = Instantiate(eggPrefab) as GameObject;
+            GameObject instance = Instantiate(eggPrefab);
             egg = instance.GetComponent<CapsuleCollider>();
         }
         egg.material.bounciness = Random.Range(0.5f, 1f);

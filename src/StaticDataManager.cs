@@ -230,7 +230,7 @@ public class StaticDataManager
 			_allFoodDict.Add (data.ID, data);
 			// Items are grouped by their Item.type: 1 food, 2 crops, 3 facilities, 4 and 5 plain
 			// items, 6 shop eggs.
-			_allItemDict.GetOrConstruct (1) [data.ID] = (ItemData)data;
+			_allItemDict.GetOrConstruct (1) [data.ID] = data;
 		}
 	}
 

@@ -143,7 +143,7 @@ public class TennisPlayerControl : MonoBehaviour, ITouchHandler
 		this.collider = base.GetComponent<Collider2D>();
 		this.shadowTransform = this.shadowRigidbody.transform;
 		// Cached once, so the half-screen split ignores later resolution changes.
-		this.screenSize = new Vector2((float)Screen.width, (float)Screen.height);
+		this.screenSize = new Vector2(Screen.width, Screen.height);
 		TouchInputReceiver.Register(this);
 		this.spineAnim.skeletonDataAsset = AAssetBundleController.Instance.GetBundleAsset<Spine.Unity.SkeletonDataAsset>("spine_assets", "skeleton_SkeletonData");
 		this.spineAnim.skeletonDataAsset.Reset();

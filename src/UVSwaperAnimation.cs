@@ -151,7 +151,7 @@ public class EmojiAnimation : MonoBehaviour
 				for (int i =0 ; i<40; i+=2) {
 					for(int j = 1; j<=2;j++)
 					{
-						FENSALIXPartFrame newframe = new FENSALIXPartFrame(i*0.1f+j*0.1f,j==1?(int)8:(int)9);
+						FENSALIXPartFrame newframe = new FENSALIXPartFrame(i*0.1f+j*0.1f,j==1?8:9);
 						overrideframes.Add(newframe);
 					}
 					

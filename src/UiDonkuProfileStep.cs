@@ -106,7 +106,7 @@ public class UiDonkuProfileStep : MonoBehaviour
 		pts[idx].count.text = stepCount.ToString();
 
 		// norm => 0~1
-		float norm = (float)stepCount / (float)maxStep;
+		float norm = (float)stepCount / maxStep;
 		norm = norm > 1f ? 1f : norm;
 		float YPos = pointParent.sizeDelta.y * norm;
 		// Takes x from the date label so the point sits above its column.

@@ -187,7 +187,7 @@ public class VIPRoomScene : FENSALIXScene
     
     private void SpawnRoom( GameObject prefab, int roomIndex, bool isStart)
     {
-        var partGo = GameObject.Instantiate(prefab) as GameObject;
+        var partGo = GameObject.Instantiate(prefab);
         Transform partTransform = partGo.transform;
         
         // Parented without keeping world position; only z is then overwritten, so rooms sit
@@ -205,7 +205,7 @@ public class VIPRoomScene : FENSALIXScene
         slot.Init(this, slotContent, roomIndex, CreateContents(slot.slotsTransform));
         
         // Minimap Part
-        var miniPartGo = GameObject.Instantiate(minimapTemplate) as GameObject;
+        var miniPartGo = GameObject.Instantiate(minimapTemplate);
         RectTransform miniPartTransform = miniPartGo.GetComponent<RectTransform>();
         
         miniPartTransform.SetParent(minimap.content, false);
