@@ -2,7 +2,6 @@ using UnityEngine;
 using Core.System;
 using UnityEngine.UI;
 using System;
-using Core.System;
 
 
 class DebugDef
