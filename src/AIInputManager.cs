@@ -102,7 +102,6 @@ public class InputManager : MonoBehaviour, ITouchHandler
         Vector2 thisPos = screenPoint;
         Vector2 dif = thisPos - lastPos;
 
-        InputManager.TouchState inputState = InputManager.TouchState.NONE;
 
 
         float now = Time.time;

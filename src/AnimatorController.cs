@@ -116,7 +116,6 @@ public class AnimatorController : FENSALIXBaseObject
 
         var neckToHead = headTrans.position - neckTrans.position;
         var neckToTarget = lookAtPosition - neckTrans.position;
-        var targetProject = Vector3.ProjectOnPlane(neckToTarget, Vector3.up);
         var normalFromTargetToUp = Vector3.Cross(neckToTarget, neckToHead);
 
         //計算轉頭時 'A' angle. cos A = adj. / hyp. = lenHeadToProject / lenHeadtoTarget

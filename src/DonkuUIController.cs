@@ -176,7 +176,7 @@ public class DonkuUIController : FENSALIXScene
     /// </summary>
     public void Back()
     {
-        DonkuSubLayer layerToPop = this.popLayer();
+        this.popLayer();
 
         DonkuSubLayer layerToDismiss = this.currentLayer.Peek();
 

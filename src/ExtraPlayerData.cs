@@ -140,19 +140,19 @@ public class ExtraPlayerData
             }
         }
 
-        // stepHistory is only a throwaway out variable here. The value is read again with
+        // The out value is only thrown away here. The value is read again with
         // GetChild.
-        if (root.TryGetChild("LastTipsId", out stepHistory))
+        if (root.TryGetChild("LastTipsId", out JsonData _))
         {
             this._lastTipId = root.GetChild("LastTipsId").AsInt32(0);
         }
 
-        if (root.TryGetChild("LastTipTime", out stepHistory))
+        if (root.TryGetChild("LastTipTime", out JsonData _))
         {
             this._lastTipTime = root.GetChild("LastTipTime").AsInt64(0);
         }
 
-        if (root.TryGetChild("SpentPlinko", out stepHistory))
+        if (root.TryGetChild("SpentPlinko", out JsonData _))
         {
             this._spentPlinko = root.GetChild("SpentPlinko").AsInt32(0);
         }

@@ -199,7 +199,6 @@ public class FarmGrowable : MonoBehaviour, IFarmHandler
         var farmManager = parent.farmManager as FarmManager;
         parent.Replace(903);
 
-        var playerData = PlayerDataManager.Instance.PlayerData;
 		farmManager.UpdateWaterAmount ();
         McAppController.instance.SEManager.PlaySE("pick", false);
 	}

@@ -573,7 +573,6 @@ public class GameWorld : FENSALIXBaseObject
 			this.canCaress = Physics.Raycast (ray, float.PositiveInfinity, 1 << 18);
 			switch (curGameMode) {
 			case GameMode.kGameModeCloseUp:
-				Vector2 _offset = screenPos - beginPos;
 				if (!hitDonkuObj)
 					hitDonkuObj = IsSlashOnDonku (screenPos);
 				if (HomeLayer.instance != null && hitDonkuObj)

@@ -675,7 +675,6 @@ public class HomeLayer : DonkuSubLayer, IDropItemMgr
 
     private void ShowShopPopup()
     {
-        var player = PlayerDataManager.Instance.PlayerData;
 
         if (!Compare.In(GameWorld.Instance.CurGameMode, GameWorld.GameMode.kGameModeFeedMilk, GameWorld.GameMode.kGameModeVaccine))
         {

@@ -65,7 +65,7 @@ public class McAppController : AppController
         Input.multiTouchEnabled = false;
         FileUtils.Instance.createDirectory("screenCapture");
         
-        string json_url,json_bundle_url;
+        string json_url;
         json_url = "https://assets.example/Donku/v1.7/version.json";
         if(useDebugBundle)
         {
@@ -458,7 +458,6 @@ public class McAppController : AppController
             // label sits on the bottom edge.
             myStyle.fontSize = h * 2 / 40;
             myStyle.normal.textColor = Color.red;
-            float msec = deltaTime * 1000.0f;
             float fps = 1.0f / deltaTime;
             string text = string.Format("{0:0}", fps);
             GUI.Label(new Rect(0, h - myStyle.fontSize, w, myStyle.fontSize), text, myStyle);

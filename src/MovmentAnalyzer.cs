@@ -34,7 +34,6 @@ public class MovmentAnalyzer
         float deltaDistance = 0.0f;
         float eplasedTime = 0;
         float calories = 0.0f;
-        float speed = 0f;
         StepLocation lastPt = null;
 
         foreach(StepLocation insPt in pts.Values)

@@ -358,13 +358,12 @@ public class PianoScene : FENSALIXScene, ITouchHandler
     void touch()
     {
         int cou = Input.touchCount;
-        NoteDef.PitchTiggerType type;
         for (int i = 0; i < cou; i++)
         {
 
 
             Touch t = Input.GetTouch(i);
-            var pt = Camera.main.ScreenToWorldPoint(t.position);
+            Camera.main.ScreenToWorldPoint(t.position);
         }
 
     }

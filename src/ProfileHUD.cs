@@ -82,7 +82,6 @@ public class ProfileHUD : HUD
 		{
 				base.Start ();
 				txtEdit.text = LanguageMgr.getText ("common/edit");
-				PlayerProfile profile = PlayerDataManager.Instance.PlayerProfile;
 		}
 
 		void Update ()

@@ -321,7 +321,7 @@ public class StaticDataManager
 		foreach (DBAccess.RawEntry row in rows) {
 			
 			string name = row.GetString ("name", string.Empty);
-			float debug = row.GetFloat ("debug", 0);
+			row.GetFloat ("debug", 0);
 			float release = row.GetFloat ("release", 0);
 
 			// Each setting name must be unique, or Add throws.

@@ -134,7 +134,7 @@ namespace Donku.Quest.Controller
 				QuestCoolDownHandler qcdh = GetCoolDownHandler(petInstanceID);
 				qcdh.Start(petInstanceID, DateTimeHelper.ToUnixTime(DateTime.UtcNow), GDSetting.datas["MISSION_COOLDOWN_TIME"]);
 				
-				List<Quest.Model.Quest> newPendings = getPendingQuest(petInstanceID);
+				getPendingQuest(petInstanceID);
 
 				if (checkedQuest.Contains(q.Id))
 				{
@@ -704,7 +704,6 @@ namespace Donku.Quest.Controller
 		private void GoGrowFood(QuestCondition conn)
 		{
 			
-			int count = conn.DoneTime;
 			if (GameWorld.Instance.farm.FindInstance(903) != null)
 			{
 				if ((FarmGrowablePlaceholder)GameWorld.Instance.farm.FindInstance(903).Handler != null)
