@@ -154,7 +154,7 @@ public class FeedMilkLayer : DonkuSubLayer
 			_feedTime += Time.deltaTime;
 			// Linear drain over TOTAL_MILK_TIME of drinking frames: after 2 s the amount is (8 -
 			// 2) / 8 = 0.75, and after 8 s it reaches 0.
-			_milkAmount = (8f - _feedTime) / 8f;
+			_milkAmount = (TOTAL_MILK_TIME - _feedTime) / TOTAL_MILK_TIME;
 			if (!curPet.PetData.IsFeedMilk)
 			{
 				curPet.PetData.IsFeedMilk = true;
@@ -218,7 +218,7 @@ public class FeedMilkLayer : DonkuSubLayer
 			if (curMode == MilkMode.Heat && !_shakeEnd)
 			{
 				_coolingDown = true;
-				_coolDownTime = 4f;
+				_coolDownTime = COOLDOWN_TIME;
 			}
 			break;
 		}
@@ -229,7 +229,7 @@ public class FeedMilkLayer : DonkuSubLayer
 	{
 		Ray ray = Camera.main.ScreenPointToRay(new Vector3(screenPos.x, screenPos.y + 10f, 0f));
 		RaycastHit hitInfo = default(RaycastHit);
-		if (Physics.Raycast(ray, out hitInfo, float.PositiveInfinity, 256) && ((Component)hitInfo.collider).gameObject.transform.IsChildOf(((Component)curPet).gameObject.transform))
+		if (Physics.Raycast(ray, out hitInfo, float.PositiveInfinity, 256) && hitInfo.collider.gameObject.transform.IsChildOf(curPet.gameObject.transform))
 		{
 			return true;
 		}
@@ -239,25 +239,25 @@ public class FeedMilkLayer : DonkuSubLayer
 	private void ShowBigMilk()
 	{
 		RotateMilk(Quaternion.Euler(0f, 0f, 0f));
-		((Component)rectBigMilk).gameObject.SetActive(true);
+		rectBigMilk.gameObject.SetActive(true);
 		if (milkParticle != null)
 		{
-			((Component)milkParticle).gameObject.SetActive(true);
+			milkParticle.gameObject.SetActive(true);
 		}
 	}
 
 	private void HideBigMilk()
 	{
-		((Component)rectBigMilk).gameObject.SetActive(false);
+		rectBigMilk.gameObject.SetActive(false);
 		if (milkParticle != null)
 		{
-			((Component)milkParticle).gameObject.SetActive(false);
+			milkParticle.gameObject.SetActive(false);
 		}
 	}
 
 	private void RotateMilk(Quaternion quat)
 	{
-		((Transform)((Graphic)imgMilkBig).rectTransform).localRotation = quat;
+		imgMilkBig.rectTransform.localRotation = quat;
 		if (milkParticle != null)
 		{
 			milkParticle.localRotation = quat;
@@ -274,19 +274,19 @@ public class FeedMilkLayer : DonkuSubLayer
 			// Maps the clamped velocity onto 0..1 and then onto -30..30 degrees. At width 1000,
 			// +2000 px/s gives 1 (30 degrees) and -1000 px/s gives 0.25 (-15 degrees).
 			float value = Compare.Clamp(deltaPos.x, -Screen.width * 2, Screen.width * 2);
-			value /= (float)Screen.width * 4f;
+			value /= Screen.width * 4f;
 			value += 0.5f;
-			Quaternion quaternion = Quaternion.Euler(0f, 0f, Mathf.Lerp(-30f, 30f, value));
+			Quaternion quaternion = Quaternion.Euler(0f, 0f, Mathf.Lerp(SHAKE_ANGLE_MIN, SHAKE_ANGLE_MAX, value));
 			RotateMilk(quaternion);
 			// Heat builds only on frames with a fast enough swipe, so 2.5 s of actual shaking is
 			// needed.
 			_curTempTime += Time.deltaTime;
-			if (_curTempTime < 2.5f)
+			if (_curTempTime < TEMPERATURE_TIME)
 			{
 				UpdateTemperateBar();
 				return;
 			}
-			_curTempTime = 2.5f;
+			_curTempTime = TEMPERATURE_TIME;
 			UpdateTemperateBar();
 			// _shakeEnd makes the switch to Feed happen once, even though later drags still reach
 			// this point.
@@ -303,7 +303,7 @@ public class FeedMilkLayer : DonkuSubLayer
 	{
 		// With time capped at 2.5 the fill goes from 1 down to 0.5. For example, 1.25 s gives 1 -
 		// 1.25 / 5 = 0.75.
-		imgTemperate.fillAmount = 1f - _curTempTime / 2f / 2.5f;
+		imgTemperate.fillAmount = 1f - _curTempTime / 2f / TEMPERATURE_TIME;
 		if (imgTemperate.fillAmount >= 0.7f)
 		{
 			imgTemperate.DOColor(new Color(1f, 53f / 255f, 53f / 255f), 0.3f);
@@ -332,14 +332,14 @@ public class FeedMilkLayer : DonkuSubLayer
 	{
 		imgMilkSmall.fillAmount = _milkAmount;
 		imgMilkRemain.fillAmount = _milkAmount;
-		((Component)rectFeedBottle).gameObject.SetActive(true);
-		((Component)rectRemainMilk).gameObject.SetActive(true);
+		rectFeedBottle.gameObject.SetActive(true);
+		rectRemainMilk.gameObject.SetActive(true);
 	}
 
 	private void HideSmallMilk()
 	{
-		((Component)rectFeedBottle).gameObject.SetActive(false);
-		((Component)rectRemainMilk).gameObject.SetActive(false);
+		rectFeedBottle.gameObject.SetActive(false);
+		rectRemainMilk.gameObject.SetActive(false);
 	}
 
 	private void MilkFollowFinger(Vector2 screenPos)
@@ -348,18 +348,18 @@ public class FeedMilkLayer : DonkuSubLayer
 		{
 			return;
 		}
-		((Transform)rectFeedBottle).position = HomeLayer.uiCamera.ScreenToWorldPoint(new Vector3(screenPos.x, screenPos.y + 10f, 0.4f));
+		rectFeedBottle.position = HomeLayer.uiCamera.ScreenToWorldPoint(new Vector3(screenPos.x, screenPos.y + 10f, 0.4f));
 		if (_feedingMilk)
 		{
-			((Transform)rectFeedBottle).localRotation = Quaternion.Euler(0f, 0f, -110f);
+			rectFeedBottle.localRotation = Quaternion.Euler(0f, 0f, -110f);
 			imgMilkSmall.fillAmount = _milkAmount;
 			imgMilkRemain.fillAmount = _milkAmount;
-			((Transform)((Graphic)imgMilkSmall).rectTransform).localRotation = Quaternion.Euler(0f, 0f, 110f);
+			imgMilkSmall.rectTransform.localRotation = Quaternion.Euler(0f, 0f, 110f);
 			rectFeedBottle.pivot = new Vector2(1f, 1.72f);
 			return;
 		}
-		((Transform)rectFeedBottle).localRotation = Quaternion.Euler(0f, 0f, -30f);
-		((Transform)((Graphic)imgMilkSmall).rectTransform).localRotation = Quaternion.Euler(0f, 0f, 30f);
+		rectFeedBottle.localRotation = Quaternion.Euler(0f, 0f, -30f);
+		imgMilkSmall.rectTransform.localRotation = Quaternion.Euler(0f, 0f, 30f);
 		rectFeedBottle.pivot = new Vector2(1.67f, 0.72f);
 	}
 
@@ -387,7 +387,7 @@ public class FeedMilkLayer : DonkuSubLayer
 	{
 		if (milkParticle != null)
 		{
-			UnityEngine.Object.Destroy(((Component)milkParticle).gameObject);
+			UnityEngine.Object.Destroy(milkParticle.gameObject);
 		}
 	}
 
@@ -433,8 +433,8 @@ public class FeedMilkLayer : DonkuSubLayer
 
 	private void Create3dBottle()
 	{
-		_autoMilk = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/MilkBottle"));
-		Transform locator = Helper.DeepFindChild(((Component)curPet).transform, "Milk_Bottle_locator");
+		_autoMilk = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/MilkBottle"));
+		Transform locator = Helper.DeepFindChild(curPet.transform, "Milk_Bottle_locator");
 		// Without the locator, the bottle falls back to a fixed offset under the pet root.
 		if ((bool)locator)
 		{
@@ -445,7 +445,7 @@ public class FeedMilkLayer : DonkuSubLayer
 		}
 		else
 		{
-			_autoMilk.transform.SetParent(((Component)curPet).transform);
+			_autoMilk.transform.SetParent(curPet.transform);
 			_autoMilk.transform.localPosition = new Vector3(0f, 0.044f, 0.25f);
 			_autoMilk.transform.localRotation = Quaternion.Euler(_autoMilk.transform.rotation.eulerAngles.x, 180f, _autoMilk.transform.rotation.eulerAngles.z);
 		}

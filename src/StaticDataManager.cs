@@ -230,7 +230,7 @@ public class StaticDataManager
 			_allFoodDict.Add (data.ID, data);
 			// Items are grouped by their Item.type: 1 food, 2 crops, 3 facilities, 4 and 5 plain
 			// items, 6 shop eggs.
-			_allItemDict.GetOrConstruct (1) [data.ID] = (ItemData)data;
+			_allItemDict.GetOrConstruct (1) [data.ID] = data;
 		}
 	}
 
@@ -321,7 +321,7 @@ public class StaticDataManager
 		foreach (DBAccess.RawEntry row in rows) {
 			
 			string name = row.GetString ("name", string.Empty);
-			float debug = row.GetFloat ("debug", 0);
+			row.GetFloat ("debug", 0);
 			float release = row.GetFloat ("release", 0);
 
 			// Each setting name must be unique, or Add throws.
