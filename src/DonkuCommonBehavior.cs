@@ -1794,7 +1794,7 @@ public class DonkuCommonBehavior : DonkuAIBaseBehavior
         McAppController.instance.SEManager.PlaySE("bath_complete", false);
 
         AchievementController.Instance.DoAcheivement(3, 0, 67, 1f);
-		Donku.Quest.Controller.QuestManager.Instance.checkQuestCondition(9, currentPet.UID, 67);
+		Donku.Quest.Controller.QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.Shower, currentPet.UID, 67);
         AnalyticsManager.LogAC("PLAYER_USE_FACILITY",67.ToString());
         AnalyticsManager.Log("PLAYER_USE_FACILITY",67.ToString());
         _aniCtrl.OneTimePlayParticleSystem("eff_bath_finish");

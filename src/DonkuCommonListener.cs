@@ -151,7 +151,7 @@ public class DonkuCommonListener
 						1,
 						1f
 					});
-					QuestManager.Instance.checkQuestCondition(4, mcPet.UID, 1);
+					QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.Medical, mcPet.UID, 1);
 					GameWorld.Instance.UpdateCloseupCameraPosition();
 					GameWorld.Instance.CurGameMode = GameWorld.GameMode.kGameModeVaccine;
 					GameWorld.Instance.Pet.DisplayNew.InjectVaccine();

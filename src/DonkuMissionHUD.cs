@@ -123,7 +123,7 @@ public class DonkuMissionHUD : HUD
         {
             PlayerDataManager.Instance.PlayerData.Pay((McDef.ItemType)(food.Cost > 0 ? 999 : 1000), food.Cost > 0 ? food.Cost : food.CostGem);
             AchievementController.Instance.DoAcheivement(5, 0, new object[] { food.ID, 1f });
-            QuestManager.Instance.checkQuestCondition(5, _pid, food.ID);
+            QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.BuyFacility, _pid, food.ID);
             AnalyticsManager.Log("PLAYER_BUY_ITEM", food.ID.ToString());
             AnalyticsManager.LogAC("PLAYER_BUY_ITEM", food.ID.ToString());
         }
@@ -272,7 +272,7 @@ public class DonkuMissionHUD : HUD
 
 		switch(quest.Catagory)
 		{
-        case 12:
+        case (int)DonkuQuestCatagory.BuyEgg:
             if (quest.DonkuQuestPool == DonkuQuestPool.Donku)
             {
                 if (quest.checkIsDone())
@@ -300,7 +300,7 @@ public class DonkuMissionHUD : HUD
 		case 11:
 			imgItemIcon.sprite = CCSpriteController.Instance.getSpriteByName(McUtils.GetItemSpriteName(quest.GetCondition(0).Itemid));
 			break;
-		case 3:
+		case (int)DonkuQuestCatagory.UsingFacility:
 			// The vegetable group uses the fixed group icon instead of one item's sprite.
 			if (quest.GetCondition(0).Itemid == (int)McDef.ItemType.kVegetableGroup) {
 				imgItemIcon.sprite = CCSpriteController.Instance.getSpriteByName("b902");
@@ -308,14 +308,14 @@ public class DonkuMissionHUD : HUD
 				imgItemIcon.sprite = CCSpriteController.Instance.getSpriteByName(McUtils.GetItemSpriteName(quest.GetCondition(0).Itemid));
 			}
 			break;
-		case 9:
+		case (int)DonkuQuestCatagory.Shower:
 			if (quest.GetCondition(0).Itemid == (int)McDef.ItemType.kVegetableGroup) {
 				imgItemIcon.sprite = CCSpriteController.Instance.getSpriteByName("b902");
 			} else {
 				imgItemIcon.sprite = CCSpriteController.Instance.getSpriteByName(McUtils.GetItemSpriteName(quest.GetCondition(0).Itemid));
 			}
 			break;
-		case 13:
+		case (int)DonkuQuestCatagory.FeedFoodByGroup:
 			// Rebuilt for category 13. Update cycles these sprites only while Catagory equals
 			// CAPTURE_CREATURE.
 			sprs.Clear();

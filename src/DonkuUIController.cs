@@ -53,7 +53,7 @@ public class DonkuUIController : FENSALIXScene
             // tip.
             if (data.ContainsKey("buyOneFkingPet"))
             {
-                QuestManager.Instance.checkQuestCondition(12, PlayerDataManager.Instance.PlayerData.CurrentPet.UID, 12);
+                QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.BuyEgg, PlayerDataManager.Instance.PlayerData.CurrentPet.UID, 12);
                 if (PlayerDataManager.Instance.PlayerData.PetList.Count == 2)
                 {
                     TipsMgr.instance.ChangeTipId(19);

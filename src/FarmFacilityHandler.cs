@@ -524,13 +524,13 @@ public class FarmFacilityHandler : MonoBehaviour
         // Runs before OnUse, so the UID is already in use when the quest conditions are checked.
         // Once two or more pets share the facility, every in-use pet is checked again.
         inUseDonkus.Add(donku.currentPet.UID);
-        QuestManager.Instance.checkQuestCondition(3, donku.currentPet.UID, template.Id);
+        QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.UsingFacility, donku.currentPet.UID, template.Id);
 
         if (inUseDonkus.Count > 1)
         {
             foreach (var id in inUseDonkus)
             {
-                QuestManager.Instance.checkQuestCondition(7, id, template.Id);
+                QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.MultiDonkuUsingFacility, id, template.Id);
             }
         }
     }

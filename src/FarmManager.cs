@@ -91,7 +91,7 @@ public class FarmManager : AbstractBuilderManager
         var playerData = PlayerDataManager.Instance.PlayerData;
         playerData.Pay(item);
         AchievementController.Instance.DoAcheivement((int)AchievementController.AchievementCatagory.kAchCatagoryBuyingFacility, 0, item.ID, 1f);
-        QuestManager.Instance.checkQuestCondition(5, playerData.CurrentPet.UID, item.ID);
+        QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.BuyFacility, playerData.CurrentPet.UID, item.ID);
         NotificationHelper.Instance.notice(NotificationDef.kQuestCompulsoryFarm + "/" + item.ID, item.ID);
     }
 

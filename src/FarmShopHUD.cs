@@ -180,7 +180,7 @@ public class FarmShopHUD : HUD, IGridViewDataSourceDelegate, IGridViewDelegate
                                                        , 0
                                                        , new object[] { data.ID, (float)1 });
 
-            Donku.Quest.Controller.QuestManager.Instance.checkQuestCondition(5, PlayerDataManager.Instance.PlayerData.CurrentPet.UID, data.ID);
+            Donku.Quest.Controller.QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.BuyFacility, PlayerDataManager.Instance.PlayerData.CurrentPet.UID, data.ID);
 
             AnalyticsManager.Log("PLAYER_BUY_ITEM", data.ID.ToString());
             AnalyticsManager.LogAC("PLAYER_BUY_ITEM", data.ID.ToString());

@@ -671,8 +671,8 @@ public class McPet
 	public void EatFood(Food food)
 	{
 		AchievementController.Instance.DoAcheivement(1, 0, food.ID, 1f);
-		QuestManager.Instance.checkQuestCondition(1, this.UID, food.ID);
-		QuestManager.Instance.checkQuestCondition(13, this.UID, food.GroupID);
+		QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.FeedFood, this.UID, food.ID);
+		QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.FeedFoodByGroup, this.UID, food.GroupID);
 
 		// --- analysis for food ---- //
 		AnalyticsManager.LogAC("PLAYER_ATE_FOOD", food.ID.ToString());

@@ -346,7 +346,7 @@ public class ShopHUD : HUD, IGridViewDataSourceDelegate, IGridViewDelegate
 							Pay(item);
 							AchievementController.Instance.DoAcheivement(4, 0, item.ID, 1f);
 							QuestManager.Instance.checkQuestCondition(
-								4,
+								(int)DonkuQuestCatagory.Medical,
 								pet.PetData.UID,
 								item.ID
 							);

@@ -56,7 +56,7 @@ public class StaticFarmManager : MonoBehaviour
         if (pet.ExerciseId > 0 || facility.Facility.Time <= 0)
             return false;
 
-        QuestManager.Instance.checkQuestCondition(3, pet.UID, facility.template.Id);
+        QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.UsingFacility, pet.UID, facility.template.Id);
         pet.EndExerciseTime = facility.Facility.Time;
         pet.ExerciseId = facility.Facility.ID;
         pet.ExerciseInstanceId = -1;

@@ -209,7 +209,7 @@ public class TennisUI : FENSALIXScene
 			// requires a current pet.
 			AnalyticsManager.LogAC("PLAYER_PLAY_TENNIS_TIME", 1.ToString());
 			AnalyticsManager.Log("PLAYER_PLAY_TENNIS_TIME", 0.ToString());
-			Donku.Quest.Controller.QuestManager.Instance.checkQuestCondition(3, PlayerDataManager.Instance.PlayerData.CurrentPet.UID, 10);
+			Donku.Quest.Controller.QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.UsingFacility, PlayerDataManager.Instance.PlayerData.CurrentPet.UID, 10);
 		}
 	}
 

@@ -398,21 +398,21 @@ namespace Donku.Quest.Controller
 				var conn = q.GetCondition(0);
 				switch (q.Catagory)
 				{
-				case 8:
+				case (int)DonkuQuestCatagory.FARM_HARVEST:
 					GoGrowFood(conn);
 					break;
-				case 2:
+				case (int)DonkuQuestCatagory.EAT:
 					GoHarvest(conn.Itemid, conn.DoneTime);
 					break;
-				case 13:
+				case (int)DonkuQuestCatagory.FeedFoodByGroup:
 					GoFeedFoodByGroup(conn.Itemid);
 					break;
-				case 1:
+				case (int)DonkuQuestCatagory.FeedFood:
 					GoFeedFood(conn.Itemid);
 					break;
-				case 3:
-				case 7:
-				case 9:
+				case (int)DonkuQuestCatagory.UsingFacility:
+				case (int)DonkuQuestCatagory.MultiDonkuUsingFacility:
+				case (int)DonkuQuestCatagory.Shower:
 					switch (conn.Itemid)
 					{
 						case 67:
@@ -454,7 +454,7 @@ namespace Donku.Quest.Controller
 							break;
 					}
 					break;
-				case 5:
+				case (int)DonkuQuestCatagory.BuyFacility:
 					showBuyFacilty(conn.Itemid);
 					break;
 				case 6:
@@ -467,7 +467,7 @@ namespace Donku.Quest.Controller
 						showBuyFacilty(901);
 					}
 					break;
-				case 12:
+				case (int)DonkuQuestCatagory.BuyEgg:
 					GoBuyEgg(conn.Itemid);
 					break;
 				case 10:
