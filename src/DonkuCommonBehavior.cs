@@ -1793,7 +1793,7 @@ public class DonkuCommonBehavior : DonkuAIBaseBehavior
         _aniCtrl.SetAnimatorTrigger("isBathSuccess");
         McAppController.instance.SEManager.PlaySE("bath_complete", false);
 
-        AchievementController.Instance.DoAcheivement(3, 0, 67, 1f);
+        AchievementController.Instance.DoAcheivement((int)AchievementController.AchievementCatagory.kAchCatagoryFacility, 0, 67, 1f);
 		Donku.Quest.Controller.QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.Shower, currentPet.UID, 67);
         AnalyticsManager.LogAC("PLAYER_USE_FACILITY",67.ToString());
         AnalyticsManager.Log("PLAYER_USE_FACILITY",67.ToString());

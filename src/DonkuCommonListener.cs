@@ -146,7 +146,7 @@ public class DonkuCommonListener
 					// Coins are charged when Cost is positive, gems otherwise. Cost 20 charges 20
 					// coins; Cost 0 with CostGem 5 charges 5 gems.
 					PlayerDataManager.Instance.PlayerData.Pay((itemData.Cost <= 0) ? McDef.ItemType.kSpecialGems : McDef.ItemType.kSpecialMoney, (itemData.Cost > 0) ? itemData.Cost : itemData.CostGem);
-					AchievementController.Instance.DoAcheivement(4, 0, new object[]
+					AchievementController.Instance.DoAcheivement((int)AchievementController.AchievementCatagory.kAchCatagorySpecialItem, 0, new object[]
 					{
 						1,
 						1f

@@ -122,7 +122,7 @@ public class DonkuMissionHUD : HUD
         if (FarmGrowablePlaceholder.Plant(food.ID))
         {
             PlayerDataManager.Instance.PlayerData.Pay((McDef.ItemType)(food.Cost > 0 ? 999 : 1000), food.Cost > 0 ? food.Cost : food.CostGem);
-            AchievementController.Instance.DoAcheivement(5, 0, new object[] { food.ID, 1f });
+            AchievementController.Instance.DoAcheivement((int)AchievementController.AchievementCatagory.kAchCatagoryBuyingFacility, 0, new object[] { food.ID, 1f });
             QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.BuyFacility, _pid, food.ID);
             AnalyticsManager.Log("PLAYER_BUY_ITEM", food.ID.ToString());
             AnalyticsManager.LogAC("PLAYER_BUY_ITEM", food.ID.ToString());

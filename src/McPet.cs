@@ -670,7 +670,7 @@ public class McPet
 
 	public void EatFood(Food food)
 	{
-		AchievementController.Instance.DoAcheivement(1, 0, food.ID, 1f);
+		AchievementController.Instance.DoAcheivement((int)AchievementController.AchievementCatagory.KAchCatagoryFood, 0, food.ID, 1f);
 		QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.FeedFood, this.UID, food.ID);
 		QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.FeedFoodByGroup, this.UID, food.GroupID);
 
@@ -987,8 +987,8 @@ public class McPet
 		{
 			// --- achievement type = 3, count facility times. *in Achievement use type = 1 ---- //
 			Facility fd = StaticDataManager.Instance.getFacilityData(ExerciseId);
-			AchievementController.Instance.DoAcheivement(3, 0, exerciseId, 1f);
-			AchievementController.Instance.DoAcheivement(6, 0, fd.ID, fd.Time);
+			AchievementController.Instance.DoAcheivement((int)AchievementController.AchievementCatagory.kAchCatagoryFacility, 0, exerciseId, 1f);
+			AchievementController.Instance.DoAcheivement((int)AchievementController.AchievementCatagory.kAchCatagoryGYM, 0, fd.ID, fd.Time);
 			QuestManager.Instance.checkQuestCondition(6, this.UID, fd.ID);
 
 			// --- analysis for facility ---- //

@@ -344,7 +344,7 @@ public class ShopHUD : HUD, IGridViewDataSourceDelegate, IGridViewDelegate
 						if (mcPet.IsSick && pet != null && mcPet.PerformAction(McPetDef.McPetAction.Vaccine))
 						{
 							Pay(item);
-							AchievementController.Instance.DoAcheivement(4, 0, item.ID, 1f);
+							AchievementController.Instance.DoAcheivement((int)AchievementController.AchievementCatagory.kAchCatagorySpecialItem, 0, item.ID, 1f);
 							QuestManager.Instance.checkQuestCondition(
 								(int)DonkuQuestCatagory.Medical,
 								pet.PetData.UID,
@@ -487,7 +487,7 @@ public class ShopHUD : HUD, IGridViewDataSourceDelegate, IGridViewDelegate
 	public void Buy(ItemData item)
 	{
 		if(PlayerDataManager.Instance.PlayerData.checkEnoughMoney(item.Cost))
-			AchievementController.Instance.DoAcheivement(1, 0,item.ID,1f);
+			AchievementController.Instance.DoAcheivement((int)AchievementController.AchievementCatagory.KAchCatagoryFood, 0,item.ID,1f);
 	}
 
 	#endregion

@@ -441,7 +441,7 @@ public class TennisGameManager : MonoBehaviour
         }
 
         // The achievement call runs in both modes.
-        AchievementController.Instance.DoAcheivement(3, 0, 10, 1f);
+        AchievementController.Instance.DoAcheivement((int)AchievementController.AchievementCatagory.kAchCatagoryFacility, 0, 10, 1f);
     }
 
     public int GetMoney()
