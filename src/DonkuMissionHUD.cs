@@ -4,7 +4,6 @@ using UnityEngine;
 using Core.System;
 using UnityEngine.UI;
 using System;
-using Core.System;
 using Donku.Quest.Model;
 using DG.Tweening;
 
@@ -116,12 +115,12 @@ public class DonkuMissionHUD : HUD
         // A positive Cost pays with item type 999, otherwise CostGem with type 1000. The pay call
         // uses the same rule, so the check and the charge agree. Payment happens only after Plant
         // succeeds, so a failed plant costs nothing.
-        if (!PlayerDataManager.Instance.PlayerData.CheckPurchaseItem((McDef.ItemType)(food.Cost > 0 ? 999 : 1000), food.Cost > 0 ? food.Cost : food.CostGem))
+        if (!PlayerDataManager.Instance.PlayerData.CheckPurchaseItem(food.Cost > 0 ? McDef.ItemType.kSpecialMoney : McDef.ItemType.kSpecialGems, food.Cost > 0 ? food.Cost : food.CostGem))
             return;
 
         if (FarmGrowablePlaceholder.Plant(food.ID))
         {
-            PlayerDataManager.Instance.PlayerData.Pay((McDef.ItemType)(food.Cost > 0 ? 999 : 1000), food.Cost > 0 ? food.Cost : food.CostGem);
+            PlayerDataManager.Instance.PlayerData.Pay(food.Cost > 0 ? McDef.ItemType.kSpecialMoney : McDef.ItemType.kSpecialGems, food.Cost > 0 ? food.Cost : food.CostGem);
             AchievementController.Instance.DoAcheivement((int)AchievementController.AchievementCatagory.kAchCatagoryBuyingFacility, 0, new object[] { food.ID, 1f });
             QuestManager.Instance.checkQuestCondition((int)DonkuQuestCatagory.BuyFacility, _pid, food.ID);
             AnalyticsManager.Log("PLAYER_BUY_ITEM", food.ID.ToString());
