@@ -150,7 +150,7 @@ public class ShopHUD : HUD, IGridViewDataSourceDelegate, IGridViewDelegate
 			else
 			{
 				var sdm = StaticDataManager.Instance;
-				datasources.AddRange(sdm.GetItemDatas(3).Select((item => item.ID)));
+				datasources.AddRange(sdm.GetItemDatas((int)McDef.ItemType.kFacility).Select((item => item.ID)));
 				itemInfoOnOff = new bool[datasources.Count];
 				InitDataSource();	
 			}
@@ -427,7 +427,7 @@ public class ShopHUD : HUD, IGridViewDataSourceDelegate, IGridViewDelegate
 		if (gvItem == null)
 		{
 			gvItem =
-				(ShopGridViewItem) GameObject.Instantiate(Resources.Load<ShopGridViewItem>("Prefab/ShopItemGrid"));
+				GameObject.Instantiate(Resources.Load<ShopGridViewItem>("Prefab/ShopItemGrid"));
 			gvItem.OnClickInfoButton(OnClickInfoBtn);
 		}
 
@@ -439,8 +439,8 @@ public class ShopHUD : HUD, IGridViewDataSourceDelegate, IGridViewDelegate
 			gvItem.setName(LanguageMgr.getText("common/item/" + item.ID).ToUpper());
 			gvItem.setSprite(McUtils.GetItemSpriteName(datasources[idx]));
 			// The gem price is shown when it is non-zero; otherwise the coin price is shown.
-			gvItem.setCost(item.CostGem > 0 ? (McDef.ItemType) McDef.ItemType.kSpecialGems : 
-				(McDef.ItemType) McDef.ItemType.kSpecialMoney, item.CostGem > 0? item.CostGem : item.Cost);
+			gvItem.setCost(item.CostGem > 0 ? McDef.ItemType.kSpecialGems : 
+				McDef.ItemType.kSpecialMoney, item.CostGem > 0? item.CostGem : item.Cost);
 			// Owned count is shown only for type-1 items. -1 is passed for all others.
 			gvItem.setQuantity(item.Type == 1 ? PlayerInventory.Instance.GetItemCount(item.ID) : -1);
 			
