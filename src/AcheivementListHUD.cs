@@ -86,7 +86,7 @@ public class AcheivementListHUD : HUD, IGridViewDataSourceDelegate, IGridViewDel
 
         List<BaseAchievement> video = AchievementController.Instance.FilterAchievement(AchievementController.AchievementCatagory.kAchCatagoryVIDEO);
         // The itemID is compared as the string "999".
-        datasources.AddRange(video.Where(d => { return d.Data.AdditionalDatas["itemID"] == 999.ToString(); }));
+        datasources.AddRange(video.Where(d => { return d.Data.AdditionalDatas["itemID"] == AchievementController.VIDEO_ID.ToString(); }));
 
         lastAdvertiseIdx = datasources.Count - 1;
 
@@ -253,7 +253,7 @@ public class AcheivementListHUD : HUD, IGridViewDataSourceDelegate, IGridViewDel
                         // Rechecked in the callback because the entry may have finished while the
                         // ad played. v must be true for any progress.
                         if (!data.IsDone && v) {
-                            data.CheckAchievement((int)AchievementController.AchievementCatagory.kAchCatagoryVIDEO, 0, new object[] { 999, 1 });
+                            data.CheckAchievement((int)AchievementController.AchievementCatagory.kAchCatagoryVIDEO, 0, new object[] { AchievementController.VIDEO_ID, 1 });
                             if (data.IsDone && !data.IsGet) {
                                 PlayerDataManager.Instance.PlayerData.Gems += (int)Mathf.Abs(data.Reward);
                                 AchievementController.Instance.GotReward(data);

@@ -258,7 +258,7 @@ public class DonkuQueueHUD : HUD
 
         List<BaseAchievement> lstVideo = AchievementController.Instance.FilterAchievement(AchievementController.AchievementCatagory.kAchCatagoryVIDEO);
         // First() throws if no VIDEO achievement has itemID "997".
-        videoData = lstVideo.Where(d => d.Data.AdditionalDatas["itemID"] == 997.ToString()).First();
+        videoData = lstVideo.Where(d => d.Data.AdditionalDatas["itemID"] == AchievementController.MOVIE_ID.ToString()).First();
 
         // Cleared first so that repeated SetQueue calls don't stack handlers and pay out more than
         // once per click.
@@ -281,7 +281,7 @@ public class DonkuQueueHUD : HUD
 
                             // Must run before ReflashVideoBtn, which reads DoneTime and IsDone to
                             // update the count.
-                            videoData.CheckAchievement(10, 0, new object[2] { (int)997, (int)1 });
+                            videoData.CheckAchievement((int)AchievementController.AchievementCatagory.kAchCatagoryVIDEO, 0, new object[2] { AchievementController.MOVIE_ID, 1 });
 
                             // 버튼 비활성화 하고 코인수 처리해주기
                             ReflashVideoBtn();
