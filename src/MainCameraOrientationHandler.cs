@@ -252,9 +252,9 @@ public class MainCameraOrientationHandler : MonoBehaviour
         {
             _currentRotateY = ROTATE_Y_MAX;
         }
-        else if (_currentRotateY < -50f)
+        else if (_currentRotateY < -ROTATE_Y_MAX)
         {
-            _currentRotateY = -50f;
+            _currentRotateY = -ROTATE_Y_MAX;
         }
 
 
