@@ -198,8 +198,12 @@ public class MenuJobTests
         Func<FarmFragmentHandler[]> crystals = () => UnityEngine.Object.FindObjectsOfType<FarmFragmentHandler>();
         Func<int> owned = () => Enumerable.Range(105, 7).Sum(i => PlayerDataManager.Instance.PlayerData.GetFragmentCount(i));
         Assert.Equal(3, crystals().Length);
+        // The crystals lie where the run's first visit to the farm dropped them at random, one in ten of them behind a
+        // building that takes the tap instead: the one tapped is set down on the floor at the centre of the view.
+        var view = Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2f, Screen.height / 2f));
+        GameObject.Find("FarmFragments").transform.GetChild(0).position = view.GetPoint(-view.origin.y / view.direction.y);
         int before = owned();
-        Assert.True(Run("tap FarmFragment(Clone)\nwait 1"));
+        Assert.True(Run("tap FarmFragment(Clone)#1\nwait 1"));
         Assert.Equal(before + 1, owned());
         Assert.Equal(2, crystals().Length);
         SceneManager.Instance.replaceScene("MainGameScene");
