@@ -173,10 +173,6 @@ public class VIPRoomData : ICollection<KeyValuePair<int, int[]>>, IDictionary<in
 
         int roomIndex = vipRoomOrder.IndexOf(roomId);
 
-        if (roomIndex == 0 && vipRoomOrder.Count > 1 && vipRoomOrder[1] != 0) {
-            return false;
-        }
-
         // A room not in the order, or in the last entry, counts as an end.
         if (roomIndex < 0 || roomIndex + 1 >= vipRoomOrder.Count) {
             return true;
