@@ -130,8 +130,8 @@ namespace TALNEZO
 
         public void initMathTable()
         {
-            // On failure the handler only logs. Neither readMathTable nor replaceScene runs, so
-            // startup stops at this point.
+            // On failure a saved table is read and the scene opens, as when the version is current;
+            // with no saved table the handler only logs and startup stops at this point.
             DownloadHandler.Instance.Get(new DownloadOperation("https://assets.example/testing/GFGversion.json", this.OnMathTableDownloadCheckComplete, this.OnDownloadTaskFail, this.OnDownloadTaskProgress, 0));
         }
 
@@ -177,6 +177,11 @@ namespace TALNEZO
         public void OnDownloadTaskFail(DownloadOperation task)
         {
             Debug.Log("[download talnezo fail]");
+            if (FileUtils.Instance.isFileExist(FileUtils.Instance.getInternalPath() + "talnezo.sqlite"))
+            {
+                readMathTable();
+                SceneManager.Instance.replaceScene("WorriesWorld");
+            }
         }
 
         public void OnDownloadTaskProgress(DownloadOperation task)
