@@ -151,6 +151,7 @@ public class EvolutionCutscene : FENSALIXScene
                        ShareCallback(null);
                    }
                };
+               hud.push();
            }
        }
 
