@@ -1606,10 +1606,9 @@ public class DonkuCommonBehavior : DonkuAIBaseBehavior
                 {
                     _isPlayedExcitingSE = true;
                 }
-                // Fires on every frame whose deltaTime is at least 0.01 s, and also when
-                // timePassed was reset this frame. Pet actions and the quest check therefore
-                // repeat per frame for the whole caress.
-                if (Mathf.Abs(lastTimePassed - timePassed) >= 0.01f)
+                // Fires once each time timePassed passes a whole second, and when a reset this
+                // frame takes it back below the second it was in.
+                if (Mathf.FloorToInt(lastTimePassed) != Mathf.FloorToInt(timePassed))
                 {
                     currentPet.PerformAction(McPetDef.McPetAction.Pet);
                     Donku.Quest.Controller.QuestManager.Instance.checkQuestCondition(10, currentPet.UID, 909);
