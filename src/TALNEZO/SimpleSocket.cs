@@ -58,6 +58,11 @@ public class SimpleSocket
         PacketType pType = (PacketType)conn.NetworkBuffer.Bytes [0];
         Debug.Log("[Simple Socket] / received /" + nbytes + " / " + pType + "/ ");
 
+        // A header that came in part waits for its other bytes before it is read.
+        if (conn.State == SocketConnection.SocketConnectionstate.StateHeader && conn.NetworkBuffer.Position + nbytes < 3) {
+          conn.NetworkBuffer.Position = conn.NetworkBuffer.Position + nbytes;
+          needByte = 3 - conn.NetworkBuffer.Position;
+        } else
         switch (pType) {
           case PacketType.kStreamPacket: {
               switch (conn.State) {
