@@ -135,6 +135,8 @@ public class SimpleSocket
 
     } catch(SocketException ex) {
       Debug.Log("[SocketException] " + ex.SocketErrorCode);
+      if (OnDisconnectedEvent != null)
+        OnDisconnectedEvent (this);
     }
   }
 
