@@ -694,7 +694,7 @@ public class HomeLayer : DonkuSubLayer, IDropItemMgr
         if (DisplayStatusCondition(pet))
         {
             bool b_farm = false;
-            donkuStatusView.setStatus(pet.IsSick && pet.IsSleeped, pet.Hunger < 35f, pet.IsUpset && ! pet.IsDirty, pet.IsSleepy, b_farm);
+            donkuStatusView.setStatus(pet.IsSick && !pet.IsSleeped, pet.Hunger < 35f, pet.IsUpset && ! pet.IsDirty, pet.IsSleepy, b_farm);
             StatusViewActive(true);
         }
         else
