@@ -133,7 +133,10 @@ public class PianoScene : FENSALIXScene, ITouchHandler
         currentidx = 0;
         MusicGameLogicMgr.Instance.setSelectedSong((Song)MiniGameDataMgr.Instance.GetSelectedSong().Clone());
         btnBack2.gameObject.SetActive(false);
+        btnRestart.gameObject.SetActive(false);
+        btnBack.gameObject.SetActive(true);
         objFinish.gameObject.SetActive(false);
+        Input.multiTouchEnabled = true;
         InitScore();
         DOVirtual.DelayedCall(1, MusicGameLogicMgr.Instance.GameStart);
         container.anchoredPosition = new Vector2(container.anchoredPosition.x, 0);
