@@ -199,6 +199,8 @@ public class InputManager : MonoBehaviour, ITouchHandler
                     isDraging = false;
                     _clickCount = 0;
                 }
+                // Every release ends the drag, so the next touch starts its own.
+                isDraging = false;
 
                 lastReleaseTouchTime = Time.time;
 
