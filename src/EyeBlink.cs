@@ -59,7 +59,7 @@ public class EyeBlink : MonoBehaviour
                 openEyeIndex = prevOffset;
             }
 
-            pxOffsetMapper.SetPixelOffset(eyeCompnentMapped, closeEyeIndex);
+            pxOffsetMapper.SetPixelOffset(eyeCompnentMapped, openEyeIndex);
         }
         else
         {
@@ -71,7 +71,7 @@ public class EyeBlink : MonoBehaviour
                 openEyeIndex = prevOffset;
             }
 
-            pxOffsetMapper.SetPixelOffset(eyeCompnentMapped, openEyeIndex);
+            pxOffsetMapper.SetPixelOffset(eyeCompnentMapped, closeEyeIndex);
         }
 
         isEyeClosed = !isEyeClosed;
