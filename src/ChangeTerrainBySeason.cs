@@ -77,8 +77,7 @@ public class ChangeTerrainBySeason : MonoBehaviour
             splatPrototypes[i] = new SplatPrototype();
             splatPrototypes[i].texture = terrainData.splatPrototypes[i].texture;
 
-            // Tile size is scaled by 1.5 on each call: 10 becomes 15, then 22.5 on a second call.
-            splatPrototypes[i].tileSize = new Vector2(terrainData.splatPrototypes[i].tileSize.x * 1.5f, terrainData.splatPrototypes[i].tileSize.y * 1.5f);
+            splatPrototypes[i].tileSize = new Vector2(terrainData.splatPrototypes[i].tileSize.x, terrainData.splatPrototypes[i].tileSize.y);
             splatPrototypes[i].tileOffset = new Vector2(terrainData.splatPrototypes[i].tileOffset.x, terrainData.splatPrototypes[i].tileOffset.y);
         }
         splatPrototypes[toIdx].texture = tex;
