@@ -210,10 +210,11 @@ namespace ObjectPools
         static readonly Dictionary<int, ArrayPool<T>> pools =
             new Dictionary<int, ArrayPool<T>>();
         /// <summary>
-        /// This holds the arrays currently rented out. Return removes them from it.
+        /// This holds the arrays currently rented out, weakly, so an array that a caller drops is
+        /// still collected. Return removes them from it.
         /// </summary>
-        static readonly HashSet<T[]> managedInstances =
-            new HashSet<T[]>();
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<T[], object> managedInstances =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<T[], object>();
 
 
 
@@ -228,7 +229,7 @@ namespace ObjectPools
                 }
                 result = new T[length];
             }
-            managedInstances.Add(result);
+            managedInstances.GetOrCreateValue(result);
             return true;
         }
         public override bool Return(T[] instance)
@@ -247,7 +248,7 @@ namespace ObjectPools
 
         public static bool IsManaged(T[] instance)
         {
-            return managedInstances.Contains(instance);
+            return managedInstances.TryGetValue(instance, out _);
         }
 
         internal static IObjectPool<T[]> Get(int length)
