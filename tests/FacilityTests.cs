@@ -76,7 +76,9 @@ public class FacilityTests
         Player.RunSeconds(2f);
         Assert.Equal("GymRoomScene", Player.ActiveSceneName);
         Assert.Equal("$ 100", GameObject.Find("GymRoomScene/Low/Text").GetComponent<UnityEngine.UI.Text>().text);
-        Assert.Equal("0 / 1", GameObject.Find("Condition/Right/Mission1").GetComponent<UnityEngine.UI.Text>().text);
+        // The gym mission's target is drawn with the weekday as its seed.
+        var target = ((DailyAchievement)AchievementController.Instance.FilterAchievement(AchievementController.AchievementCatagory.kAchCatagoryGYM)[0]).RandomDoneTime;
+        Assert.Equal("0 / " + target, GameObject.Find("Condition/Right/Mission1").GetComponent<UnityEngine.UI.Text>().text);
         Assert.True(Commands.Execute("tap Facilities/RunningMachine"), "tap Facilities/RunningMachine");
         Assert.Equal(31, pet.ExerciseId);
         Assert.StartsWith("00:09:", GameObject.Find("Facilities/RunningMachine/timeLeftDisplay").GetComponent<TextMesh>().text);
@@ -91,7 +93,7 @@ public class FacilityTests
         Assert.True(pet.ExerciseId <= 0);
         Assert.InRange(data.Money, 105, 110);
         Assert.Equal(8, pet.XP);
-        Assert.Equal("1 / 1", GameObject.Find("Condition/Right/Mission1").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("1 / " + target, GameObject.Find("Condition/Right/Mission1").GetComponent<UnityEngine.UI.Text>().text);
         Assert.True(Commands.Execute("tap backButton"), "tap backButton");
         Player.RunSeconds(3f);
         Assert.Equal("MainGameScene", Player.ActiveSceneName);
