@@ -40,6 +40,11 @@ public class TalnezoJobTests
         Assert.True(File.Exists(FileUtils.Instance.getInternalPath() + "talnezo.sqlite"));
         Assert.Equal(1f, PlayerPrefs.GetFloat("GFGDBVersion"));
         Assert.Equal(60, TALNEZOMathTable.Instance.ArmyData[2].getHp(0));
+        // Offline, the version check fails, and the saved table is read.
+        TALNEZOMathTable.Instance.Clear();
+        Assert.True(Commands.Execute("message App initWorriesData"));
+        TestWorld.RunUntil(() => TALNEZOMathTable.Instance.ArmyData.Count > 0);
+        Assert.Equal(60, TALNEZOMathTable.Instance.ArmyData[2].getHp(0));
     }
 
     [Fact]
@@ -176,6 +181,26 @@ public class TalnezoJobTests
         NotificationHelper.Instance.unregister(NotificationDef.kEventSocketDisconnected, onDisconnected);
         Assert.Contains("disconnected", seen);
         Assert.DoesNotContain("connected", seen);
+    }
+
+    [Fact]
+    public void AChatConnectionTheServerResetsIsReportedAsDisconnected()
+    {
+        TestWorld.Boot();
+        var server = new TcpListener(IPAddress.Loopback, 0);
+        server.Start();
+        int disconnected = 0;
+        Action<object> onDisconnected = d => disconnected++;
+        NotificationHelper.Instance.register(NotificationDef.kEventSocketDisconnected, onDisconnected);
+        new NetworkHelper().ConnectSocket("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port);
+        var client = server.AcceptSocket();
+        client.LingerState = new LingerOption(true, 0);
+        Thread.Sleep(200);
+        client.Close();
+        WaitFor(() => disconnected > 0);
+        NotificationHelper.Instance.unregister(NotificationDef.kEventSocketDisconnected, onDisconnected);
+        server.Stop();
+        Assert.Equal(1, disconnected);
     }
 }
 
