@@ -83,8 +83,13 @@ public class MiniGameTests
         TestWorld.RunUntil(() => scene.BeatTime != first);
         TestWorld.RunUntil(() => !MusicGameLogicMgr.Instance.isProcessing());
         Player.RunSeconds(1f);
+        var restart = GameObject.Find("btnRestart");
         Assert.True(Commands.Execute("tap btnRestart"));
         Assert.Equal(first, scene.BeatTime);
+        // The new run has the play screen back: restart hidden, back shown, several fingers again.
+        Assert.False(restart.activeSelf);
+        Assert.NotNull(GameObject.Find("btnBack"));
+        Assert.True(Input.multiTouchEnabled);
     }
 
     [Fact]
