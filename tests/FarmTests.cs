@@ -136,4 +136,52 @@ public class FarmTests
         Assert.Equal(4, Player.Value.Water);
         Assert.True(farm.HasItem(50) && !farm.HasItem(903));
     }
+
+    // Two drags on an empty spot of the farm (its top, clear of the HUD and the pet), each released
+    // as a click: the second is a drag of its own, begun by a start-drag before any drag move.
+    [Fact]
+    public void AfterADragReleasedAsAClickTheNextDragBeginsWithItsOwnStartDrag()
+    {
+        CareTests.Farm(301);
+        var events = new System.Collections.Generic.List<InputManager.InputControl>();
+        GameWorld.Instance.GetComponent<InputManager>().DidReceiveInputControl += (control, at, info) => events.Add(control);
+        Assert.True(UnityEngine.StandIn.Commands.Execute("drag 360 1000 360 1100 0.2"));
+        Assert.Contains(InputManager.InputControl.kInputStartDrag, events);
+        UnityEngine.StandIn.Player.RunSeconds(0.5f);
+        events.Clear();
+        Assert.True(UnityEngine.StandIn.Commands.Execute("drag 360 1000 360 1100 0.2"));
+        Assert.Equal(InputManager.InputControl.kInputStartDrag, events.Find(e => e == InputManager.InputControl.kInputStartDrag || e == InputManager.InputControl.kInputDraging));
+    }
+
+    // A pet's eye as its model carries it: the blink shows the open cell between blinks (2 to 4 s)
+    // and the closed cell only for the blink (0.2 s).
+    [Fact]
+    public void ABlinkingEyeIsOpenBetweenBlinksAndClosedOnlyForTheBlink()
+    {
+        TestWorld.Boot();
+        var go = new GameObject("Eyes");
+        go.SetActive(false);
+        var mapper = go.AddComponent<SimplePixelOffsetMapper>();
+        var eye = new SimplePixelOffsetMapper.EmotionData { mesh = go.AddComponent<MeshRenderer>() };
+        eye.mesh.sharedMaterial = new Material((Shader)null);
+        Set(mapper, "emotionData", new[] { eye });
+        Set(mapper, "sliceX", 4);
+        Set(mapper, "sliceY", 2);
+        var blink = go.AddComponent<EyeBlink>();
+        Set(blink, "pxOffsetMapper", mapper);
+        Set(blink, "openEyeIndex", 1);
+        Set(blink, "closeEyeIndex", 2);
+        Set(blink, "minBlinkTime", 2f);
+        Set(blink, "maxBlinkTime", 4f);
+        Set(blink, "blinkDuration", 0.2f);
+        go.SetActive(true);
+        int open = 0, closed = 0;
+        for (float t = 0; t < 5f; t += UnityEngine.StandIn.Player.FrameStep)
+        {
+            UnityEngine.StandIn.Player.RunFrame();
+            if (mapper[0] == 1) open++;
+            if (mapper[0] == 2) closed++;
+        }
+        Assert.InRange(closed, 1, (open + closed) / 10);
+    }
 }
