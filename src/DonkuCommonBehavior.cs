@@ -1606,9 +1606,9 @@ public class DonkuCommonBehavior : DonkuAIBaseBehavior
                 {
                     _isPlayedExcitingSE = true;
                 }
-                // Fires once each time timePassed passes a whole second, and when a reset this
-                // frame takes it back below the second it was in.
-                if (Mathf.FloorToInt(lastTimePassed) != Mathf.FloorToInt(timePassed))
+                // Fires when the caress starts (timePassed was reset this frame), then once each
+                // time timePassed passes a whole second.
+                if (timePassed < lastTimePassed || Mathf.FloorToInt(lastTimePassed) != Mathf.FloorToInt(timePassed))
                 {
                     currentPet.PerformAction(McPetDef.McPetAction.Pet);
                     Donku.Quest.Controller.QuestManager.Instance.checkQuestCondition(10, currentPet.UID, 909);
