@@ -95,6 +95,10 @@ public class CareTests
         var pet = Farm(301, p => { p.Sickness = 100; p.CalculateGrowth(0.1f); });
         PlayerDataManager.Instance.PlayerData.Money = money;
         Assert.True(pet.IsSick);
+        // The awake pet's status bubble shows its sickness.
+        var bubble = GameObject.Find("EmotionalNode/Image/Image/Image/Image");
+        Assert.True(bubble != null, "no status bubble over the sick pet");
+        Assert.StartsWith("ui_home_status_sick", bubble.GetComponent<UnityEngine.UI.Image>().sprite.name);
         Assert.True(Commands.Execute("tap BtnFood"));
         return pet;
     }
@@ -117,5 +121,38 @@ public class CareTests
         Assert.True(pet.IsSick);
         Assert.Equal(50, PlayerDataManager.Instance.PlayerData.Money);
         Assert.True(Commands.Execute("tap VaccineHUD/Bg/Buttons/BtnNo"));
+    }
+
+    // Called with a double tap, the teen comes up close; two strokes across it (below the pet switch button,
+    // which would take the finger) caress it about three seconds, and each whole second of caress pets it
+    // once (0.7 fun), not on every frame.
+    [Fact]
+    public void CaressingTheTeenForAboutThreeSecondsRaisesItsFunByAboutAPetPerSecond()
+    {
+        var pet = Farm(301, p => p.Fun = 20);
+        Assert.True(Commands.Execute("touch 360 700") && Commands.Execute("touch 360 700"));
+        TestWorld.RunUntil(() => GameWorld.Instance.Pet.DisplayNew.State == DonkuCommonBehavior.BehaviorState.IN_FRONT_OF_PLAYER);
+        Player.RunSeconds(2f);
+        float before = pet.Fun;
+        Assert.True(Commands.Execute("drag 40 860 700 860 2") && Commands.Execute("drag 700 860 40 860 2"));
+        Assert.InRange(pet.Fun - before, 1f, 3f);
+    }
+
+    // The evolve button on the farm evolves the baby to its teen; after the cut-scene the share prompt
+    // is shown, and its No goes back to the farm.
+    [Fact]
+    public void AfterTheEvolutionCutSceneTheSharePromptIsShownAndItsNoGoesBackToTheFarm()
+    {
+        var pet = Farm(203, p => p.XP = 4500);
+        TestWorld.LoadBundles("pet_301");
+        Assert.True(Commands.Execute("tap btnEvol"));
+        TestWorld.RunUntil(() => Player.ActiveSceneName == "Evolution");
+        Player.RunSeconds(5f);
+        Assert.Equal(301, pet.PID);
+        Assert.True(HUDController.Instance.AnyAlert(), "no prompt shown after the cut-scene");
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.text == LanguageMgr.getText("common/alert/154"));
+        Assert.True(Commands.Execute("tap BtnNo"));
+        TestWorld.RunUntil(() => Player.ActiveSceneName == "MainGameScene" && GameWorld.Instance != null);
+        Assert.Equal("MainGameScene", Player.ActiveSceneName);
     }
 }
