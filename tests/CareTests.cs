@@ -124,8 +124,8 @@ public class CareTests
     }
 
     // Called with a double tap, the teen comes up close; two strokes across it (below the pet switch button,
-    // which would take the finger) caress it about three seconds, and each whole second of caress pets it
-    // once (0.7 fun), not on every frame.
+    // which would take the finger) caress it about three seconds; a caress pets it as it starts and then once
+    // each whole second (0.7 fun), not on every frame.
     [Fact]
     public void CaressingTheTeenForAboutThreeSecondsRaisesItsFunByAboutAPetPerSecond()
     {
