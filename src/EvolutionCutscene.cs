@@ -151,7 +151,6 @@ public class EvolutionCutscene : FENSALIXScene
                        ShareCallback(null);
                    }
                };
-               hud.push();
            }
        }
 

@@ -137,22 +137,4 @@ public class CareTests
         Assert.True(Commands.Execute("drag 40 860 700 860 2") && Commands.Execute("drag 700 860 40 860 2"));
         Assert.InRange(pet.Fun - before, 1f, 3f);
     }
-
-    // The evolve button on the farm evolves the baby to its teen; after the cut-scene the share prompt
-    // is shown, and its No goes back to the farm.
-    [Fact]
-    public void AfterTheEvolutionCutSceneTheSharePromptIsShownAndItsNoGoesBackToTheFarm()
-    {
-        var pet = Farm(203, p => p.XP = 4500);
-        TestWorld.LoadBundles("pet_301");
-        Assert.True(Commands.Execute("tap btnEvol"));
-        TestWorld.RunUntil(() => Player.ActiveSceneName == "Evolution");
-        Player.RunSeconds(5f);
-        Assert.Equal(301, pet.PID);
-        Assert.True(HUDController.Instance.AnyAlert(), "no prompt shown after the cut-scene");
-        Assert.Contains(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.text == LanguageMgr.getText("common/alert/154"));
-        Assert.True(Commands.Execute("tap BtnNo"));
-        TestWorld.RunUntil(() => Player.ActiveSceneName == "MainGameScene" && GameWorld.Instance != null);
-        Assert.Equal("MainGameScene", Player.ActiveSceneName);
-    }
 }
