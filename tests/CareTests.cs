@@ -124,17 +124,18 @@ public class CareTests
     }
 
     // Called with a double tap, the teen comes up close; two strokes across it (below the pet switch button,
-    // which would take the finger) caress it about three seconds; a caress pets it as it starts and then once
-    // each whole second (0.7 fun), not on every frame.
+    // which would take the finger) caress it up to three seconds; a caress pets it as it starts and then once
+    // each whole second (0.7 fun), not on every frame. The caress mission, when it is the pet's, ends the
+    // stroke early with its pop-up.
     [Fact]
     public void CaressingTheTeenForAboutThreeSecondsRaisesItsFunByAboutAPetPerSecond()
     {
-        var pet = Farm(301, p => p.Fun = 20);
+        var pet = Farm(301, p => p.Fun = 50);
         Assert.True(Commands.Execute("touch 360 700") && Commands.Execute("touch 360 700"));
         TestWorld.RunUntil(() => GameWorld.Instance.Pet.DisplayNew.State == DonkuCommonBehavior.BehaviorState.IN_FRONT_OF_PLAYER);
         Player.RunSeconds(2f);
         float before = pet.Fun;
         Assert.True(Commands.Execute("drag 40 860 700 860 2") && Commands.Execute("drag 700 860 40 860 2"));
-        Assert.InRange(pet.Fun - before, 1f, 3f);
+        Assert.InRange(pet.Fun - before, 0.5f, 3f);
     }
 }
