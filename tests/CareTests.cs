@@ -95,6 +95,10 @@ public class CareTests
         var pet = Farm(301, p => { p.Sickness = 100; p.CalculateGrowth(0.1f); });
         PlayerDataManager.Instance.PlayerData.Money = money;
         Assert.True(pet.IsSick);
+        // The awake pet's status bubble shows its sickness.
+        var bubble = GameObject.Find("EmotionalNode/Image/Image/Image/Image");
+        Assert.True(bubble != null, "no status bubble over the sick pet");
+        Assert.StartsWith("ui_home_status_sick", bubble.GetComponent<UnityEngine.UI.Image>().sprite.name);
         Assert.True(Commands.Execute("tap BtnFood"));
         return pet;
     }
@@ -117,5 +121,21 @@ public class CareTests
         Assert.True(pet.IsSick);
         Assert.Equal(50, PlayerDataManager.Instance.PlayerData.Money);
         Assert.True(Commands.Execute("tap VaccineHUD/Bg/Buttons/BtnNo"));
+    }
+
+    // Called with a double tap, the teen comes up close; two strokes across it (below the pet switch button,
+    // which would take the finger) caress it up to three seconds; a caress pets it as it starts and then once
+    // each whole second (0.7 fun), not on every frame. The caress mission, when it is the pet's, ends the
+    // stroke early with its pop-up.
+    [Fact]
+    public void CaressingTheTeenForAboutThreeSecondsRaisesItsFunByAboutAPetPerSecond()
+    {
+        var pet = Farm(301, p => p.Fun = 50);
+        Assert.True(Commands.Execute("touch 360 700") && Commands.Execute("touch 360 700"));
+        TestWorld.RunUntil(() => GameWorld.Instance.Pet.DisplayNew.State == DonkuCommonBehavior.BehaviorState.IN_FRONT_OF_PLAYER);
+        Player.RunSeconds(2f);
+        float before = pet.Fun;
+        Assert.True(Commands.Execute("drag 40 860 700 860 2") && Commands.Execute("drag 700 860 40 860 2"));
+        Assert.InRange(pet.Fun - before, 0.5f, 3f);
     }
 }
