@@ -196,7 +196,6 @@ public class InputManager : MonoBehaviour, ITouchHandler
                 // double click.
                 if (isDraging && !isSendingEvent)
                 {
-                    isDraging = false;
                     _clickCount = 0;
                 }
                 // Every release ends the drag, so the next touch starts its own.
