@@ -122,7 +122,7 @@ public class TalnezoJobTests
     }
 
     // Frames on the wall clock until the condition holds (at most 5 s): the chat client's notices come from its sockets.
-    static void WaitFor(Func<bool> done)
+    internal static void WaitFor(Func<bool> done)
     {
         for (int i = 0; i < 500 && !done(); i++)
         {

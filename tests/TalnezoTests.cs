@@ -38,22 +38,14 @@ public class TalnezoTests
             stream.Write(frame, 0, 5);
             Thread.Sleep(200);
             stream.Write(frame, 5, frame.Length - 5);
-            for (int i = 0; i < 500 && got == null; i++)
-            {
-                Player.RunFrame();
-                Thread.Sleep(10);
-            }
+            TalnezoJobTests.WaitFor(() => got != null);
             Assert.Equal(7, got);
             // A header may come in parts too.
             got = null;
             stream.Write(frame, 0, 1);
             Thread.Sleep(200);
             stream.Write(frame, 1, frame.Length - 1);
-            for (int i = 0; i < 500 && got == null; i++)
-            {
-                Player.RunFrame();
-                Thread.Sleep(10);
-            }
+            TalnezoJobTests.WaitFor(() => got != null);
             Assert.Equal(7, got);
             NetworkHelper.Instance.send(new byte[] { 9, 8 });
             var sent = new byte[5];
